@@ -17,6 +17,11 @@ namespace ProcManager {
             InitializeComponent();
         }
 
+        [STAThread]
+        static void Main() {
+            Application.Run(new ProcessBrowse());
+        }
+
         protected override void Dispose(bool disposing) {
             if (disposing && (components != null)) {
                 components.Dispose();

@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ProcManager;
+using Xunit;
+
+namespace Tests.ProcManager
+{
+    // The real ProcessBrowse form, shown under Xvfb; its handlers are called as the ListView would call them.
+    [Collection("WinForms")]
+    public class ProcessBrowseTests : IDisposable
+    {
+        private readonly ProcessBrowse form = new ProcessBrowse();
+        private readonly Process sleeper = Process.Start("sleep", "120");
+        private ListView Procs => (ListView)form.Controls["lvProcList"];
+        private ListView Modules => (ListView)form.Controls["lvModuleList"];
+
+        public ProcessBrowseTests()
+        {
+            form.Show();
+            Application.DoEvents();
+        }
+
+        public void Dispose()
+        {
+            if (!sleeper.HasExited) sleeper.Kill();
+            form.Close();
+        }
+
+        private void Call(string name, params object[] args) =>
+            typeof(ProcessBrowse).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+
+        private void Key(Keys key) => Call("lvProcList_KeyDown", Procs, new KeyEventArgs(key));
+
+        private ListViewItem Row(int pid) =>
+            Procs.Items.Cast<ListViewItem>().FirstOrDefault(i => i.SubItems[1].Text.EndsWith("(" + pid + ")"));
+
+        private void Select(params int[] pids)
+        {
+            Procs.SelectedItems.Clear();
+            foreach (int pid in pids) Row(pid).Selected = true;
+            Call("lvProcList_SelectedIndexChanged", Procs, EventArgs.Empty);
+        }
+
+        [Fact]
+        public void ListsProcessesWithOrderNameAndFile()
+        {
+            Key(Keys.F5); // the sleeper started after the form loaded
+            ListViewItem me = Row(Process.GetCurrentProcess().Id);
+            Assert.NotNull(me);
+            Assert.Equal(Process.GetCurrentProcess().MainModule.FileName, me.SubItems[2].Text);
+            Assert.Equal(Enumerable.Range(0, Procs.Items.Count).Select(i => i.ToString()),
+                Procs.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Assert.NotNull(Row(sleeper.Id));
+        }
+
+        [Fact]
+        public void OneSelectionListsItsModules_TwoListWhatEachLacks()
+        {
+            Key(Keys.F5);
+            Select(sleeper.Id);
+            var own = Modules.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToList();
+            Assert.Equal(sleeper.Modules.Count, own.Count);
+            Assert.Contains(own, m => m.StartsWith("libc"));
+
+            Select(sleeper.Id, Process.GetCurrentProcess().Id);
+            var rows = Modules.Items.Cast<ListViewItem>().ToList();
+            Assert.NotEmpty(rows);
+            var first = rows.Where(r => int.Parse(r.Text) < 2000).Select(r => r.SubItems[1].Text.ToUpper()).ToList();
+            var second = rows.Where(r => int.Parse(r.Text) >= 2000).Select(r => r.SubItems[1].Text.ToUpper()).ToList();
+            Assert.Empty(first.Intersect(second));
+            Assert.DoesNotContain("LIBC.SO.6", first.Concat(second)); // both have libc
+        }
+
+        [Fact]
+        public void ColumnClickSortsAndSecondClickReverses()
+        {
+            Call("lvProcList_ColumnClick", Procs, new ColumnClickEventArgs(0));
+            var orders = Procs.Items.Cast<ListViewItem>().Select(i => int.Parse(i.Text)).ToList();
+            Assert.Equal(orders.OrderBy(o => o), orders); // numbers, not text: 2 before 10
+            Call("lvProcList_ColumnClick", Procs, new ColumnClickEventArgs(0));
+            orders = Procs.Items.Cast<ListViewItem>().Select(i => int.Parse(i.Text)).ToList();
+            Assert.Equal(orders.OrderByDescending(o => o), orders);
+        }
+
+        [Fact]
+        public void SortRuleComparesNumbersByValueAndTextIgnoringCase()
+        {
+            var a = new ListViewItem("10"); a.SubItems.Add("abc");
+            var b = new ListViewItem("9"); b.SubItems.Add("ABD");
+            Assert.True(new NormalCompare(0, true, 0).Compare(a, b) > 0);
+            Assert.True(new NormalCompare(0, false, 0).Compare(a, b) < 0);
+            Assert.True(new NormalCompare(1, true, 0).Compare(a, b) < 0);
+        }
+
+        [Fact]
+        public void F3SearchSelectsMatchingProcesses()
+        {
+            Key(Keys.F5);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dlg = Application.OpenForms.OfType<formSearch>().FirstOrDefault();
+                if (dlg == null) return;
+                timer.Stop();
+                dlg.Result = "sleep";
+                dlg.DialogResult = DialogResult.OK;
+            };
+            timer.Start();
+            Key(Keys.F3);
+            Assert.True(Row(sleeper.Id).Selected);
+            Assert.False(Row(Process.GetCurrentProcess().Id).Selected);
+        }
+
+        [Fact]
+        public void DeleteKillsTheSelectedProcess()
+        {
+            Key(Keys.F5);
+            Row(sleeper.Id).Selected = true;
+            Key(Keys.Delete);
+            Assert.True(sleeper.WaitForExit(5000));
+            Assert.Null(Row(sleeper.Id));
+        }
+    }
+}
