@@ -108,7 +108,7 @@ namespace Lantero.Common.DBAccess.DAO
         public static void updateImgPath(ArrayList al)
         {
             DataBase objDB = new DataBase();
-            string sql = string.Format("insert into Img(imgname,imgbigname,linkid,imgtitle,imgtype) values('{0}','{1}','{2}','{3}','{4}')", SqlQuote(al[0].ToString()), SqlQuote(al[1].ToString()), SqlQuote(al[2].ToString()), SqlQuote(al[3].ToString()), SqlQuote(al[3].ToString()));
+            string sql = string.Format("insert into Img(imgname,imgbigname,linkid,imgtitle,imgtype) values('{0}','{1}','{2}','{3}','{4}')", SqlQuote(al[0].ToString()), SqlQuote(al[1].ToString()), SqlQuote(al[2].ToString()), SqlQuote(al[3].ToString()), SqlQuote(al[4].ToString()));
             objDB.RunProc(sql);
         }
 

@@ -1,0 +1,42 @@
+using System;
+using System.Configuration;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using System.Web;
+
+namespace Tests
+{
+    /// <summary>Test helpers: rows put straight into MariaDB through the stand-in, and a request context.</summary>
+    static class Db
+    {
+        public const string ConnectionString = "Server=127.0.0.1;Database=proofs;User ID=proofs;Password=proofs";
+
+        public static object Scalar(string sql)
+        {
+            using (var conn = new SqlConnection(ConnectionString))
+            {
+                conn.Open();
+                return new SqlCommand(sql, conn).ExecuteScalar();
+            }
+        }
+
+        private static readonly FieldInfo ConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+
+        /// <summary>
+        /// A request context for code that reads HttpContext.Current. Outside a hosted site, Mono's
+        /// System.Web then takes over ConfigurationManager and finds no settings: the test
+        /// assembly's own configuration is put back.
+        /// </summary>
+        public static StringWriter Request(string url = "http://localhost/page.aspx", string query = "")
+        {
+            object config = ConfigSystem.GetValue(null);
+            var output = new StringWriter();
+            HttpContext.Current = new HttpContext(new HttpRequest("page.aspx", url, query), new HttpResponse(output));
+            ConfigSystem.SetValue(null, config);
+            return output;
+        }
+
+        public static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 12);
+    }
+}
