@@ -325,6 +325,7 @@ namespace Encrypt
                 {
                     decode = new SinDecodeFile();
                     decode.CallBack = new SinDecodeFile.ProgressChanged(ProgressCallBack);
+                    decode.Admin = new SinDecodeFile.AdminCallBack(AdminCallBack);
                     long lRet = decode.Decrypt(file_source.Text, file_dest.Text, Password.Text);
                     if (lRet == 0)
                     {
