@@ -66,7 +66,7 @@ namespace Tests.Encrypt
             var output = new StringWriter();
             TextWriter old = Console.Out;
             Console.SetOut(output);
-            try { DaldaVex.Test.DecodeTest.Main(args); }
+            try { global::DaldaVex.Test.DecodeTest.Main(args); }
             finally { Console.SetOut(old); }
             return output.ToString();
         }

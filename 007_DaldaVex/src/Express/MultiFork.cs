@@ -732,7 +732,7 @@ namespace DaldaVex.Express
 				if(((MultiFork)m_list[0]).NTType==NodeType.NT_SYMBOL)
 				{
 					// 如果符号优先级高，加括号
-					if((int)m_csSymbol>=(int)CalSymbol.CS_MUL && (int)((MultiFork)m_list[0]).Symbol<=(int)CalSymbol.CS_SUB)
+					if(m_csSymbol==CalSymbol.CS_POW || (int)m_csSymbol>=(int)CalSymbol.CS_MUL && (int)((MultiFork)m_list[0]).Symbol<=(int)CalSymbol.CS_SUB)
 						strResult="("+((MultiFork)m_list[0]).express+")";
 					else
 						strResult=((MultiFork)m_list[0]).express;

@@ -360,7 +360,7 @@ namespace DaldaVex.Express
 						strResult = strResult + "(" + str2 + ")";
 					break;
 				case CalSymbol.CS_POW:
-					strResult = str1 + strOp + str2;
+					strResult = (IsNumber(str1) ? str1 : "(" + str1 + ")") + strOp + (IsNumber(str2) ? str2 : "(" + str2 + ")");
 					break;
 			}
 			return strResult;

@@ -129,7 +129,8 @@ namespace DaldaVex.Lunar
 
 		public int DayCyclical
 		{
-			get{return (int)((GetDays(bLeapMonth) + 45) % 60);}
+			// GetDays is the day number from 0001-01-01; 1900-01-31 (甲辰) gives 40.
+			get{return (int)((GetDays(bLeapMonth) + 15) % 60);}
 		}
 
 		public int Animal
@@ -190,7 +191,7 @@ namespace DaldaVex.Lunar
 
 		public static explicit operator System.DateTime(DateTime dt)
 		{
-			return dt.GetSolarDateTime(true);
+			return dt.GetSolarDateTime(dt.bLeapMonth);
 		}
 
 		public int GetYearDays(int nYear)
@@ -282,9 +283,9 @@ namespace DaldaVex.Lunar
 
 		long GetDays(bool bLeap)
 		{
-			// Starting from the day number of 1900-01-01 lets GetTicks yield ticks counted from
-			// 0001-01-01.
-			long lDays = new System.DateTime(1900, 1, 1).Ticks / (864000L * 1000000L) - 1;
+			// Lunar day 1 of 1900 is the day after 1900-01-30, the base MakeLunarDate counts from;
+			// starting from that day number lets GetTicks yield ticks counted from 0001-01-01.
+			long lDays = new System.DateTime(1900, 1, 30).Ticks / (864000L * 1000000L);
 
 			for(int i=1900; i<nLunarYear; i++)
 				lDays += GetYearDays(i);
@@ -297,7 +298,7 @@ namespace DaldaVex.Lunar
 				if (i == lm)
 					lDays += GetLeapDays(nLunarYear);
 			}
-			if (nLunarMonth == lm)
+			if (bLeap && nLunarMonth == lm)
 				lDays += GetMonthDays(nLunarYear, nLunarMonth);
 
 			lDays += nLunarDay;

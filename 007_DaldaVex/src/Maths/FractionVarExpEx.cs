@@ -7,7 +7,7 @@ namespace DaldaVex.Maths
 	public class FractionVarExpEx
 	{
 		private LongVarExpCollection liMolecule = new LongVarExpCollection();
-		private LongVarMulGroup liDenominator = new LongVarMulGroup();
+		private LongVarMulGroup liDenominator = new LongVarMulGroup(false);
 		public LongVarExpCollection Molecule
 		{
 			get

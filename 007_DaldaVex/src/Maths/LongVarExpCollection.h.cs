@@ -372,7 +372,7 @@ namespace DaldaVex.Maths
         /// </summary>
         public bool PopAllSameVar(out LongVarExp exp)
         {
-            exp = new LongVarExp();
+            exp = new LongVarExp(false);
             if (list.Count > 0)
             {
                 LongVarExp item = this[0];

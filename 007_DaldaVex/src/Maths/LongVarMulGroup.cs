@@ -82,6 +82,7 @@ namespace DaldaVex.Maths
 				// multiplied back.
 				this.list.Clear();
 				this.bPositive = true;
+				this.bZero = false;
 				
 				if (groupSame.Count > 0)
 					Mul(groupSame);
@@ -211,7 +212,7 @@ namespace DaldaVex.Maths
 		public bool PopAllSameVar(LongVarMulGroup expCur, out LongVarMulGroup expSame)
 		{
 			bool ret = false;
-			expSame = new LongVarMulGroup();
+			expSame = new LongVarMulGroup(false);
 			// Walks backwards so RemoveAt(i) leaves unvisited indices in place. Each factor
 			// matches at most one factor of expCur.
 			for(int i=Count-1; i>=0; i--)

@@ -8,7 +8,7 @@ namespace DaldaVex.Test
 	/// </summary>
 	public class ExpressionExpand
 	{
-		private Fraction[] data;
+		private FractionHex[] data;
 		private int nCount;
 		/// <summary>
 		/// 数组的长度。
@@ -23,7 +23,7 @@ namespace DaldaVex.Test
 		/// <summary>
 		/// 取得数据。
 		/// </summary>
-		public Fraction this[int nIndex]
+		public FractionHex this[int nIndex]
 		{
 			get
 			{
@@ -42,7 +42,7 @@ namespace DaldaVex.Test
 			if(n < 1) //必须大于０
 				n = 1;
 			nCount = n;
-			data = new Fraction[n];
+			data = new FractionHex[n];
 			for(int i = 0;i < n;i ++)
 				data[i] = 0;
 		}
@@ -57,7 +57,7 @@ namespace DaldaVex.Test
 			if(nPower < nCount)
 			{
 				for(int i = 0;i <= nPower;i ++)
-					data[i] = LongInt.Cmn((uint)nPower,(uint)i);
+					data[i] = LongHex.Cmn((uint)nPower,(uint)i);
 			}
 		}
 	}
