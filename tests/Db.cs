@@ -26,11 +26,13 @@ namespace Tests
         /// <summary>
         /// A request context for code that reads HttpContext.Current. Outside a hosted site, Mono's
         /// System.Web then takes over ConfigurationManager and finds no settings: the test
-        /// assembly's own configuration is put back.
+        /// assembly's own configuration is put back; the test folder stands as the site's root.
         /// </summary>
         public static StringWriter Request(string url = "http://localhost/page.aspx", string query = "")
         {
             object config = ConfigSystem.GetValue(null);
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
             var output = new StringWriter();
             HttpContext.Current = new HttpContext(new HttpRequest("page.aspx", url, query), new HttpResponse(output));
             ConfigSystem.SetValue(null, config);

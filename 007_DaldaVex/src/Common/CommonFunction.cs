@@ -209,14 +209,14 @@ namespace DaldaVex.Common
         /// </summary>
         public static string Base642String(string strBase64)
         {
-            byte[] bytes = Convert.FromBase64String(strBase64);
+            byte[] bytes = System.Convert.FromBase64String(strBase64);
             return System.Text.Encoding.Unicode.GetString(bytes);
         }
 
         public static string String2Base64(string str)
         {
             byte[] bytes = System.Text.Encoding.Unicode.GetBytes(str);
-            return Convert.ToBase64String(bytes);
+            return System.Convert.ToBase64String(bytes);
         }
 	}
 }

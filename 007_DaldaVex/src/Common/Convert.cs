@@ -176,7 +176,14 @@ namespace DaldaVex.Common
 					// strings mean the text was not a number and is skipped.
 					if( strDec.CompareTo(strCrt) != 0 )
 					{
-						strUnicode = strUnicode.Replace("#" + strCrt + ";", strDec);
+						// An "&#N;" entity loses its '&' with it.
+						string strEntity = "#" + strCrt + ";";
+						if (nPos > 0 && strUnicode[nPos - 1] == '&')
+						{
+							strEntity = "&" + strEntity;
+							nPos--;
+						}
+						strUnicode = strUnicode.Replace(strEntity, strDec);
 						nPos = nPos + strDec.Length;
 					}
 					else
@@ -192,6 +199,12 @@ namespace DaldaVex.Common
 			nPos = strUnicode.IndexOf("%");
 			while((nPos >= 0)&&(nPos + 3 <= strUnicode.Length))
 			{
+				// A '%' not followed by two hex digits is plain text, as in "50%off".
+				if(!Uri.IsHexDigit(strUnicode[nPos + 1]) || !Uri.IsHexDigit(strUnicode[nPos + 2]))
+				{
+					nPos = strUnicode.IndexOf("%", nPos + 1);
+					continue;
+				}
 				// 56 is the code of '8'. A first hex digit of '8' or above with a second '%' three
 				// places on is read as a two-byte pair. Lower values and short tails fall to the
 				// single-byte branch.

@@ -23,9 +23,24 @@ namespace DaldaVex.Common
         {
             Conn = conn;
         }
+        /// <summary>
+        /// Finds the first hit at or after nBegPos: nBegPos becomes its start and nCount its
+        /// length. Returns false when there is none.
+        /// </summary>
         public bool Find(string strContext, ref int nBegPos, out int nCount)
         {
-            nCount = 0; return false;
+            Find(strContext, nBegPos);
+            for (int i = 0; i < listFind.Count; i++)
+            {
+                int nPos;
+                if (GetPosition(i, out nPos, out nCount) && nPos >= nBegPos)
+                {
+                    nBegPos = nPos;
+                    return true;
+                }
+            }
+            nCount = 0;
+            return false;
         }
         public int Find(string strContext)
         {

@@ -309,7 +309,7 @@ namespace DaldaVex.Common.Wiki
 						}
 						strResult+="\r\n";
 					}
-					strResult+=xxxx.strContext;
+					strResult+=string.Format("{0}\r\n",xxxx.strContext);
 				}
 				return strResult;
 			}
