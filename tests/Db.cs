@@ -5,6 +5,10 @@ using System.IO;
 using System.Reflection;
 using System.Web;
 
+// One test at a time: the tests share MariaDB, the X display and Mono's process-wide
+// configuration, which Db.Request swaps.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     /// <summary>Test helpers: rows put straight into MariaDB through the stand-in, and a request context.</summary>
