@@ -63,6 +63,7 @@ namespace System.Data.SqlClient
         public new SqlTransaction BeginTransaction() => (SqlTransaction)BeginDbTransaction(IsolationLevel.Unspecified);
         public new SqlTransaction BeginTransaction(IsolationLevel level) => (SqlTransaction)BeginDbTransaction(level);
         public new SqlTransaction BeginTransaction(string transactionName) => BeginTransaction();
+        public SqlTransaction BeginTransaction(IsolationLevel level, string transactionName) => BeginTransaction(level);
         public new SqlCommand CreateCommand() => new SqlCommand("", this);
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) =>
