@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.ServiceProcess;
@@ -34,6 +35,11 @@ namespace DaldaVex.Services
 			strConnectString = strSQLConnect;
 
 			InitializeComponent();
+		}
+
+		static void Main()
+		{
+			ServiceBase.Run(new KeyService(ConfigurationManager.ConnectionStrings["KeyService"].ConnectionString));
 		}
 
 		protected override void OnStart(string[] args)
