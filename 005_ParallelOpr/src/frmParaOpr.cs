@@ -32,7 +32,7 @@ namespace ParallelOpr {
         private Thread  threadCalDeal;      // 计算服务线程
         private Thread  threadLocation;     // 位置广播线程
         private int     nMaxStationId;      // 最大工作站空间
-        private NodeInfo infoData=new NodeInfo();    // 用于计算的数据
+        private ValueCollection infoData=new ValueCollection();    // 用于计算的数据
 		// 构造函数
 		public frmParaOpr() {
 			// Windows Form Designer required
@@ -279,7 +279,7 @@ namespace ParallelOpr {
                 client.Close();
             }
             if(threadLocation!=null && threadLocation.IsAlive==true) {
-				CalClient.XUdpData("quit",ref response);
+				CalClient.XUdpData("quit",out response);
             }
         }
 
@@ -307,7 +307,7 @@ namespace ParallelOpr {
                 case ParallelData.enumCommand.enumLogin:
                     ExecLogin(stream, strData);
                     break;
-                case ParallelData.enumCommand.enumLogout:
+                case ParallelData.enumCommand.enumLoginOut:
                     ExecLogout(stream, strData);
                     break;
                 case ParallelData.enumCommand.enumAsk:
@@ -325,7 +325,14 @@ namespace ParallelOpr {
                 case ParallelData.enumCommand.enumDeleteObject:
                     ExecDeleteObject(stream, strData);
                     break;
+                case ParallelData.enumCommand.enumVarInPhase:   // station id, then the start position
+                    ParallelData.Send(stream, ParallelData.enumReturn.enumOK, infoData.Pack((int)ParallelData.Hex2Long(strData.Substring(4))));
+                    break;
+                case ParallelData.enumCommand.enumMaxKValue:
+                    ParallelData.Send(stream, ParallelData.enumReturn.enumOK, infoData.KCount.ToString());
+                    break;
                 case ParallelData.enumCommand.enumQuit:
+                case ParallelData.enumCommand.enumExitApp:
                     textPort.Enabled=true;
 				    notifyParallel.Text="Parallel Running Server";
                     btnRun.Text="Run";
@@ -334,7 +341,7 @@ namespace ParallelOpr {
                     if(chkLogging.Checked==true) {
                         Logging.WriteLine(String.Format("Error Packet , Command = {0} , Length={1}", cmd, strData.Length));
                     }
-                    ParallelData.Send(stream, ParallelData.enumReturn.enumUnknown);
+                    ParallelData.Send(stream, ParallelData.enumReturn.enumValid);
                     break;
             }
         }
@@ -343,7 +350,7 @@ namespace ParallelOpr {
             ListViewItem    item;
             nMaxStationId++;
             string      strStationId=ParallelData.Long2Hex4(nMaxStationId);
-            if(strData[0]=='1') {
+            if(strData[0]=='0') {   // CalClient.enumStationType: 0 ask client, 1 calculation client
                 item=lvStation.Items.Add(strStationId, (int)enumStationType.enumAskClient);
             }
             else {
@@ -355,7 +362,7 @@ namespace ParallelOpr {
             if(chkLogging.Checked==true) {
                 Logging.WriteLine(String.Format("Login OK , Station Id={0},{1}", strStationId, strData.Substring(1)));
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumOk, strStationId);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumOK, strStationId);
         }
         // 命令：工作站注销
         public bool ExecLogout(NetworkStream stream, string strData) {
@@ -369,7 +376,7 @@ namespace ParallelOpr {
             if(chkLogging.Checked==true) {
                 Logging.WriteLine(String.Format("LoginOut , Station Id = {0}", strData));
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumOk);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumOK);
         }
         // 命令：提交询问计算
         public bool ExecAsk(NetworkStream stream, string strData) {
@@ -384,12 +391,12 @@ namespace ParallelOpr {
                 if(chkLogging.Checked==true) {
                     Logging.WriteLine(String.Format("Ask to calculate , Length={0}", strData.Length));
                 }
-                return ParallelData.Send(stream, ParallelData.enumReturn.enumOk);
+                return ParallelData.Send(stream, ParallelData.enumReturn.enumOK);
             }
             if(chkLogging.Checked==true) {
                 Logging.WriteLine("Wrong to ask to calculate");
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumError);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumCancel);
         }
         // 命令：查询结果
         public bool ExecQuery(NetworkStream stream, string strData) {
@@ -399,10 +406,10 @@ namespace ParallelOpr {
                     if(chkLogging.Checked==true) {
                         Logging.WriteLine(String.Format("Query Data , Length={0}", infoData[nIndex].Data.Length));
                     }
-                    return ParallelData.Send(stream, ParallelData.enumReturn.enumOk, infoData[nIndex].Data);
+                    return ParallelData.Send(stream, ParallelData.enumReturn.enumOK, infoData[nIndex].Data);
                 }
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumError);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumCancel);
         }
         // 命令：删除对象
         public bool ExecDeleteObject(NetworkStream stream, string strData) {
@@ -415,10 +422,10 @@ namespace ParallelOpr {
                     if(nAllocIndex>=nIndex) {
                         nAllocIndex--;
                     }
-                    return ParallelData.Send(stream, ParallelData.enumReturn.enumOk);
+                    return ParallelData.Send(stream, ParallelData.enumReturn.enumOK);
                 }
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumError);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumCancel);
         }
         // 命令：申请计算
         public bool ExecApply(NetworkStream stream, string strData) {
@@ -430,10 +437,10 @@ namespace ParallelOpr {
                     if(chkLogging.Checked==true) {
                         Logging.WriteLine(String.Format("Apply , NodeId={0},Length={1}",lvData.Items[nAllocIndex].Text,infoData[nIndex].Data.Length));
                     }
-                    return ParallelData.Send(stream, ParallelData.enumReturn.enumOk, lvData.Items[nAllocIndex].Text+infoData[nIndex].Data);
+                    return ParallelData.Send(stream, ParallelData.enumReturn.enumOK, lvData.Items[nAllocIndex].Text+infoData[nIndex].Data);
                 }
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumError);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumCancel);
         }
         // 命令：提交计算结果
         public bool ExecCommit(NetworkStream stream, string strData) {
@@ -447,14 +454,14 @@ namespace ParallelOpr {
                         if(chkLogging.Checked==true) {
                             Logging.WriteLine(String.Format("Commit OK, NodeId={0},Length={1}",strData.Substring(0, 8), strData.Length-8));
                         }
-                        return ParallelData.Send(stream, ParallelData.enumReturn.enumOk);
+                        return ParallelData.Send(stream, ParallelData.enumReturn.enumOK);
                     }
                 }
             }
             if(chkLogging.Checked==true) {
                 Logging.WriteLine("Wrong commit data.");
             }
-            return ParallelData.Send(stream, ParallelData.enumReturn.enumError);
+            return ParallelData.Send(stream, ParallelData.enumReturn.enumCancel);
         }
         // 按键事件处理
         private void lvStation_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {

@@ -14,7 +14,7 @@ namespace DaldaVex.Parallel
         public static void Write(string strLog)
         {
             string strFileName = string.Format("{0}.log",
-                System.DateTime.Now.ToShortDateString());
+                System.DateTime.Now.ToString("yyyy-MM-dd"));
             Write(strLog, strFileName);
         }
         public static void Write(string strLog, string strFileName)
@@ -50,7 +50,7 @@ namespace DaldaVex.Parallel
         public static void WriteLine(string strLog)
         {
             string strFileName = string.Format("{0}.log",
-                System.DateTime.Now.ToShortDateString());
+                System.DateTime.Now.ToString("yyyy-MM-dd"));
             WriteLine(strLog, strFileName);
         }
         public static void WriteLine(string strLog, string strFileName)

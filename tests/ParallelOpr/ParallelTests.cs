@@ -1,0 +1,160 @@
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using DaldaVex.Parallel;
+using ParallelOpr;
+using Xunit;
+using Return = DaldaVex.Parallel.ParallelData.enumReturn;
+
+namespace Tests.ParallelOpr
+{
+    // The server form, the client form and the tester under Xvfb, against each other on this machine.
+    [Collection("WinForms")]
+    public class ParallelTests : IDisposable
+    {
+        private static int nextPort = 18800 + new Random().Next(1000);
+        private readonly int port = Interlocked.Increment(ref nextPort);
+        private readonly frmParaOpr server = new frmParaOpr();
+
+        private static T Field<T>(Form form, string name) =>
+            (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+
+        private static void Click(Form form, string handler) =>
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+
+        private static bool Until(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
+            return done();
+        }
+
+        public ParallelTests()
+        {
+            server.Show();
+            Field<TextBox>(server, "textPort").Text = port.ToString();
+            Click(server, "btnRun_Click");
+        }
+
+        public void Dispose()
+        {
+            if (Field<Button>(server, "btnRun").Text == "Stop") Click(server, "btnRun_Click");
+            Until(() => !Field<Thread>(server, "threadCalDeal").IsAlive);
+            server.Close();
+        }
+
+        private ListView Stations => Field<ListView>(server, "lvStation");
+        private ListView Data => Field<ListView>(server, "lvData");
+
+        [Fact]
+        public void ServerKeepsStationsAndWorkForItsClients()
+        {
+            var asker = new CalClient("127.0.0.1", port);
+            Assert.Equal(Return.enumOK, asker.Login(CalClient.enumStationType.enumAskClient));
+            Assert.Equal("0001", asker.Station);
+            var worker = new CalClient("127.0.0.1", port);
+            Assert.Equal(Return.enumOK, worker.Login(CalClient.enumStationType.enumCalClient));
+            Assert.Equal(new[] { "0001", "0002" }, Stations.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Assert.Equal(1, Stations.Items[0].ImageIndex); // ask client
+            Assert.Equal(0, Stations.Items[1].ImageIndex); // calculation client
+
+            Assert.Equal(Return.enumOK, asker.Ask("00010001", "1/3+1/6"));
+            Assert.Equal(Return.enumCancel, asker.Ask("0001", "")); // too short
+            string nodeId, work;
+            Assert.Equal(Return.enumOK, worker.Apply(out nodeId, out work));
+            Assert.Equal(("00010001", "1/3+1/6"), (nodeId, work));
+            Assert.Equal("0002", Data.Items[0].SubItems[3].Text);
+            Assert.Equal(Return.enumOK, worker.Commit(nodeId, frmOprClient.Calculate(work)));
+            string result;
+            Assert.Equal(Return.enumOK, asker.QueryResult(nodeId, out result));
+            Assert.Equal("1/2", result);
+            Assert.Equal(Return.enumCancel, worker.Commit(nodeId, "again")); // already a result
+
+            Assert.Equal(Return.enumOK, worker.SynchronVariable(0, out result));
+            Assert.Equal("00031/2", result); // ValueCollection.Pack from the first entry
+            Assert.Equal(Return.enumOK, worker.GetMaxKValue(out result));
+            Assert.Equal("1", result);
+
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            string shown = null;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                {
+                    shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f); // Mono's message box
+                    f.Close();
+                }
+            };
+            timer.Start();
+            Data.Items[0].Selected = true;
+            server.GetType().GetMethod("lvData_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new object[] { null, EventArgs.Empty });
+            timer.Stop();
+            Assert.Contains("1/2", shown);
+
+            Assert.Equal(Return.enumOK, asker.DeleteObject(nodeId));
+            Assert.Empty(Data.Items);
+            Assert.Equal(Return.enumOK, worker.Logout());
+            Assert.Equal(new[] { "0001" }, Stations.Items.Cast<ListViewItem>().Select(i => i.Text));
+        }
+
+        [Fact]
+        public void UnknownCommandsAndBadFramesAreRefused()
+        {
+            foreach (string frame in new[] { "000005ab", "060000" }) // a wrong length; ValidQuery, which nothing answers
+                using (var tcp = new TcpClient("127.0.0.1", port))
+                {
+                    byte[] bytes = Encoding.ASCII.GetBytes(frame);
+                    tcp.GetStream().Write(bytes, 0, bytes.Length);
+                    var reply = new byte[64];
+                    Assert.Equal("020000", Encoding.ASCII.GetString(reply, 0, tcp.GetStream().Read(reply, 0, reply.Length)));
+                }
+            Assert.Empty(Stations.Items);
+            string data;
+            Assert.Equal(Return.enumCancel, new CalClient("127.0.0.1", port).QueryResult("nosuchid", out data));
+        }
+
+        [Fact]
+        public void ClientFormFindsTheServerAndComputesItsWork()
+        {
+            string found;
+            Assert.Equal(Return.enumOK, CalClient.XUdpData("find", out found));
+            Assert.EndsWith(":" + port, found);
+            var asker = new CalClient("127.0.0.1", port);
+            asker.Login(CalClient.enumStationType.enumAskClient);
+            asker.PrivateAsk(1, "(1+2)^2/4");
+            asker.Ask("00010002", "1-1/2");
+
+            var client = new frmOprClient();
+            client.Show();
+            Click(client, "btnFind_Click");
+            Assert.EndsWith(":" + port, Field<TextBox>(client, "textServer").Text);
+            Click(client, "btnRun_Click");
+            Assert.True(Until(() => Data.Items.Cast<ListViewItem>().All(i => i.ImageIndex == 3)));
+            string result;
+            asker.QueryResult("00010002", out result);
+            Assert.Equal("1/2", result);
+            Click(client, "btnRun_Click");
+            Assert.True(Until(() => Stations.Items.Count == 1)); // logged out
+            Assert.Contains(Field<ListBox>(client, "lbLog").Items.Cast<string>(), l => l.Contains("= 9/4"));
+            client.Close();
+        }
+
+        [Fact]
+        public void TesterSendsTheTypedFrameAndShowsTheReply()
+        {
+            var tester = new frmTest();
+            tester.Show();
+            Field<TextBox>(tester, "textServer").Text = "127.0.0.1";
+            Field<TextBox>(tester, "textPort").Text = port.ToString();
+            Field<ComboBox>(tester, "cmbCommand").SelectedIndex = 0; // "00-注册", login
+            Field<TextBox>(tester, "textHead").Text = "0003";
+            Field<TextBox>(tester, "textExpress").Text = "1pc";
+            Click(tester, "btnExec_Click");
+            Assert.Equal("0000040001", Field<TextBox>(tester, "textResult").Text);
+            tester.Close();
+        }
+    }
+}
