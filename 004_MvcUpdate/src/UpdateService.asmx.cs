@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Configuration;
+using static MvcUpdate.Models.BaseInterface;
 
 namespace MvcUpdate
 {
@@ -515,75 +516,6 @@ namespace MvcUpdate
             }
         }
 
-        /// <summary>
-        /// 执行存储过程
-        /// </summary>
-        /// <param name="paramList">参数数组(带返回参数)</param>
-        /// <param name="strProcedure">存储过程名称</param>
-        /// <returns>执行结果</returns>
-        int ExecuteWithReturn(string strProcedure, SqlParameter[] paramList)
-        {
-
-            SqlConnection conn;
-            if (Connect(out conn))
-            {
-                SqlCommand cmd = new SqlCommand(strProcedure, conn);
-                cmd.CommandType = CommandType.StoredProcedure;
-                if (paramList != null)
-                {
-                    foreach (SqlParameter parm in paramList)
-                    {
-                        cmd.Parameters.Add(parm);
-                    }
-                }
-                SqlParameter paramReturn = new SqlParameter("RETURN", SqlDbType.Int);
-                paramReturn.Direction = ParameterDirection.ReturnValue;                
-                cmd.Parameters.Add(paramReturn);
-                cmd.ExecuteNonQuery();
-                int nRet = (int)paramReturn.Value;
-                conn.Close();
-                return nRet;
-            }
-            else
-            {
-                return -1;
-            }
-        }
-
-        
-
-        /// <summary>
-        /// 执行存储过程
-        /// </summary>
-        /// <param name="paramList">参数数组(不带返回参数)</param>
-        /// <param name="strProcedure">存储过程名称</param>
-        /// <returns>执行结果</returns>
-        bool Execute(string strProcedure, SqlParameter[] paramList)
-        {
-
-            SqlConnection conn;
-            if (Connect(out conn))
-            {
-                SqlCommand cmd = new SqlCommand(strProcedure, conn);
-                cmd.CommandType = CommandType.StoredProcedure;
-                if (paramList != null)
-                {
-                    foreach (SqlParameter parm in paramList)
-                    {
-                        cmd.Parameters.Add(parm);
-                    }
-                }
-                cmd.ExecuteNonQuery();                
-                conn.Close();
-                return true;
-            }
-            else
-            {
-                return false;
-            }
-        }
-
-
         bool Execute60s(string strProcedure, SqlParameter[] paramList)
         {
 
@@ -607,71 +539,6 @@ namespace MvcUpdate
             else
             {
                 return false;
-            }
-        }
-
-        /// <summary>
-        /// 执行存储过程
-        /// </summary>
-        /// <param name="strProcedure">存储过程名称</param>
-        /// <param name="ds">返回数据集</param>
-        /// <param name="paramList">参数数组</param>
-        /// <returns></returns>
-        bool Execute(string strProcedure, out DataSet ds, SqlParameter[] paramList)
-        {
-
-            SqlConnection conn;
-            if (Connect(out conn))
-            {
-                ds = new DataSet();
-                SqlCommand cmd = new SqlCommand(strProcedure, conn);
-                cmd.CommandType = CommandType.StoredProcedure;
-                if (paramList != null)
-                {
-                    foreach (SqlParameter parm in paramList)
-                    {
-                        cmd.Parameters.Add(parm);
-                    }
-                }
-                SqlDataAdapter da = new SqlDataAdapter(cmd);
-                da.Fill(ds);
-                conn.Close();
-                return true;
-            }
-            else
-            {
-                ds = null;
-                return false;
-            }
-        }
-
-        string GetConnectionString()
-        {
-            try
-            {
-                if (ConfigurationManager.AppSettings["DB"] != null)
-                {
-                    string strConn = ConfigurationManager.AppSettings["DB"];
-                    return System.Configuration.ConfigurationManager.ConnectionStrings[strConn].ConnectionString;
-                }
-                else
-                    return string.Empty;
-            }
-            catch (Exception)
-            {
-                return string.Empty;
-            }
-        }
-
-        string GetConnectionString(string strDB)
-        {
-            try
-            {
-                return System.Configuration.ConfigurationManager.ConnectionStrings[strDB].ConnectionString;
-            }
-            catch (Exception)
-            {
-                return string.Empty;
             }
         }
 
@@ -745,38 +612,6 @@ namespace MvcUpdate
                 return false;
             }
         }
-
-        /// <summary>
-        /// 连接数据库
-        /// </summary>
-        /// <param name="conn">返回数据库对像 </param>
-        /// <returns>连接结果</returns>
-        bool Connect(out SqlConnection conn)
-        {
-            try
-            {
-                string strConn = GetConnectionString();
-                if (strConn.Length > 0)
-                {
-                    conn = new SqlConnection(strConn);
-                    conn.Open();
-                    return conn.State == ConnectionState.Open;
-                }
-                else
-                {
-                    conn = null;
-                    return false;
-                }
-            }
-            catch
-            {
-                conn = null;
-                return false;
-            }
-        }
-
-
-
 
         void UploadTest(string strLocalFile)
         {

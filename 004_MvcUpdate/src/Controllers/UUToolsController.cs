@@ -82,11 +82,11 @@ namespace MvcUpdate.Controllers
 
             string outstr = string.Empty;
             if (nType == 1)
-                outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.tuiText, nIgnore == 1);
+                outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.enumUnicode, nIgnore == 1);
             else if (nType == 2)
-                outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.escape, nIgnore == 1);
+                outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.enumUTF8, nIgnore == 1);
             else if (nType == 3)
-                outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.jText, nIgnore == 1);
+                outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.enumDefault, nIgnore == 1);
             else
                 outstr = (new ASPDecode()).EncodeSection( strInput);
 
@@ -166,7 +166,7 @@ namespace MvcUpdate.Controllers
             bool bIgnore = (strType.Equals("on", StringComparison.CurrentCultureIgnoreCase) || 
                             strType.Equals("true", StringComparison.CurrentCultureIgnoreCase) ||
                             strType.Equals("1"));
-            string outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.GBChineseF, bIgnore);
+            string outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.enumToGB18030, bIgnore);
             var obj = new { res = "0", text = outstr };
             return Json(obj, "text/html", JsonRequestBehavior.AllowGet);
         }
@@ -180,7 +180,7 @@ namespace MvcUpdate.Controllers
                             strType.Equals("true", StringComparison.CurrentCultureIgnoreCase) ||
                             strType.Equals("1"));
 
-            string outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.GBChineseJ, bIgnore);
+            string outstr = (new DaldaVex.Common.Convert()).String2Unicode(strInput, DaldaVex.Common.Convert.enumFormat.enumToGB2132, bIgnore);
             var obj = new { res = "0", text = outstr };
             return Json(obj, "text/html", JsonRequestBehavior.AllowGet);
         }
@@ -232,7 +232,7 @@ namespace MvcUpdate.Controllers
 
             MatchCollection matches = reg.Matches(strInput);
 
-            StringBuilder sb = new StringBuilder();
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
             bool first = true;
             double sum = 0;
             foreach (Match match in matches)
@@ -386,7 +386,7 @@ namespace MvcUpdate.Controllers
             List<string> fileList = pfCheck.CheckLostFile();
             if (fileList.Count > 0)
             {
-               StringBuilder retVal = new StringBuilder();
+               System.Text.StringBuilder retVal = new System.Text.StringBuilder();
                retVal.AppendLine("项目中包含但缺失的文件清单：");
                foreach (string str in fileList)
                {
@@ -404,7 +404,7 @@ namespace MvcUpdate.Controllers
                 fileList = pfCheck.CheckUnIncludeFile();
                 if (fileList.Count > 0)
                 {
-                    StringBuilder retVal = new StringBuilder();
+                    System.Text.StringBuilder retVal = new System.Text.StringBuilder();
                     retVal.AppendLine("未在项目中包含的文件清单：");
                     foreach (string str in fileList)
                     {

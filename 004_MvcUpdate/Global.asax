@@ -1,0 +1,1 @@
+<%@ Application Inherits="MvcUpdate.MvcApplication" Language="C#" %>
