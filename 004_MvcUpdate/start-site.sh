@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the MvcUpdate site on http://127.0.0.1:8090/ : MariaDB (the SQL Server stand-in),
 # Debian's fastcgi-mono-server4 on 127.0.0.1:9000 and nginx in front of it. Build it first.
-# Stop: kill $(cat .web/fastcgi.pid); nginx -c $PWD/.web/nginx.conf -s stop
+# Stop: kill $(cat .web/fastcgi.pid) $(cat .web/signin.pid); nginx -c $PWD/.web/nginx.conf -s stop
 set -e
 cd "$(dirname "$0")/.."
 bash stubs/SqlClient/mariadb.sh
@@ -14,5 +14,9 @@ export LANG=zh_CN.GBK TMPDIR=$PWD/.web/tmp
 nohup fastcgi-mono-server4 /applications=/:$PWD/004_MvcUpdate /socket=tcp:127.0.0.1:9000 > .web/log/fastcgi.log 2>&1 &
 echo $! > .web/fastcgi.pid
 nginx -c $PWD/.web/nginx.conf
+# the outside sign-in service's stand-in, on 127.0.0.1:8091
+[ -f .web/signin.pid ] && kill "$(cat .web/signin.pid)" 2>/dev/null
+nohup mono stubs/SignIn/bin/Debug/net48/SignIn.exe 8091 > .web/log/signin.log 2>&1 &
+echo $! > .web/signin.pid
 for i in $(seq 60); do curl -sf -o /dev/null http://127.0.0.1:8090/ && break; sleep 1; done
 echo "MvcUpdate on http://127.0.0.1:8090/"

@@ -34,7 +34,7 @@ namespace ThoughtWorks.QRCode.Codec
                 using (QRCodeGenerator generator = new QRCodeGenerator())
                 using (QRCodeData data = generator.CreateQrCode(content, QRCodeGenerator.ECCLevel.M, encoding is UTF8Encoding, false, QRCodeGenerator.EciMode.Default, QRCodeVersion))
                 using (QRCoder.QRCode code = new QRCoder.QRCode(data))
-                    return code.GetGraphic(QRCodeScale, Color.Black, Color.White, false);
+                    return code.GetGraphic(QRCodeScale, Color.Black, Color.White, true);
             }
             catch (QRCoder.Exceptions.DataTooLongException e)
             {

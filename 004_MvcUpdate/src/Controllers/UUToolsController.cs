@@ -281,7 +281,7 @@ namespace MvcUpdate.Controllers
             {
                 string strUser = param[0];
                 string strPassword = param[1];
-                string strUrl = string.Format("http://login.example/Phone/Login?username={0}&password={1}", Uri.EscapeDataString(strUser), Uri.EscapeDataString(strPassword));
+                string strUrl = string.Format("{0}/Phone/Login?username={1}&password={2}", WebConfigurationManager.AppSettings["LoginServer"] ?? "http://login.example", Uri.EscapeDataString(strUser), Uri.EscapeDataString(strPassword));
 
                 string err_str = string.Empty;
                 int ret = HttpRequest(strUrl, out err_str);
