@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
 using System.Web;
+using System.Web.Hosting;
 
 // One test at a time: the tests share MariaDB, the X display and Mono's process-wide
 // configuration, which Db.Request swaps.
@@ -27,22 +28,40 @@ namespace Tests
 
         private static readonly FieldInfo ConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
 
+        // System.Web takes over the configuration once, when first used (a request or a Page):
+        // that happens here, before any test reads a setting.
+        static Db()
+        {
+            Request();
+            HttpContext.Current = null;
+        }
+
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void BeforeAnyTest() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Db).TypeHandle);
+
         /// <summary>
         /// A request context for code that reads HttpContext.Current. Outside a hosted site, Mono's
         /// System.Web then takes over ConfigurationManager and finds no settings: the test
         /// assembly's own configuration is put back; the test folder stands as the site's root.
         /// </summary>
-        public static StringWriter Request(string url = "http://localhost/page.aspx", string query = "")
+        public static StringWriter Request(string page = "page.aspx", string query = "")
         {
             object config = ConfigSystem.GetValue(null);
             AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             var output = new StringWriter();
-            HttpContext.Current = new HttpContext(new HttpRequest("page.aspx", url, query), new HttpResponse(output));
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest(page, query, output)); // from 127.0.0.1
             ConfigSystem.SetValue(null, config);
             return output;
         }
 
         public static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 12);
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>net48 lacks it; the compiler only needs the name.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    sealed class ModuleInitializerAttribute : Attribute { }
 }

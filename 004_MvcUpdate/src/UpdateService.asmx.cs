@@ -70,7 +70,7 @@ namespace MvcUpdate
             try
             {
                 string strRoot = Server.MapPath("/");
-                strRoot = strRoot.EndsWith("\\") ? strRoot.Substring(0, strRoot.Length - 1) : strRoot;
+                strRoot = strRoot.EndsWith("/") ? strRoot.Substring(0, strRoot.Length - 1) : strRoot;
 
                 string strClientMaxDate = dtClientMaxDate.ToString("yyyyMMdd");
 
@@ -85,7 +85,7 @@ namespace MvcUpdate
                 {
                     string strZipFileName = string.Format("{0}{1}.zip", strClientMaxDate, strServerMaxDate);
 
-                    string strZipFilePath = string.Format("{0}\\{1}", strRoot, strZipFileName);
+                    string strZipFilePath = string.Format("{0}/{1}", strRoot, strZipFileName);
                     System.IO.FileInfo fi = new System.IO.FileInfo(strZipFilePath);
                     if (fi.Exists)
                     {

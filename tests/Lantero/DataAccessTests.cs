@@ -185,13 +185,17 @@ namespace Tests.Lantero
         }
 
         [Fact]
-        public void NorneLio_MacApproval()
+        public void NorneLio_MacApprovalAndViewRecord()
         {
             string mac = Db.Unique();
             Assert.False(global::NorneLio.NorneLio.MACIsPass(mac, "Li", false));
             string id = Db.Scalar($"select rowid from sysmacpass where MAC='{mac}'").ToString();
             new global::NorneLio.NorneLio().Pass(id, "1");
             Assert.True(global::NorneLio.NorneLio.MACIsPass(mac, "Li", false));
+
+            Db.Request("view.aspx", "id=" + mac);
+            global::NorneLio.NorneLio.RecordViewer(); // exec ReordViewer …
+            Assert.Equal("127.0.0.1", Db.Scalar($"select ip from sysviewer where url like '%view.aspx?id={mac}'"));
 
         }
     }
