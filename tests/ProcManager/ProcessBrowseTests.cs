@@ -14,8 +14,11 @@ namespace Tests.ProcManager
     {
         private readonly ProcessBrowse form = new ProcessBrowse();
         private readonly Process sleeper = Process.Start("sleep", "120");
-        private ListView Procs => (ListView)form.Controls["lvProcList"];
-        private ListView Modules => (ListView)form.Controls["lvModuleList"];
+        private ListView Procs => Field("lvProcList");
+        private ListView Modules => Field("lvModuleList");
+
+        private ListView Field(string name) =>
+            (ListView)typeof(ProcessBrowse).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
         public ProcessBrowseTests()
         {

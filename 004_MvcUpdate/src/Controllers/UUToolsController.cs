@@ -426,7 +426,7 @@ namespace MvcUpdate.Controllers
             //CODE为授权码
             string strAppId = "YOUR_WEIXIN_APPID";
             string strAppKey = "YOUR_WEIXIN_APPSECRET";
-            string strUrl = string.Format("https://api.weixin.qq.com/sns/oauth2/access_token?appid={0}&secret={1}&code=CODE&grant_type=authorization_code", strAppId, strAppKey);
+            string strUrl = string.Format("{2}/sns/oauth2/access_token?appid={0}&secret={1}&code=CODE&grant_type=authorization_code", strAppId, strAppKey, WebConfigurationManager.AppSettings["WeixinApi"] ?? "https://api.weixin.qq.com");
 
             string err_str = string.Empty;
             int ret = HttpRequest(strUrl, out err_str);
@@ -439,6 +439,17 @@ namespace MvcUpdate.Controllers
             {
                 return Json(new { res = -1, text = "读取失败" }, "text/html", JsonRequestBehavior.AllowGet);
             }
+        }
+
+        //接收微信推送的消息, 返回被动回复
+        [HttpPost, ValidateInput(false)]
+        public ContentResult WeixinMessage()
+        {
+            string strBody = new StreamReader(Request.InputStream, Encoding.UTF8).ReadToEnd();
+            string strToken;
+            new WexinSendBase(WebConfigurationManager.AppSettings["WeixinAppId"], WebConfigurationManager.AppSettings["WeixinAppSecret"]).GetAccessToken(out strToken);
+            string strOpenId = Regex.Match(strBody, @"<FromUserName><!\[CDATA\[(.*?)\]\]></FromUserName>").Groups[1].Value;
+            return Content(new messageHelp(strToken, strOpenId).ReturnMessage(strBody), "text/xml", Encoding.UTF8);
         }
 
         [HttpGet]

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -41,6 +42,11 @@ namespace MvcUpdate.Models
             get { return strLogFile; }
             set { strLogFile = value; }
         }
+        // WeChat's API and the task portal; the settings WeixinApi, WeixinFileApi and TaskPortal
+        // put them elsewhere (here, their stand-in)
+        private static readonly string strApi = ConfigurationManager.AppSettings["WeixinApi"] ?? "https://api.weixin.qq.com";
+        private static readonly string strFileApi = ConfigurationManager.AppSettings["WeixinFileApi"] ?? "http://file.api.weixin.qq.com";
+        private static readonly string strTaskPortal = ConfigurationManager.AppSettings["TaskPortal"] ?? "http://model.taskportal.example";
         private string strAppID = string.Empty;
         private string strAppSecret = string.Empty;
         private string strAccessToken = string.Empty;
@@ -70,7 +76,7 @@ namespace MvcUpdate.Models
         /// </summary>
         public bool GetAccessToken(out string strToken)
         {
-            string strUrl = string.Format("https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={0}&secret={1}", strAppID, strAppSecret);
+            string strUrl = string.Format(strApi + "/cgi-bin/token?grant_type=client_credential&appid={0}&secret={1}", strAppID, strAppSecret);
             string strErr;
             if (HttpRequest(strUrl, out strErr) == 0)
             {
@@ -90,7 +96,7 @@ namespace MvcUpdate.Models
         }
         public int GetIPListEx(string strToken, out List<string> list)
         {
-            string strUrl = string.Format("https://api.weixin.qq.com/cgi-bin/getcallbackip?access_token={0}", strToken);
+            string strUrl = string.Format(strApi + "/cgi-bin/getcallbackip?access_token={0}", strToken);
             string strErr;
             if (HttpRequest(strUrl, out strErr) == 0)
             {
@@ -134,7 +140,7 @@ namespace MvcUpdate.Models
         /// </summary>
         public int GetIDListEx(string strToken, string next_openid, out List<string> listOpenId, out string strNextOpenId)
         {
-            string strUrl = string.Format("https://api.weixin.qq.com/cgi-bin/user/get?access_token={0}&next_openid={1}", strToken, next_openid);
+            string strUrl = string.Format(strApi + "/cgi-bin/user/get?access_token={0}&next_openid={1}", strToken, next_openid);
             string strErr;
             if (HttpRequest(strUrl, out strErr) == 0)
             {
@@ -159,7 +165,7 @@ namespace MvcUpdate.Models
         public int SendTextEx(string strToken, string strContent, string strOpenId)
         {            
             string strPost="{\"touser\":\"{0}\",\"msgtype\":\"text\",\"text\":{\"content\":\"{1}\"}}";
-            string url = string.Format("https://api.weixin.qq.com/cgi-bin/message/custom/send?access_token={0}",strToken);
+            string url = string.Format(strApi + "/cgi-bin/message/custom/send?access_token={0}",strToken);
             System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
             req.Method = "POST";
             // A comma after the first character switches touser from a single string to a JSON
@@ -198,7 +204,7 @@ namespace MvcUpdate.Models
         public int SendImageEx(string strToken, string strMediaId, string strOpenId)
         {
             string strPost = "{\"touser\":\"{0}\",\"msgtype\":\"image\",\"image\":{\"media_id\":\"{1}\"}}";
-            string url = string.Format("https://api.weixin.qq.com/cgi-bin/message/custom/send?access_token={0}", strToken);
+            string url = string.Format(strApi + "/cgi-bin/message/custom/send?access_token={0}", strToken);
             System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
             req.Method = "POST";
             string strPostField = strPost.Replace("{0}", strOpenId).Replace("{1}", strMediaId);
@@ -229,7 +235,7 @@ namespace MvcUpdate.Models
         }
         public int UploadMediaEx(string strToken, string type, string path, out string strMediaId)
         {
-            string url = string.Format("http://file.api.weixin.qq.com/cgi-bin/media/upload?access_token={0}&type={1}",strToken,type);
+            string url = string.Format(strFileApi + "/cgi-bin/media/upload?access_token={0}&type={1}",strToken,type);
             string strContent = HttpUploadFile(url, path);
             strMediaId = this.ParseJsonItem(strContent, "media_id");
             // The length of the media_id doubles as the result, so any value above 0 means the
@@ -240,7 +246,7 @@ namespace MvcUpdate.Models
         {
             string strContent = string.Empty;
             // Returns 0 only on HTTP 200; tir is left null for any other status.
-            int result = HttpRequest(string.Format("http://model.taskportal.example/Task/TaskPendingbyWeixin?openid={0}&pid=52",openid), out strContent);
+            int result = HttpRequest(string.Format(strTaskPortal + "/Task/TaskPendingbyWeixin?openid={0}&pid=52",openid), out strContent);
             if (result == 0)
             {
                 tir = new TaskItemResult();
@@ -264,7 +270,7 @@ namespace MvcUpdate.Models
         }
         public int HttpPostFileEx(string strToken, string strFileName, out string strImageUrl)
         {
-            string url = string.Format("https://api.weixin.qq.com/cgi-bin/media/uploadimg?access_token={0}",strToken);
+            string url = string.Format(strApi + "/cgi-bin/media/uploadimg?access_token={0}",strToken);
 
             System.IO.FileInfo fInfo = new System.IO.FileInfo(strFileName);
             System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);//url为上传地址

@@ -62,9 +62,7 @@ namespace MvcUpdate.Models
             // With no resolver, the parser cannot fetch external entities or DTDs named in the
             // pushed XML.
             xd.XmlResolver = null;
-            // The post body is turned into bytes with GB2312 and loaded from a stream, so the
-            // document is parsed from those bytes rather than from the .NET string.
-            xd.Load(new MemoryStream(Encoding.GetEncoding("GB2312").GetBytes(postStr)));
+            xd.LoadXml(postStr);
 
             //读取消息类型
             XmlNode xMsgType = xd.SelectSingleNode("/xml/MsgType");
