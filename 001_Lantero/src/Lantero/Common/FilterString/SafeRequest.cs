@@ -251,6 +251,7 @@ namespace Lantero.Common.FilterString
             GetConvertStr = GetConvertStr.Replace("ML双斜杆", "//");
             GetConvertStr = GetConvertStr.Replace("ML双横线", "--");
             GetConvertStr = GetConvertStr.Replace("ML下横线", "_");
+            GetConvertStr = GetConvertStr.Replace("ML引号2", "`");
             GetConvertStr = GetConvertStr.Replace("ML引号", "'");
             GetConvertStr = GetConvertStr.Replace("ML空格", " ");
             GetConvertStr = GetConvertStr.Replace("ML大空格", "\u3000");
@@ -264,7 +265,6 @@ namespace Lantero.Common.FilterString
             GetConvertStr = GetConvertStr.Replace("ML冒号", ":");
             GetConvertStr = GetConvertStr.Replace("ML左括号", "(");
             GetConvertStr = GetConvertStr.Replace("ML右括号", ")");
-            GetConvertStr = GetConvertStr.Replace("ML引号2", "`");
             GetConvertStr = GetConvertStr.Replace("ML波浪号", "~");
             GetConvertStr = GetConvertStr.Replace("ML叹号", "!");
             GetConvertStr = GetConvertStr.Replace("ML邮箱号", "@");
@@ -293,6 +293,7 @@ namespace Lantero.Common.FilterString
             GetConvertStr = GetConvertStr.Replace("ML双斜杆", "//");
             GetConvertStr = GetConvertStr.Replace("ML双横线", "--");
             GetConvertStr = GetConvertStr.Replace("ML下横线", "_");
+            GetConvertStr = GetConvertStr.Replace("ML引号2", "`");
             GetConvertStr = GetConvertStr.Replace("ML引号", "'");
             GetConvertStr = GetConvertStr.Replace("ML或者", "&");
             GetConvertStr = GetConvertStr.Replace("ML小于", "<");
@@ -304,7 +305,6 @@ namespace Lantero.Common.FilterString
             GetConvertStr = GetConvertStr.Replace("ML冒号", ":");
             GetConvertStr = GetConvertStr.Replace("ML左括号", "(");
             GetConvertStr = GetConvertStr.Replace("ML右括号", ")");
-            GetConvertStr = GetConvertStr.Replace("ML引号2", "`");
             GetConvertStr = GetConvertStr.Replace("ML波浪号", "~");
             GetConvertStr = GetConvertStr.Replace("ML叹号", "!");
             GetConvertStr = GetConvertStr.Replace("ML邮箱号", "@");
