@@ -62,6 +62,8 @@ namespace Tests.MvcUpdate
                 Assert.Equal(new[] { "a.txt", "b.txt" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
             Assert.Equal(-2, client.CreateLastDiffPair(new DateTime(2026, 2, 1), out zip)); // already the newest
             Assert.Equal("没有可用于升级的版本！", zip);
+            Assert.Equal(0, client.CreateLastDiffPair(new DateTime(2026, 3, 1), out zip)); // newer than the server's: from its oldest
+            Assert.Equal("2026010120260201.zip", zip);
         }
 
         [Fact]

@@ -101,6 +101,16 @@ namespace Tests.ParallelOpr
         }
 
         [Fact]
+        public void StopEndsTheServerAndItsStatusResponder()
+        {
+            Assert.True(Field<Thread>(server, "threadCalDeal").IsAlive);
+            Assert.True(Field<Thread>(server, "threadLocation").IsAlive);
+            Click(server, "btnRun_Click");
+            Assert.True(Until(() => !Field<Thread>(server, "threadCalDeal").IsAlive && !Field<Thread>(server, "threadLocation").IsAlive));
+            Assert.Equal("Run", Field<Button>(server, "btnRun").Text);
+        }
+
+        [Fact]
         public void UnknownCommandsAndBadFramesAreRefused()
         {
             foreach (string frame in new[] { "000005ab", "060000" }) // a wrong length; ValidQuery, which nothing answers
