@@ -4,7 +4,8 @@ using System.Text;
 
 namespace Tests
 {
-    /// <summary>Requests to the MvcUpdate site that 004_MvcUpdate/start-site.sh runs on this machine.</summary>
+    /// <summary>Requests to the MvcUpdate site that 004_MvcUpdate/start-site.sh runs on this machine
+    /// (a path), or to another site on it (a whole address).</summary>
     static class Site
     {
         public const string Root = "http://127.0.0.1:8090/";
@@ -14,13 +15,13 @@ namespace Tests
             var form = new NameValueCollection();
             for (int i = 0; i + 1 < fields.Length; i += 2) form.Add(fields[i], fields[i + 1]);
             using (var web = new WebClient { Encoding = Encoding.UTF8 })
-                return Encoding.UTF8.GetString(web.UploadValues(Root + action, form));
+                return Encoding.UTF8.GetString(web.UploadValues(new System.Uri(new System.Uri(Root), action), form));
         }
 
         public static string Get(string path)
         {
             using (var web = new WebClient { Encoding = Encoding.UTF8 })
-                return web.DownloadString(Root + path);
+                return web.DownloadString(new System.Uri(new System.Uri(Root), path));
         }
 
         /// <summary>The "text" of a tool's JSON answer.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Specialized;
 using System.Drawing;
 using System.IO;
 using System.Net;
@@ -14,18 +13,9 @@ namespace Tests.Lantero
         private const string Root = "http://127.0.0.1:8095/";
         private static readonly string ImageDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_Lantero/example/images"));
 
-        private static string Post(string page, params string[] fields)
-        {
-            var form = new NameValueCollection();
-            for (int i = 0; i + 1 < fields.Length; i += 2) form.Add(fields[i], fields[i + 1]);
-            using (var web = new WebClient { Encoding = Encoding.UTF8 })
-                return Encoding.UTF8.GetString(web.UploadValues(Root + page, form));
-        }
+        private static string Post(string page, params string[] fields) => Site.Post(Root + page, fields);
 
-        private static string Get(string page)
-        {
-            using (var web = new WebClient { Encoding = Encoding.UTF8 }) return web.DownloadString(Root + page);
-        }
+        private static string Get(string page) => Site.Get(Root + page);
 
         private static string Check(string uname, string age, string tel = "", string email = "") =>
             Post("Check.aspx", "uname", uname, "age", age, "tel", tel, "email", email);
