@@ -24,6 +24,9 @@ namespace Tests
                 return web.DownloadString(new System.Uri(new System.Uri(Root), path));
         }
 
+        /// <summary>A UUTools text area's text as the page posts it: URL-encoded.</summary>
+        public static string Typed(string text) => System.Uri.EscapeDataString(text);
+
         /// <summary>The "text" of a tool's JSON answer.</summary>
         public static string Text(string json) =>
             (string)((System.Collections.Generic.Dictionary<string, object>)new System.Web.Script.Serialization.JavaScriptSerializer().DeserializeObject(json))["text"];

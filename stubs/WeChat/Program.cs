@@ -81,7 +81,7 @@ static class Program
         switch (path)
         {
             case "/cgi-bin/getcallbackip":
-                return new { ip_list = new[] { "127.0.0.1", "127.0.0.2" } };
+                return new { ip_list = data["callbackips"] };
             case "/cgi-bin/user/get":
                 string[] followers = Followers;
                 int start = string.IsNullOrEmpty(q["next_openid"]) ? 0 : Array.IndexOf(followers, q["next_openid"]) + 1;

@@ -129,8 +129,8 @@ namespace Tests.MvcUpdate
         [Fact]
         public void SpellToolOnTheSite()
         {
-            Assert.Equal("zhong(zhong4) guo chong(zhong) qing A", Site.Text(Site.Post("UUTools/Spell", "input", "中国重庆A", "ignore", "0")));
-            Assert.Equal("zhong guo chongqing A", Site.Text(Site.Post("UUTools/Spell", "input", "中国重庆A", "ignore", "1")));
+            Assert.Equal("zhong(zhong4) guo chong(zhong) qing A", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("中国重庆A"), "ignore", "0")));
+            Assert.Equal("zhong guo chongqing A", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("中国重庆A"), "ignore", "1")));
         }
     }
 }

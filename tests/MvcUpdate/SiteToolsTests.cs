@@ -126,10 +126,10 @@ namespace Tests.MvcUpdate
         [Fact]
         public void ClientIPAsksTheSignInService()
         {
-            string answer = Post("UUTools/GetClientIP", "input", "alice secret");
+            string answer = Post("UUTools/GetClientIP", "input", Typed("alice secret"));
             Assert.Contains("\\\"username\\\":\\\"alice\\\"", answer);
             Assert.Contains("\\\"ip\\\":\\\"127.0.0.1\\\"", answer);
-            Assert.Equal("输入用户名及口令，并以空格分隔！", Text(Post("UUTools/GetClientIP", "input", "alice")));
+            Assert.Equal("输入用户名及口令，并以空格分隔！", Text(Post("UUTools/GetClientIP", "input", Typed("alice"))));
         }
     }
 }

@@ -73,6 +73,8 @@ namespace Tests.MvcUpdate
             string zip;
             Assert.Equal(1, client.MakePacket(out zip));
             Assert.Equal(today + ".zip", zip);
+            Dated(today, "z.txt", "later");
+            Assert.Equal(2, client.MakePacket(out zip)); // made anew the same day
             client.RemovePacket();
             Assert.False(File.Exists(Path.Combine(SiteDir, zip)));
             Directory.Delete(Path.Combine(SiteDir, today), true);
@@ -81,7 +83,10 @@ namespace Tests.MvcUpdate
             using (var ms = new MemoryStream())
             {
                 using (var archive = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                using (var w = new StreamWriter(archive.CreateEntry("dir/y.txt").Open())) w.Write(new string('y', 5000));
+                {
+                    archive.CreateEntry("dir/"); // a folder entry, as zip -r writes
+                    using (var w = new StreamWriter(archive.CreateEntry("dir/y.txt").Open())) w.Write(new string('y', 5000));
+                }
                 packet = ms.ToArray();
             }
             client.UploadPacket(packet.Take(1000).ToArray(), false);

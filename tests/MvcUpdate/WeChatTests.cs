@@ -113,8 +113,9 @@ namespace Tests.MvcUpdate
         [Fact]
         public void WeiXinLoginExchangesTheCode()
         {
-            string answer = Site.Get("UUTools/WeiXinLogin");
-            Assert.Contains("\\\"openid\\\":\\\"oUser01\\\"", answer);
+            Assert.Contains("\\\"openid\\\":\\\"oUser01\\\"", Site.Get("UUTools/WeiXinLogin?code=CODE"));
+            Assert.Contains("\\\"openid\\\":\\\"oUser02\\\"", Site.Get("UUTools/WeiXinLogin?code=CODE2"));
+            Assert.Contains("\\\"errcode\\\":40029", Site.Get("UUTools/WeiXinLogin?code=unknown"));
         }
     }
 }

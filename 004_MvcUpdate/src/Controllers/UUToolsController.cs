@@ -188,7 +188,7 @@ namespace MvcUpdate.Controllers
         public JsonResult Dot24()
         {
             string strInput = HttpUtility.UrlDecode(GetStringParam("input"));
-            char[] sep = { (char)13 };
+            char[] sep = { (char)13, (char)10 };
             string[] dealArray = strInput.Split(sep, StringSplitOptions.RemoveEmptyEntries);
             string show = DateTime.Now.ToString("--------------------hh:mm:ss.fff\r\n");
             for (int index = 0; index < dealArray.Length / 4 * 4; index += 4)
@@ -424,9 +424,9 @@ namespace MvcUpdate.Controllers
         public JsonResult WeiXinLogin()
         {
             //CODE为授权码
-            string strAppId = "YOUR_WEIXIN_APPID";
-            string strAppKey = "YOUR_WEIXIN_APPSECRET";
-            string strUrl = string.Format("{2}/sns/oauth2/access_token?appid={0}&secret={1}&code=CODE&grant_type=authorization_code", strAppId, strAppKey, WebConfigurationManager.AppSettings["WeixinApi"] ?? "https://api.weixin.qq.com");
+            string strAppId = WebConfigurationManager.AppSettings["WeixinAppId"];
+            string strAppKey = WebConfigurationManager.AppSettings["WeixinAppSecret"];
+            string strUrl = string.Format("{2}/sns/oauth2/access_token?appid={0}&secret={1}&code={3}&grant_type=authorization_code", strAppId, strAppKey, WebConfigurationManager.AppSettings["WeixinApi"] ?? "https://api.weixin.qq.com", Uri.EscapeDataString(GetStringParam("code")));
 
             string err_str = string.Empty;
             int ret = HttpRequest(strUrl, out err_str);

@@ -52,12 +52,14 @@ namespace MvcCom
                 {
                     string strFile = Path.Combine(strFolder, entry.FullName);
                     Directory.CreateDirectory(Path.GetDirectoryName(strFile));
-                    entry.ExtractToFile(strFile, true);
+                    if (entry.Name.Length > 0) // 目录项只建目录
+                        entry.ExtractToFile(strFile, true);
                 }
         }
 
         private int Write(string strZipFile, string strFolder, string[] files)
         {
+            File.Delete(Path.Combine(strRoot, strZipFile)); // 重新生成
             using (ZipArchive zip = ZipFile.Open(Path.Combine(strRoot, strZipFile), ZipArchiveMode.Create))
                 foreach (string f in files)
                     zip.CreateEntryFromFile(f, f.Substring(strFolder.Length + 1).Replace('\\', '/'));
