@@ -9,7 +9,7 @@ bash stubs/SqlClient/mariadb.sh
 mkdir -p .web/log
 for standin in signin:SignIn:8091 wechat:WeChat:8092; do
   IFS=: read -r name project port <<< "$standin"
-  [ -f .web/$name.pid ] && kill "$(cat .web/$name.pid)" 2>/dev/null
+  [ -f .web/$name.pid ] && kill "$(cat .web/$name.pid)" 2>/dev/null || true
   nohup mono stubs/$project/bin/Debug/net48/$project.exe $port > .web/log/$name.log 2>&1 &
   echo $! > .web/$name.pid
 done

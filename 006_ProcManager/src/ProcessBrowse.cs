@@ -96,7 +96,9 @@ namespace ProcManager {
             proc = Process.GetProcesses();
             for (int a = 0; a < proc.Length; a++) {
                 ListViewItem item = new ListViewItem(a.ToString());
-                item.SubItems.Add(string.Format("{0}({1})", proc[a].ProcessName, proc[a].Id));
+                try {
+                    item.SubItems.Add(string.Format("{0}({1})", proc[a].ProcessName, proc[a].Id));
+                } catch (InvalidOperationException) { continue; }   // ended since GetProcesses: left out
                 // MainModule throws for processes this one cannot open, such as system processes
                 // or ones of another bitness. The empty FileName column is then the marker that
                 // later code checks before touching Modules.
@@ -140,6 +142,10 @@ namespace ProcManager {
 
         private void lvProcList_SelectedIndexChanged(object sender, System.EventArgs e) {
             lvModuleList.Items.Clear();             // Module List Clear
+            try { ShowModules(); } catch (InvalidOperationException) { }   // a selected process has ended since
+        }
+
+        private void ShowModules() {
             int nCount = lvProcList.SelectedItems.Count;
             // A row with an empty FileName column is a process whose modules could not be read.
             // When the first selected row is such a process, nothing is shown at all.
@@ -290,7 +296,9 @@ namespace ProcManager {
                         // The Text here is the proc index, not the row position, so the lookup
                         // stays correct after sorting. Compare reads MainModule without a guard,
                         // which is why only rows with a non-empty FileName reach it.
-                        lvProcList.Items[a].Selected = Compare(int.Parse(lvProcList.Items[a].Text), fs.Result.ToUpper());
+                        try {
+                            lvProcList.Items[a].Selected = Compare(int.Parse(lvProcList.Items[a].Text), fs.Result.ToUpper());
+                        } catch (InvalidOperationException) { lvProcList.Items[a].Selected = false; }   // ended since
                     } else {
                         lvProcList.Items[a].Selected = false;
                     }

@@ -54,6 +54,8 @@ namespace Tests.Encrypt
                 form.Show();
                 Assert.Equal(plain, Field<TextBox>(form, "file_dest").Text);
                 Assert.False(Field<CheckBox>(form, "CheckEncrypt").Checked);
+                Execute(form); // no password: the stored one is shown, nothing is written
+                Assert.False(File.Exists(plain));
                 Field<TextBox>(form, "Password").Text = "pw";
                 Execute(form);
                 Assert.Equal("hello", File.ReadAllText(plain));

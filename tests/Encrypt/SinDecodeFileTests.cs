@@ -47,6 +47,7 @@ namespace Tests.Encrypt
             Assert.False(codec.IsEncryptFile(F("a.doc")));
             Assert.Equal(SinDecodeFile.ErrNotEncrypted, codec.Decrypt(F("a.doc"), F("b.doc"), "right"));
             Assert.Equal(SinDecodeFile.ErrDest, codec.Encrypt(F("a.doc"), F("no/such/dir.PED"), "p"));
+            Assert.Equal(SinDecodeFile.ErrDest, codec.Decrypt(F("a.doc.PED"), F("no/such/b.doc"), "right"));
             File.WriteAllBytes(F("cut.PED"), new byte[] { (byte)'S', (byte)'I', (byte)'N', (byte)'D', (byte)'E', (byte)'C', (byte)'O', (byte)'D', (byte)'E', (byte)'1', 1, 2 });
             Assert.Equal(SinDecodeFile.ErrData, codec.Decrypt(F("cut.PED"), F("b.doc"), "p"));
         }

@@ -50,12 +50,17 @@ namespace Tests.ProcManager
         [Fact]
         public void ListsProcessesWithOrderNameAndFile()
         {
-            Key(Keys.F5); // the sleeper started after the form loaded
+            // short processes come and go while the list loads: those that end are left out
+            using (Process.Start("sh", "-c 'for i in $(seq 100); do sleep 0.$((i % 10))2 & done; wait'"))
+            {
+                System.Threading.Thread.Sleep(100);
+                for (int i = 0; i < 5; i++) Key(Keys.F5); // the sleeper started after the form loaded
+            }
             ListViewItem me = Row(Process.GetCurrentProcess().Id);
             Assert.NotNull(me);
             Assert.Equal(Process.GetCurrentProcess().MainModule.FileName, me.SubItems[2].Text);
-            Assert.Equal(Enumerable.Range(0, Procs.Items.Count).Select(i => i.ToString()),
-                Procs.Items.Cast<ListViewItem>().Select(i => i.Text));
+            var orders = Procs.Items.Cast<ListViewItem>().Select(i => int.Parse(i.Text)).ToList();
+            Assert.Equal(orders.OrderBy(o => o).Distinct(), orders); // each row's index into the processes
             Assert.NotNull(Row(sleeper.Id));
         }
 

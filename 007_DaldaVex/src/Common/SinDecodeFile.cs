@@ -74,7 +74,7 @@ namespace DaldaVex.Common
 		}
 
 		/// <summary>
-		/// 解密. 设了 Admin 而口令为空时, 把文件保存的口令交给 Admin; 目标为空时到此为止, 否则用该口令解密.
+		/// 解密. 设了 Admin 而口令为空时, 把文件保存的口令交给 Admin 后到此为止: 目标为空时成功, 否则为口令错误, 不写文件.
 		/// </summary>
 		public long Decrypt(string strSource, string strDest, string strPassword)
 		{
@@ -94,7 +94,7 @@ namespace DaldaVex.Common
 					{
 						strPassword = Encoding.UTF8.GetString(Aes(false, Key(System.Convert.ToBase64String(salt), salt), iv).TransformFinalBlock(block, 0, block.Length));
 						admin(strPassword);
-						if (string.IsNullOrEmpty(strDest)) return OK;
+						return string.IsNullOrEmpty(strDest) ? OK : ErrPassword;
 					}
 					byte[] key = Key(strPassword, salt);
 					if (!Same(check, Check(key, salt))) return ErrPassword;
@@ -105,6 +105,7 @@ namespace DaldaVex.Common
 							Copy(cs, output, input.Length - input.Position);
 					}
 					catch (UnauthorizedAccessException) { return ErrDest; }
+					catch (DirectoryNotFoundException) { return ErrDest; }
 					catch (ArgumentException) { return ErrDest; }
 				}
 			}
