@@ -34,10 +34,10 @@ CREATE PROCEDURE GetRecordFromPage(IN tblName VARCHAR(255), IN fldName VARCHAR(2
 BEGIN
   SET @page_sql = CONCAT('SELECT ', IF(IFNULL(rowName, '') = '', '*', rowName), ' FROM ', tblName,
     IF(IFNULL(strWhere, '') = '', '', CONCAT(' WHERE ', strWhere)),
-    ' ORDER BY ', fldName, IF(OrderType = 0, ' ASC', ' DESC'),
-    ' LIMIT ', PageSize, ' OFFSET ', GREATEST(PageIndex - 1, 0) * PageSize);
+    ' ORDER BY ', fldName, IF(OrderType = 0, ' ASC', ' DESC'), ' LIMIT ? OFFSET ?');
+  SET @page_size = PageSize, @page_offset = GREATEST(PageIndex - 1, 0) * PageSize;
   PREPARE page_stmt FROM @page_sql;
-  EXECUTE page_stmt;
+  EXECUTE page_stmt USING @page_size, @page_offset;
   DEALLOCATE PREPARE page_stmt;
 END //
 -- One page view: who (ip), what (url), from where (referUrl).

@@ -102,13 +102,18 @@ namespace Tests.Lantero
         public void PagingBarOverRowsReadThroughDBAction()
         {
             Db.Scalar("delete from tb_houseinfo where V_shopid = 'example'");
-            for (int i = 1; i <= 7; i++) Db.Scalar($"insert into tb_houseinfo(V_shopid, title) values('example', 'house {i}')");
+            for (int i = 1; i <= 20; i++) Db.Scalar($"insert into tb_houseinfo(V_shopid, title) values('example', 'house {i}')");
             Db.Scalar("delete from tb_houseinfo where V_shopid <> 'example'");
             string page2 = Get("List.aspx?syspage=2");
             Assert.Contains("<div class='row'>house 4</div>\n<div class='row'>house 5</div>\n<div class='row'>house 6</div>\n<div class='pages'>", page2);
             Assert.Contains("<b><font color='#CC0033'>2</font></b>", page2);
             Assert.Contains("syspage=3&sysob=0&sysld=3", page2);
             Assert.Contains("<div class='row'>house 1</div>", Get("List.aspx"));
+            string page6 = Get("List.aspx?syspage=6"); // past the fifth: the previous-ten button shows
+            Assert.Contains("<div class='row'>house 16</div>", page6);
+            Assert.Contains("display:block;cursor:pointer;float:left;padding: 5px;width:15px;BACKGROUND:url('/images/btn/pagebtn.gif')", page6);
+            using (var web = new WebClient())
+                Assert.Equal("GIF89a", Encoding.ASCII.GetString(web.DownloadData(Root + "images/btn/pagebtn.gif"), 0, 6));
         }
 
         [Fact]

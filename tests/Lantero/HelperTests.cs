@@ -18,8 +18,10 @@ namespace Tests.Lantero
             Assert.DoesNotContain("`", stored);
             Assert.Equal("it's `x` & <y> -- z", new SafeReader().ConvertStr(stored));
             Assert.Equal("q`x`", SafeReader.ConverString(request.SafeRequestFilterStr("q`x`"))); // not "q'2x'2"
+            Assert.Equal("ab", request.SafeRequestFilterStr("a<script>x</script>b")); // as FilterHTML leaves it
+            Assert.Equal("", request.SafeRequestFilterStr("1 union select name")); // FilterSQL blanks it
             Assert.Equal("123.5", request.SafeRequestFilterInt("12a3.5"));
-            Assert.Equal("abscriptxscript", request.SafeRequestFilterOther("a'b<script>x</script>"));
+            Assert.Equal("abixi", request.SafeRequestFilterOther("a'b<i>x</i>"));
             Assert.Equal("1-2", SafeRequest.FilterInt("a1-2b", "-"));
             Assert.Equal("ab-12", SafeRequest.FilterGUID("{ab-12}"));
             Assert.Equal("0", SafeReader.IsNullThenReturnZero(""));

@@ -34,12 +34,12 @@ namespace Lantero.Common.FilterString
             //过滤HTML
             if (ReplaceHTML == 1)
             {
-                FilterHTML(GetStr);
+                GetStr = FilterHTML(GetStr);
             }
             //过滤SQL
             if (ReplaceSQL == 1)
             {
-                FilterSQL(GetStr);
+                GetStr = FilterSQL(GetStr);
             }
             Regex reg;
             //过滤其他
