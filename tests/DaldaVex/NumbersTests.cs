@@ -70,6 +70,10 @@ namespace Tests.DaldaVex
             for (uint k = 1; k <= 6; k++)
                 Assert.True(exk.Validate(k, 12));
             Assert.False(exk.Validate(7, 12));
+            exk.StepCount = 2;
+            exk.StepThread(); // steps on from the loaded table
+            for (uint k = 1; k <= 8; k++)
+                Assert.True(exk.Validate(k, 12));
 
             var wrong = Table(3);
             wrong[4].Data += 1;
@@ -108,13 +112,13 @@ namespace Tests.DaldaVex
         [Fact]
         public void StepThreadAddsRowsWithCallbacksAndSavesThem()
         {
-            var exk = new EXKHexCal { StepCount = 3, NeedSaveXML = true, NeedReportResult = true };
+            var exk = new EXKHexCal { StepCount = 8, NeedSaveXML = true, NeedReportResult = true };
             var steps = new System.Collections.Generic.List<EXKHexCal.EnumStep>();
             string last = null;
             exk.Step = (s, n) => steps.Add(s);
             exk.Report = (i, text) => last = text;
-            exk.StepThread();
-            Assert.Equal(3u, exk.ExpValue);
+            exk.StepThread(); // from an empty table
+            Assert.Equal(8u, exk.ExpValue);
             Assert.Equal(EXKHexCal.EnumStep.enumThreadBegin, steps[0]);
             Assert.Equal(EXKHexCal.EnumStep.enumThreadEnd, steps[steps.Count - 1]);
             Assert.Equal("OK!", last);
@@ -122,7 +126,10 @@ namespace Tests.DaldaVex
             exk.SaveXML(file);
             var again = new EXKHexCal();
             again.LoadFromFile(file);
-            Assert.Equal(4u, again.ExpValue); // the saved table holds the row computed in advance
+            Assert.Equal(8u, again.ExpValue);
+            for (uint k = 1; k <= 8; k++)
+                for (int n = 1; n <= 20; n++)
+                    Assert.True(exk.Validate(k, n) && again.Validate(k, n), $"k={k} n={n}");
             File.Delete(file);
         }
 

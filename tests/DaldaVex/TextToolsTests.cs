@@ -40,6 +40,7 @@ namespace Tests.DaldaVex
         public void WordsTagsAndCharacterTypes()
         {
             Assert.Equal("中x中", TextBase.DelHtmlTag("<b>中</b>x\\u4e2d"));
+            Assert.Equal("A &lt; B, 50% off", TextBase.DelHtmlTag("<b>A</b> &lt; B, 50% off")); // no escape it knows: kept
             Assert.Equal("中国人民 hello", TextBase.GetAbbrContext("<p>中国 人民 hello</p>"));
             Assert.Equal(TextBase.enumCharType.enumChinese, TextBase.GetCharType('中'));
             Assert.Equal(TextBase.enumCharType.enumNumeric, TextBase.GetCharType('1'));
@@ -104,7 +105,7 @@ namespace Tests.DaldaVex
             Assert.Contains("<li><a href=#QQA=>1.A</a></li>", wiki.HtmlData);
             Assert.Contains("<UL><LI><a name='QQA='></a>A</LI></UL>text a", wiki.HtmlDataforHep);
             Assert.Contains("href=WikiEdit.aspx?Location=%3a&PointId=0&Section=2>B</a>", wiki.HtmlDataWithEdit);
-            Assert.Equal("intro\r\n==A2==\r\nnew a\r\n==B==\r\ntext b\r\n==C==\r\ntext c\r\n", wiki.ReplaceSegText(1, "==A2==\r\nnew a"));
+            Assert.Equal("intro\r\n==A2==\r\nnew a\r\n===B===\r\ntext b\r\n==C==\r\ntext c\r\n", wiki.ReplaceSegText(1, "==A2==\r\nnew a"));
         }
 
         [Fact]

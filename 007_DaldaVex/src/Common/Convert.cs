@@ -142,8 +142,8 @@ namespace DaldaVex.Common
 			int nPos;
 			string strCrt, strDec;
 
-			// "&#NN;" forms are turned into "%XX" first, so the '%' pass below decodes them. Once
-			// this runs, no "&#" is left for the '#' pass.
+			// "&#NN;" forms of up to three digits are turned into "%XX" first, so the '%' pass below
+			// decodes them; longer ones, such as "&#20013;", are left to the '#' pass.
 			strUnicode = UTF82Unicode(strUnicode);
 
 			nPos =strUnicode.IndexOf("\\U");

@@ -115,7 +115,7 @@ namespace DaldaVex.Common
                         strOut += ch;
                     }
                     else
-                        nBegPos++;
+                        strOut += strText[nBegPos++]; // no escape it knows: the character stays
                 }
                 else
                 {

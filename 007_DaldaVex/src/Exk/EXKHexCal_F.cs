@@ -186,7 +186,7 @@ namespace DaldaVex.Exk
 		private void WriteXML()
 		{
 			// write kNode , vNode , timeNode 
-			uint kCount = kValue + 1 ;
+			uint kCount = kValue ;
 			if( callbackStep != null )
 				callbackStep(EnumStep.enumWriteXML , (int)kCount ) ;
 

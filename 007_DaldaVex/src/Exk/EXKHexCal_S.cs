@@ -52,11 +52,6 @@ namespace DaldaVex.Exk
 			if( callbackStep != null )
 				callbackStep(EnumStep.enumBegin,(int)kNow ) ;
 			DateTime nowtime = System.DateTime.Now ;
-			LongHex vNow ;
-			LongHex k1Now;
-			vNow = (LongHex)kNow ;
-			k1Now = (LongHex)(kValue+2) ;
-			FractionHex vLem ;
 			//--------------------------------
 
 			if( callbackStep != null )
@@ -65,45 +60,20 @@ namespace DaldaVex.Exk
 			if( callbackStep != null )
 				callbackStep(EnumStep.enumPredigest,0 ) ;
 
-			vLem = vNow.PowMinus();
-
-			vLem *= (FractionHex)2 ;
-
 			uint sptr ;
 			sptr = kValue * (kValue+1)/2;
-			// 提前一个预计算值  
-			uint vnow = sptr + kValue ; 
-			//现在到了阶=n+1了，以下新开始n+1阶的计算
-			// 这个就是 a0
-			FractionHex FData ; 
-			for(  uint pp = 0 ; pp < kValue + 1 ; pp ++ )
+			//现在到了阶=n+1了，以下新开始n+1阶的计算, 与 FractionCollection.Cal 同一递推: 
+			// 第 pp 项 = ( C(n+1,pp) - Σ 前 pp 阶斜向各项 * C(n+2,m-1) ) / (n+2)
+			for(  uint pp = 0 ; pp < kNow ; pp ++ )
 			{
-				if( pp == kValue )
+				FractionHex FData = (FractionHex)LongHex.Cmn( kNow , pp ) ;
+				uint wi = sptr + pp ;
+				for( uint m = kNow ; m > kNow - pp ; m -- )
 				{
-					FData =  fOriginalParam[sptr + pp] - (FractionHex)vNow ;
-					fOriginalParam[vnow + pp ] = (FractionHex)0L;
+					wi -= m ;
+					FData -= fOriginalParam[wi] * (FractionHex)LongHex.Cmn( kNow + 1 , m - 1 ) ;
 				}
-				else
-				{
-					FractionHex mtmp = fOriginalParam[sptr + pp]*FractionHex.Xn((FractionHex)10,kValue - pp);
-					mtmp *= vLem ;
-					FractionHex rm = fOriginalParam[sptr + pp] - mtmp;
-					fOriginalParam[vnow+pp]= mtmp ;
-					fOriginalParam[sptr+pp] = rm ;
-				}
-			}
-			FractionHex tempvar = FractionHex.Xn((FractionHex)10,kValue );
-
-			for( uint v1 = 0 ; v1 < kValue ; v1 ++ )
-			{
-				uint vptr = v1 * ( v1 + 1  ) / 2 ;
-				uint tPos = vptr + v1 ;
-				FractionHex tdiv = new FractionHex( LongHex.XnDivY( vNow - 1 , LongHex.Cmn( kValue - v1 + 1 , v1 + 1) ).Mul((uint)(v1+1)) );
-				FractionHex tx = tempvar - tdiv * vLem ;
-			
-				FractionHex rm = fOriginalParam[tPos] - tx;
-				fOriginalParam[vptr + v1] = tx ;
-				fOriginalParam[tPos] = rm ;
+				fOriginalParam[sptr + pp] = FData / (FractionHex)( kNow + 1 ) ;
 			}
 
 			if( callbackStep != null )

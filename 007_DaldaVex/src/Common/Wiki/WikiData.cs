@@ -326,6 +326,12 @@ namespace DaldaVex.Common.Wiki
 					WikiItem xxxx=(WikiItem)list[i];
 					if(xxxx.nLevel>1)
 					{
+						if(xxxx.nLevel>nCurrentLevel+1)
+							nCurrentLevel++;
+						else if(xxxx.nLevel>0)
+							nCurrentLevel=xxxx.nLevel;
+						else
+							nCurrentLevel=1;
 						if(nSectionId==i)
 						{
 							strResult+=strSeg;
@@ -334,12 +340,6 @@ namespace DaldaVex.Common.Wiki
 						}
 						else
 						{
-							if(xxxx.nLevel>nCurrentLevel+1)
-								nCurrentLevel++;
-							else if(xxxx.nLevel>0)
-								nCurrentLevel=xxxx.nLevel;
-							else
-								nCurrentLevel=1;
 							for(int j=0;j<nCurrentLevel;j++)
 							{
 								strResult+="=";
