@@ -3,7 +3,6 @@ namespace ParallelOpr {
     using System.Collections.Generic;
     using System.Threading;
     using System.Windows.Forms;
-    using DaldaVex.Express;
     using DaldaVex.Maths;
     using DaldaVex.Parallel;
 
@@ -76,15 +75,18 @@ namespace ParallelOpr {
         // 登录, 反复申请, 计算, 提交, 停止后注销
         private void CalLoop(CalClient client) {
             Log("Login: "+client.Login(CalClient.enumStationType.enumCalClient)+" Station="+client.Station);
+            HashSet<string> failed=new HashSet<string>();   // 算不出的表达式, 服务器仍会再分配
             while(bRunning && client.Station.Length>0) {
                 string strNodeId, strData;
-                if(client.Apply(out strNodeId, out strData)==ParallelData.enumReturn.enumOK) {
+                if(client.Apply(out strNodeId, out strData)==ParallelData.enumReturn.enumOK && !failed.Contains(strNodeId)) {
                     string strResult;
                     try {
-                        strResult=Calculate(strData);
+                        strResult=new VExpressHex(strData).SnapShot;
                     }
-                    catch(Exception exp) {
-                        strResult=exp.Message;
+                    catch(Exception exp) {  // 算不出的表达式只记录, 不作为结果提交
+                        failed.Add(strNodeId);
+                        Log(String.Format("{0}: {1}: {2}", strNodeId, strData, exp.Message));
+                        continue;
                     }
                     Log(String.Format("{0}: {1} = {2}, Commit {3}", strNodeId, strData, strResult, client.Commit(strNodeId, strResult)));
                 }
@@ -93,30 +95,6 @@ namespace ParallelOpr {
                 }
             }
             Log("Logout: "+client.Logout());
-        }
-        /// <summary>
-        /// 计算任务是一个四则(及乘方)表达式, 用长分数精确求值, 如 "1/3+1/6" 得 "1/2".
-        /// </summary>
-        public static string Calculate(string strExpress) {
-            PolandData poland=new PolandData(strExpress);
-            Stack<FractionHex> stack=new Stack<FractionHex>();
-            for(int i=0;i<poland.Count;i++) {
-                string strUnit=(string)poland[i];
-                if(strUnit.Length==1 && "+-*/^".IndexOf(strUnit)>=0) {
-                    FractionHex b=stack.Pop(), a=stack.Pop();
-                    switch(strUnit[0]) {
-                        case '+': stack.Push(a+b); break;
-                        case '-': stack.Push(a-b); break;
-                        case '*': stack.Push(a*b); break;
-                        case '/': stack.Push(a/b); break;
-                        default: stack.Push(FractionHex.Xn(a, (uint)(long)b.Numerator)); break;
-                    }
-                }
-                else {
-                    stack.Push(new FractionHex(strUnit, false));
-                }
-            }
-            return stack.Pop().Export(false);
         }
         private void Log(string strLine) {
             if(lbLog.InvokeRequired) {

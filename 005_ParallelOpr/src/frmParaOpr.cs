@@ -329,10 +329,15 @@ namespace ParallelOpr {
                     ParallelData.Send(stream, ParallelData.enumReturn.enumOK, infoData.Pack((int)ParallelData.Hex2Long(strData.Substring(4))));
                     break;
                 case ParallelData.enumCommand.enumMaxKValue:
-                    ParallelData.Send(stream, ParallelData.enumReturn.enumOK, infoData.KCount.ToString());
+                    ParallelData.Send(stream, ParallelData.enumReturn.enumOK, ParallelData.Long2Hex4(infoData.KCount));
                     break;
+                case ParallelData.enumCommand.enumExitApp:    // 客户端退出服务: 与 Stop 一样也结束 UDP 应答
+                    string response;
+                    if(threadLocation!=null && threadLocation.IsAlive==true) {
+                        CalClient.XUdpData("quit",out response);
+                    }
+                    goto case ParallelData.enumCommand.enumQuit;
                 case ParallelData.enumCommand.enumQuit:
-                case ParallelData.enumCommand.enumExitApp:
                     textPort.Enabled=true;
 				    notifyParallel.Text="Parallel Running Server";
                     btnRun.Text="Run";

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using DaldaVex.Maths;
 using DaldaVex.Parallel;
 using ParallelOpr;
 using Xunit;
@@ -37,6 +38,13 @@ namespace Tests.ParallelOpr
             server.Show();
             Field<TextBox>(server, "textPort").Text = port.ToString();
             Click(server, "btnRun_Click");
+            Assert.True(Until(Answers)); // the listener thread has started
+        }
+
+        private bool Answers()
+        {
+            string data;
+            return new CalClient("127.0.0.1", port).QueryResult("nosuchid", out data) == Return.enumCancel;
         }
 
         public void Dispose()
@@ -63,20 +71,6 @@ namespace Tests.ParallelOpr
 
             Assert.Equal(Return.enumOK, asker.Ask("00010001", "1/3+1/6"));
             Assert.Equal(Return.enumCancel, asker.Ask("0001", "")); // too short
-            string nodeId, work;
-            Assert.Equal(Return.enumOK, worker.Apply(out nodeId, out work));
-            Assert.Equal(("00010001", "1/3+1/6"), (nodeId, work));
-            Assert.Equal("0002", Data.Items[0].SubItems[3].Text);
-            Assert.Equal(Return.enumOK, worker.Commit(nodeId, frmOprClient.Calculate(work)));
-            string result;
-            Assert.Equal(Return.enumOK, asker.QueryResult(nodeId, out result));
-            Assert.Equal("1/2", result);
-            Assert.Equal(Return.enumCancel, worker.Commit(nodeId, "again")); // already a result
-
-            Assert.Equal(Return.enumOK, worker.SynchronVariable(0, out result));
-            Assert.Equal("00031/2", result); // ValueCollection.Pack from the first entry
-            Assert.Equal(Return.enumOK, worker.GetMaxKValue(out result));
-            Assert.Equal("1", result);
 
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             string shown = null;
@@ -92,18 +86,39 @@ namespace Tests.ParallelOpr
             Data.Items[0].Selected = true;
             server.GetType().GetMethod("lvData_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new object[] { null, EventArgs.Empty });
             timer.Stop();
-            Assert.Contains("1/2", shown);
+            Assert.Equal("1/2", shown); // the value of a row not computed yet
+            string nodeId, work;
+            Assert.Equal(Return.enumOK, worker.Apply(out nodeId, out work));
+            Assert.Equal(("00010001", "1/3+1/6"), (nodeId, work));
+            Assert.Equal("0002", Data.Items[0].SubItems[3].Text);
+            Assert.Equal(Return.enumOK, worker.Commit(nodeId, new VExpressHex(work).SnapShot));
+            string result;
+            Assert.Equal(Return.enumOK, asker.QueryResult(nodeId, out result));
+            Assert.Equal("1/2", result);
+            Assert.Equal(Return.enumCancel, worker.Commit(nodeId, "again")); // already a result
+
+            Assert.Equal(Return.enumOK, worker.SynchronVariable(0, out result));
+            Assert.Equal("00031/2", result); // ValueCollection.Pack from the first entry
+            for (int i = 2; i <= 55; i++) asker.PrivateAsk(i, "1");
+            int k;
+            Assert.Equal(Return.enumOK, worker.GetMaxKValue(out k));
+            Assert.Equal(10, k); // 55 values: k (k + 1) / 2
 
             Assert.Equal(Return.enumOK, asker.DeleteObject(nodeId));
-            Assert.Empty(Data.Items);
-            Assert.Equal(Return.enumOK, worker.Logout());
-            Assert.Equal(new[] { "0001" }, Stations.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Assert.DoesNotContain(Data.Items.Cast<ListViewItem>(), i => i.Text == nodeId);
+            Assert.Equal(Return.enumOK, worker.Logout()); // returns without the server's answer
+            Assert.True(Until(() => Stations.Items.Count == 1));
+            Assert.Equal("0001", Stations.Items[0].Text);
         }
 
         [Fact]
-        public void StopEndsTheServerAndItsStatusResponder()
+        public void StopOrAClientsExitAppEndsTheServerAndItsStatusResponder()
         {
-            Assert.True(Field<Thread>(server, "threadCalDeal").IsAlive);
+            Assert.Equal(Return.enumOK, new CalClient("127.0.0.1", port).Shutdown()); // ExitApp
+            Assert.True(Until(() => !Field<Thread>(server, "threadCalDeal").IsAlive && !Field<Thread>(server, "threadLocation").IsAlive));
+            Assert.Equal("Run", Field<Button>(server, "btnRun").Text);
+            Click(server, "btnRun_Click"); // runs again
+            Assert.True(Until(Answers));
             Assert.True(Field<Thread>(server, "threadLocation").IsAlive);
             Click(server, "btnRun_Click");
             Assert.True(Until(() => !Field<Thread>(server, "threadCalDeal").IsAlive && !Field<Thread>(server, "threadLocation").IsAlive));
@@ -121,9 +136,7 @@ namespace Tests.ParallelOpr
                     var reply = new byte[64];
                     Assert.Equal("020000", Encoding.ASCII.GetString(reply, 0, tcp.GetStream().Read(reply, 0, reply.Length)));
                 }
-            Assert.Empty(Stations.Items);
-            string data;
-            Assert.Equal(Return.enumCancel, new CalClient("127.0.0.1", port).QueryResult("nosuchid", out data));
+            Assert.Empty(Stations.Items); // an unknown id's query is refused: Answers
         }
 
         [Fact]
@@ -136,19 +149,24 @@ namespace Tests.ParallelOpr
             asker.Login(CalClient.enumStationType.enumAskClient);
             asker.PrivateAsk(1, "(1+2)^2/4");
             asker.Ask("00010002", "1-1/2");
+            asker.Ask("00010003", "1/0");
+            asker.Ask("00010004", "2^(1/2)");
 
             var client = new frmOprClient();
             client.Show();
             Click(client, "btnFind_Click");
             Assert.EndsWith(":" + port, Field<TextBox>(client, "textServer").Text);
             Click(client, "btnRun_Click");
-            Assert.True(Until(() => Data.Items.Cast<ListViewItem>().All(i => i.ImageIndex == 3)));
+            ListBox log = Field<ListBox>(client, "lbLog");
+            Assert.True(Until(() => log.Items.Cast<string>().Count(l => l.StartsWith("0001000")) == 4));
+            Assert.Equal(new[] { 3, 3, 2, 2 }, Data.Items.Cast<ListViewItem>().Select(i => i.ImageIndex)); // the failed two stay expressions
+            Assert.Contains(log.Items.Cast<string>(), l => l.StartsWith("00010003: 1/0: "));
             string result;
             asker.QueryResult("00010002", out result);
             Assert.Equal("1/2", result);
             Click(client, "btnRun_Click");
             Assert.True(Until(() => Stations.Items.Count == 1)); // logged out
-            Assert.Contains(Field<ListBox>(client, "lbLog").Items.Cast<string>(), l => l.Contains("= 9/4"));
+            Assert.Contains(log.Items.Cast<string>(), l => l.Contains("= 9/4"));
             client.Close();
         }
 
