@@ -24,11 +24,10 @@ CREATE TABLE dic_outgoods (
 );
 CREATE TABLE sys_testip (t_ip VARCHAR(50) PRIMARY KEY);
 INSERT INTO sys_testip VALUES ('127.0.0.2');
--- the pinyin of characters and words (the 'spell' database); PY2 marks a second reading
+-- the pinyin of characters and words (the 'spell' database); PY2 marks a second reading. The
+-- characters' rows are loaded by stubs/SqlClient/mariadb.sh (spelling.sql); here the words.
 CREATE TABLE SHP_SPELL_BASE (HZ VARCHAR(10), PY1 VARCHAR(50), PY2 VARCHAR(50) NULL, BASE INT NOT NULL DEFAULT 0);
-INSERT INTO SHP_SPELL_BASE (HZ, PY1, PY2, BASE) VALUES
-  ('中', 'zhong', NULL, 10), ('中', 'zhong4', 'zhong', 1), ('国', 'guo', NULL, 10), ('重', 'zhong', NULL, 5),
-  ('重', 'chong', NULL, 8), ('重庆', 'chongqing', NULL, 10), ('庆', 'qing', NULL, 10), ('好', 'hao', NULL, 10);
+INSERT INTO SHP_SPELL_BASE (HZ, PY1, PY2, BASE) VALUES ('重庆', 'chongqing', NULL, 100);
 
 DELIMITER //
 CREATE PROCEDURE SYS_LOGIN(IN `USERNAME` VARCHAR(50), IN `PASSWORD` VARCHAR(32), IN `IP` VARCHAR(50), IN `PORT` INT,

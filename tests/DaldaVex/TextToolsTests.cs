@@ -68,21 +68,21 @@ namespace Tests.DaldaVex
                 Assert.Equal(3, cell.RecStartPosition);
 
                 ITextFind find = new TextFind(conn);
-                find.SetPattern("中国|人民");
-                string text = "我爱钟果, 也爱忠国的人民";
+                find.SetPattern("学习|拼音");
+                string text = "我们雪洗汉语, 也学习, 拼音的人民";
                 Assert.Equal(3, find.Find(text));
                 int start, length;
                 Assert.True(find.GetPosition(1, out start, out length));
-                Assert.Equal(8, start);
-                Assert.Equal("我爱<strike>钟果</strike>, 也爱<strike>忠国</strike>的<strike>人民</strike>", find.MakeStrike(text));
+                Assert.Equal(9, start);
+                Assert.Equal("我们<strike>雪洗</strike>汉语, 也<strike>学习</strike>, <strike>拼音</strike>的人民", find.MakeStrike(text));
 
                 ITextFind words = new TextFind(conn);
                 words.SetPattern(); // wk_senseword
                 int from = 0, n;
                 Assert.True(words.Find(text, ref from, out n));
-                Assert.Equal(11, from);
+                Assert.Equal(16, from);
                 Assert.Equal(2, n);
-                from = 12;
+                from = 17;
                 Assert.False(words.Find(text, ref from, out n));
             }
         }

@@ -129,8 +129,9 @@ namespace Tests.MvcUpdate
         [Fact]
         public void SpellToolOnTheSite()
         {
-            Assert.Equal("zhong(zhong4) guo chong(zhong) qing A", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("中国重庆A"), "ignore", "0")));
-            Assert.Equal("zhong guo chongqing A", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("中国重庆A"), "ignore", "1")));
+            Assert.Equal("wo men xue xi han yu pin yin", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("我们学习汉语拼音"), "ignore", "1")));
+            Assert.Equal("zhong guo chongqing A", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("中国重庆A"), "ignore", "1"))); // a word row
+            Assert.Equal("zhong(chong,tong) qing le(liao)", Site.Text(Site.Post("UUTools/Spell", "input", Site.Typed("重庆了"), "ignore", "0"))); // other readings
         }
     }
 }
