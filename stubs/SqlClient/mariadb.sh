@@ -28,7 +28,10 @@ done
 # Both spelling tables' characters, from the readings (tone marks taken off) that Debian's pinyin
 # data gives: stubs/SqlClient/spelling.sql.
 dict=/usr/share/gocode/src/github.com/mozillazg/go-pinyin/pinyin_dict.go
-[ -f $dict ] || DEBIAN_FRONTEND=noninteractive apt-get install -y -q golang-github-mozillazg-go-pinyin-dev >/dev/null
+if [ ! -f $dict ]; then
+  apt-get update -q >/dev/null
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -q golang-github-mozillazg-go-pinyin-dev >/dev/null
+fi
 LC_ALL=C.UTF-8 sed -n 's/^\s*0x\([0-9A-F]*\): "\(.*\)",$/\1\t\2/p' $dict |
   LC_ALL=C.UTF-8 sed 's/[āáǎà]/a/g; s/[ēéěèêếề]/e/g; s/[īíǐì]/i/g; s/[ōóǒò]/o/g; s/[ūúǔù]/u/g; s/[ǖǘǚǜü]/v/g; s/[ńňǹ]/n/g; s/ḿ/m/g; s/[^0-9A-Za-z,\t]//g' |
   mysql -uroot --default-character-set=utf8mb4 --local-infile=1 proofs -e "$(cat stubs/SqlClient/spelling.sql)"
