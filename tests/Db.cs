@@ -17,13 +17,21 @@ namespace Tests
     {
         public const string ConnectionString = "Server=127.0.0.1;Database=proofs;User ID=proofs;Password=proofs";
 
-        public static object Scalar(string sql)
+        /// <summary>The first value SQL gives; the values after it are its parameters @p0, @p1, ….</summary>
+        public static object Scalar(string sql, params object[] values)
         {
             using (var conn = new SqlConnection(ConnectionString))
             {
                 conn.Open();
-                return new SqlCommand(sql, conn).ExecuteScalar();
+                return Command(sql, conn, values).ExecuteScalar();
             }
+        }
+
+        public static SqlCommand Command(string sql, SqlConnection conn, params object[] values)
+        {
+            var cmd = new SqlCommand(sql, conn);
+            for (int i = 0; i < values.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+            return cmd;
         }
 
         private static readonly FieldInfo ConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);

@@ -30,7 +30,6 @@ namespace System.Data.SqlClient
         protected override DbTransaction DbTransaction { get { return transaction; } set { transaction = (SqlTransaction)value; } }
         protected override DbParameterCollection DbParameterCollection => parameters;
         protected override DbParameter CreateDbParameter() => new SqlParameter();
-        public new SqlParameter CreateParameter() => new SqlParameter();
         public override void Cancel() { }
         public override void Prepare() { }
 

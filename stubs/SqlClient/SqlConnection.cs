@@ -60,10 +60,7 @@ namespace System.Data.SqlClient
 
         public override void Close() => Inner.Close();
         public override void ChangeDatabase(string databaseName) => Inner.ChangeDatabase(databaseName);
-        public new SqlTransaction BeginTransaction() => (SqlTransaction)BeginDbTransaction(IsolationLevel.Unspecified);
-        public new SqlTransaction BeginTransaction(IsolationLevel level) => (SqlTransaction)BeginDbTransaction(level);
-        public new SqlTransaction BeginTransaction(string transactionName) => BeginTransaction();
-        public SqlTransaction BeginTransaction(IsolationLevel level, string transactionName) => BeginTransaction(level);
+        public SqlTransaction BeginTransaction(IsolationLevel level, string transactionName) => (SqlTransaction)BeginDbTransaction(level);
         public new SqlCommand CreateCommand() => new SqlCommand("", this);
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) =>

@@ -8,7 +8,6 @@ namespace System.Data.SqlClient
         public SqlDataAdapter() { }
         public SqlDataAdapter(SqlCommand selectCommand) { SelectCommand = selectCommand; }
         public SqlDataAdapter(string selectCommandText, SqlConnection selectConnection) : this(new SqlCommand(selectCommandText, selectConnection)) { }
-        public SqlDataAdapter(string selectCommandText, string selectConnectionString) : this(selectCommandText, new SqlConnection(selectConnectionString)) { }
 
         public new SqlCommand SelectCommand { get { return (SqlCommand)base.SelectCommand; } set { base.SelectCommand = value; } }
     }

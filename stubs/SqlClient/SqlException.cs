@@ -9,11 +9,7 @@ namespace System.Data.SqlClient
     {
         internal SqlException(MySqlException inner) : base(inner.Message, inner)
         {
-            Number = inner.Number;
             HResult = inner.HResult;
         }
-
-        /// <summary>MariaDB's error number.</summary>
-        public int Number { get; }
     }
 }

@@ -12,8 +12,6 @@ namespace System.Data.SqlClient
         internal IEnumerable<SqlParameter> Items => items;
 
         public SqlParameter Add(SqlParameter value) { items.Add(value); return value; }
-        public SqlParameter Add(string parameterName, SqlDbType sqlDbType) => Add(new SqlParameter(parameterName, sqlDbType));
-        public SqlParameter Add(string parameterName, SqlDbType sqlDbType, int size) => Add(new SqlParameter(parameterName, sqlDbType, size));
         public SqlParameter Add(string parameterName, object value) => Add(new SqlParameter(parameterName, value));
         public SqlParameter AddWithValue(string parameterName, object value) => Add(new SqlParameter(parameterName, value));
         public new SqlParameter this[int index] { get { return items[index]; } set { items[index] = value; } }

@@ -20,7 +20,5 @@ namespace System.Data.SqlClient
         public override IsolationLevel IsolationLevel => Inner.IsolationLevel;
         public override void Commit() => Inner.Commit();
         public override void Rollback() => Inner.Rollback();
-        public void Rollback(string transactionName) => Inner.Rollback();
-        public void Save(string savePointName) => Inner.Save(savePointName);
     }
 }

@@ -17,7 +17,7 @@ namespace Tests.DaldaVex
         public FlowSearchTests() { conn.Open(); }
         public void Dispose() { conn.Dispose(); }
 
-        private int Exec(string sql) => (int)new SqlCommand(sql + "; select last_insert_id()", conn).ExecuteScalar();
+        private int Exec(string sql, params object[] values) => (int)Db.Command(sql + "; select last_insert_id()", conn, values).ExecuteScalar();
 
         [Fact]
         public void FlowIsSavedAndReadBack_RemovedNodesArePruned()
@@ -30,15 +30,15 @@ namespace Tests.DaldaVex
             Assert.Contains("Member=1|P|10|10|1|0,2|R|50|10|3|1/2,3|F|90|10|7|0;", made); // no role field: role 0
             Assert.Contains("Map=1|2|True|go,2|3|True|done,2|1|False|back", made);
             int node2 = flow.GetAbsNodeId(flowId, 2, conn);
-            Assert.Equal(2, (int)Db.Scalar($"select count(*) from wf_itemright where itemId={node2}"));
+            Assert.Equal(2, (int)Db.Scalar("select count(*) from wf_itemright where itemId=@p0", node2));
 
             Assert.True(flow.SaveData(flowId, "Member=1|P|10|10|1,2|R|60|20|3|2;Map=1|2|True|go", conn, "second"));
             made = flow.MakeData(flowId, conn);
             Assert.Contains("Member=1|P|10|10|1|0,2|R|60|20|3|2;", made);
             Assert.EndsWith("Map=1|2|True|go", made);
             Assert.Equal(node2, flow.GetAbsNodeId(flowId, 2, conn)); // kept its id
-            Assert.Equal(2, (int)Db.Scalar($"select role from wf_itemright where itemId={node2}"));
-            Assert.Equal(0, (int)Db.Scalar($"select count(*) from wf_flowitem where flowid={flowId} and nodeid=3"));
+            Assert.Equal(2, (int)Db.Scalar("select role from wf_itemright where itemId=@p0", node2));
+            Assert.Equal(0, (int)Db.Scalar("select count(*) from wf_flowitem where flowid=@p0 and nodeid=3", flowId));
         }
 
         [Fact]
@@ -46,7 +46,7 @@ namespace Tests.DaldaVex
         {
             Assert.True(new FlowData().SaveData(flowId, Drawn, conn));
             int begin = FlowData.GetTopNodeId(flowId, conn), middle = FlowData.GetNextNodeId(begin, conn), end = FlowData.GetNextNodeId(middle, conn);
-            int doc = Exec($"insert into tab_advice(title, context, FlowId, AddFile) values('报告', '<p>正文</p>', {flowId}, 'a.doc')");
+            int doc = Exec("insert into tab_advice(title, context, FlowId, AddFile) values('报告', '<p>正文</p>', @p0, 'a.doc')", flowId);
 
             string file;
             Assert.Equal(flowId, FlowData.GetFlowInfo(doc, out file, conn));
@@ -68,7 +68,7 @@ namespace Tests.DaldaVex
             Assert.Equal(Status.enumStop, state.FlowStatus);
             Assert.True(state.Resume()); // from the current step
             Assert.Equal(Status.enumStop, state.FlowStatus);
-            Exec($"update wf_flowprocess set status=1 where id={state.ProcessId}");
+            Exec("update wf_flowprocess set status=1 where id=@p0", state.ProcessId);
             Assert.True(state.Resume());
             Assert.Equal(Status.enumRun, state.FlowStatus);
 
@@ -89,20 +89,20 @@ namespace Tests.DaldaVex
         public void SearchTableTakesDocumentsAndBooks()
         {
             int doc = Exec("insert into tab_advice(title, context) values('通知', '<b>明天</b>开会')");
-            Exec($"insert into tab_advice(guid, title, context) values({doc}, '附件', '议程')");
+            Exec("insert into tab_advice(guid, title, context) values(@p0, '附件', '议程')", doc);
             Assert.True(SearchData.SaveDocumentSearch(doc, conn));
-            Assert.Equal("明天开会\r\n附件\r\n议程", (string)Db.Scalar($"select context from wh_context where type=2 and recid={doc}"));
+            Assert.Equal("明天开会\r\n附件\r\n议程", (string)Db.Scalar("select context from wh_context where type=2 and recid=@p0", doc));
             Assert.False(SearchData.SaveDocumentSearch(-1, conn));
 
             int book = Exec("insert into tab_book(title, foreword) values('文集', '序言')");
-            Exec($"insert into tab_bookidx(bookid, advid, sortid) values({book}, {doc}, 1)");
+            Exec("insert into tab_bookidx(bookid, advid, sortid) values(@p0, @p1, 1)", book, doc);
             Assert.True(SearchData.SaveBookSearch(book, conn, false));
-            Assert.Equal("文集", (string)Db.Scalar($"select title from wh_context where type=3 and recid={book}"));
-            Exec($"update tab_book set title='新文集' where id={book}");
+            Assert.Equal("文集", (string)Db.Scalar("select title from wh_context where type=3 and recid=@p0", book));
+            Exec("update tab_book set title='新文集' where id=@p0", book);
             Assert.True(SearchData.SaveBookSearch(book, conn, true));
-            Assert.Equal(1, (int)Db.Scalar($"select count(*) from wh_context where type=3 and recid={book}"));
-            Assert.Equal("新文集", (string)Db.Scalar($"select title from wh_context where type=3 and recid={book}"));
-            Assert.StartsWith("序言\r\n通知\r\n明天开会", (string)Db.Scalar($"select preview from wh_context where type=3 and recid={book}"));
+            Assert.Equal(1, (int)Db.Scalar("select count(*) from wh_context where type=3 and recid=@p0", book));
+            Assert.Equal("新文集", (string)Db.Scalar("select title from wh_context where type=3 and recid=@p0", book));
+            Assert.StartsWith("序言\r\n通知\r\n明天开会", (string)Db.Scalar("select preview from wh_context where type=3 and recid=@p0", book));
         }
     }
 }

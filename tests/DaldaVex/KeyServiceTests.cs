@@ -26,7 +26,7 @@ namespace Tests.DaldaVex
             Assert.True(service.InsertKeyValue(key, 3.5, "again"));
             Assert.True(service.IncreateKeyCount(key));
             Assert.True(service.IncreateKeyCount(key));
-            Assert.Equal(2, (int)Db.Scalar($"select keycount from kv_store where keyid='{key}'"));
+            Assert.Equal(2, (int)Db.Scalar("select keycount from kv_store where keyid=@p0", key));
             Assert.True(service.GetKeyValue(key, out value));
             Assert.Equal(3.5, value);
             Assert.True(service.ClearKey());
@@ -56,7 +56,7 @@ namespace Tests.DaldaVex
             stored.InsertKey(key, 7, "seven", 0);
             Assert.True(stored.GetValue(key, out value, 3)); // the group is ignored
             Assert.Equal(7.0, value);
-            Assert.Equal(1, (int)Db.Scalar($"select keycount from kv_store where keyid='{key}'"));
+            Assert.Equal(1, (int)Db.Scalar("select keycount from kv_store where keyid=@p0", key));
             Assert.False(stored.GetValue(Db.Unique(), out value, 0));
             stored.CloseConnect();
         }

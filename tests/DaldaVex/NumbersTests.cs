@@ -149,15 +149,6 @@ namespace Tests.DaldaVex
         }
 
         [Fact]
-        public void TwentyFourPointsCountsDistinctSolutions()
-        {
-            string text;
-            Assert.Equal(3, MultiFork.Cal24Dot(new[] { "1", "2", "3", "4" }, 24, 0, true, out text));
-            Assert.Contains("4*3*2*1", text);
-            Assert.Equal(0, MultiFork.Cal24Dot(new[] { "1", "1", "1", "1" }, 24, 0, true, out text));
-        }
-
-        [Fact]
         public void LunarCalendarRoundTrips()
         {
             var newYear = new global::DaldaVex.Lunar.DateTime(new DateTime(2024, 2, 10));

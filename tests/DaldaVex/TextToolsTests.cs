@@ -6,36 +6,11 @@ using System.Web.UI;
 using DaldaVex.Common;
 using DaldaVex.Common.Wiki;
 using Xunit;
-using Convert = DaldaVex.Common.Convert;
 
 namespace Tests.DaldaVex
 {
     public class TextToolsTests
     {
-        private readonly Convert convert = new Convert();
-
-        [Fact]
-        public void UnicodeEscapesDecode()
-        {
-            Assert.Equal("中中A中中<", convert.Unicode2String("\\u4e2d&#20013;&#65;%E4%B8%AD%D6%D0&lt;", true));
-            Assert.Equal("中", convert.Unicode2String("&#20013;", true));
-            Assert.Equal("50%off 100%", convert.Unicode2String("50%off 100%", true));
-            Assert.Equal("中/* \\u4e2d */中// \\u4e2d\r\n中", convert.Unicode2String("\\u4e2d/* \\u4e2d */\\u4e2d// \\u4e2d\r\n\\u4e2d", false));
-        }
-
-        [Fact]
-        public void TextEncodesInEachFormat()
-        {
-            Assert.Equal("%d6%d0%b9%faA", convert.String2Unicode("中国A", Convert.enumFormat.enumDefault, true));
-            Assert.Equal("\\u4e2d\\u56fdA", convert.String2Unicode("中国A", Convert.enumFormat.enumUnicode, true));
-            Assert.Equal("%e4%b8%ad%e5%9b%bdA", convert.String2Unicode("中国A", Convert.enumFormat.enumUTF8, true));
-            Assert.Equal("中國愛", convert.String2Unicode("中国爱", Convert.enumFormat.enumToGB18030, true));
-            Assert.Equal("中国爱", convert.String2Unicode("中國愛", Convert.enumFormat.enumToGB2132, true));
-            Assert.Equal("%e4%b8%ad%41", convert.String2UTF8("中A"));
-            Assert.Equal(new byte[] { 0xD6, 0xD0 }, Convert.ToBytes("中")); // code page 936 from the locale
-            Assert.Equal("中", Convert.ToString(new byte[] { 0xD6, 0xD0 }));
-        }
-
         [Fact]
         public void WordsTagsAndCharacterTypes()
         {

@@ -17,12 +17,15 @@ using Xunit;
 namespace Tests.Lantero
 {
     // Lantero's data access on MariaDB through the SQL Server stand-in (connection from App.config).
+    // Where the code takes SQL text (a condition, a query), each test has its own fixed shop id.
     [Collection("MariaDB")]
     public class DataAccessTests
     {
         private static string Houses(string shop, int n)
         {
-            for (int i = 0; i < n; i++) new DataBase().RunProc($"insert into tb_houseinfo(V_shopid,title) values('{shop}','h{i}')");
+            Db.Scalar("delete from tb_houseinfo where V_shopid=@p0", shop);
+            Db.Scalar("delete from sysviewer where ip=@p0", shop);
+            for (int i = 0; i < n; i++) Db.Scalar("insert into tb_houseinfo(V_shopid,title) values(@p0,@p1)", shop, "h" + i);
             return shop;
         }
 
@@ -30,8 +33,8 @@ namespace Tests.Lantero
         public void DataBase_RunsSqlFillsReadsAndCallsProcedures()
         {
             var db = new DataBase();
-            string shop = Houses(Db.Unique(), 5);
-            string where = $"from tb_houseinfo where V_shopid='{shop}'";
+            Houses("da-database", 5);
+            string where = "from tb_houseinfo where V_shopid='da-database'";
 
             Assert.Equal(5, db.RunProc("select * " + where, new DataSet()).Tables[0].Rows.Count);
             DataTable page = db.RunProc("select title " + where + " order by rowid", new DataSet(), 3, 10, "t").Tables["t"];
@@ -44,48 +47,48 @@ namespace Tests.Lantero
                 Assert.True(r.Read() && r.GetString(0) == "h0");
 
             var prams = new[] { new SqlParameter("tblName", "tb_houseinfo"), new SqlParameter("fldName", "rowid"), new SqlParameter("PageSize", 2),
-                new SqlParameter("PageIndex", 2), new SqlParameter("OrderType", 1), new SqlParameter("strWhere", $"V_shopid='{shop}'"), new SqlParameter("rowName", "title") };
+                new SqlParameter("PageIndex", 2), new SqlParameter("OrderType", 1), new SqlParameter("strWhere", "V_shopid='da-database'"), new SqlParameter("rowName", "title") };
             Assert.Equal("h2", db.RunProc("GetRecordFromPage", prams));
         }
 
         [Fact]
         public void DBAction_QueriesPagesAndChangesRows()
         {
-            string shop = Houses(Db.Unique(), 3);
+            string shop = Houses("da-action", 3);
             var action = new DBAction();
             var insert = new SQLProfile { TABLE_NAME = "tb_houseinfo", COLUMNS_AND_VALUE = new Dictionary<string, string> { { "V_shopid", shop }, { "title", "new" } } };
             action.InsertData(ref insert);
 
             var query = new SQLProfile { TABLE_NAME = "tb_houseinfo", PRIMARY_KEY_COLUMN = "rowid", SORT_ORDER_COLUMN = "", SORT_BY_DESC_OR_ASC = "0",
-                SQL_WHERE_FILTER = $" and V_shopid='{shop}'", LIST_ALL_COLUMNS = new List<string> { "rowid", "title" }, CURRENT_PAGE_NUMBER = 2, PAGE_LIST_DATA_SIZE = 3 };
+                SQL_WHERE_FILTER = " and V_shopid='da-action'", LIST_ALL_COLUMNS = new List<string> { "rowid", "title" }, CURRENT_PAGE_NUMBER = 2, PAGE_LIST_DATA_SIZE = 3 };
             using (SqlDataReader r = action.QueryData(ref query))
                 Assert.True(r.Read() && r.GetString(1) == "new" && !r.Read());
 
-            var update = new SQLProfile { TABLE_NAME = "tb_houseinfo", SQL_WHERE_FILTER = $"V_shopid='{shop}' and title='new'", COLUMNS_AND_VALUE = new Dictionary<string, string> { { "title", "changed" } } };
+            var update = new SQLProfile { TABLE_NAME = "tb_houseinfo", SQL_WHERE_FILTER = "V_shopid='da-action' and title='new'", COLUMNS_AND_VALUE = new Dictionary<string, string> { { "title", "changed" } } };
             action.UpData(ref update);
             Db.Request();
             var get = new DataActionProfile { TABLE_NAME = "tb_houseinfo", LIST_COLUMNS = { "title" }, ORDER_BY_COLUMN = "rowid" };
-            get.LIST_DATA_WHERE_INFO.Append($" and V_shopid='{shop}'");
+            get.LIST_DATA_WHERE_INFO.Append(" and V_shopid='da-action'");
             using (SqlDataReader r = action.GetData(ref get))
                 Assert.True(r.Read() && r.GetString(0) == "changed");
 
-            var delete = new SQLProfile { TABLE_NAME = "tb_houseinfo", SQL_WHERE_FILTER = $"V_shopid='{shop}'" };
+            var delete = new SQLProfile { TABLE_NAME = "tb_houseinfo", SQL_WHERE_FILTER = "V_shopid='da-action'" };
             action.DelData(ref delete);
-            Assert.Equal(0, Db.Scalar($"select count(*) from tb_houseinfo where V_shopid='{shop}'"));
+            Assert.Equal(0, Db.Scalar("select count(*) from tb_houseinfo where V_shopid=@p0", shop));
 
             var proc = new SQLProfile { TABLE_NAME = "ReordViewer", COLUMNS_AND_VALUE = new Dictionary<string, string> { { "ip", shop }, { "url", "u" }, { "referUrl", "r" }, { "flag", "1" } } };
             Assert.Contains("成功", action.UpDataProc(ref proc));
-            Assert.Equal(1, Db.Scalar($"select count(*) from sysviewer where ip='{shop}'"));
+            Assert.Equal(1, Db.Scalar("select count(*) from sysviewer where ip=@p0", shop));
         }
 
         [Fact]
         public void DBAction_PageAndPageSizeFromRequest_PagePastTheEndShowsTheFirst()
         {
-            string shop = Houses(Db.Unique(), 5);
+            Houses("da-paging", 5);
             Db.Request(query: "sysld=2");
             var profile = new DataActionProfile { TABLE_NAME = "tb_houseinfo", PRIMARY_KEY_NAME = "rowid", LIST_COLUMNS = { "title" },
                 DATA_ORDER_BY_DESC_OR_ASC = 0, CURRENT_PAGE_NUMBER = 3, CHANGE_PAGE_LIST_SIZE_VISIBLE = true, PAGE_LIST_DATA_SIZE = 10 };
-            profile.LIST_DATA_WHERE_INFO.Append($" and V_shopid='{shop}'");
+            profile.LIST_DATA_WHERE_INFO.Append(" and V_shopid='da-paging'");
             using (SqlDataReader r = new DBAction().QueryDataAndBinding(ref profile))
                 Assert.True(r.Read() && r.GetString(0) == "h4" && !r.Read());
             Assert.Equal(3, profile.TOTAL_PAGE_SIZE);
@@ -115,14 +118,14 @@ namespace Tests.Lantero
         [Fact]
         public void SQLCommon_BindsPagesAndChangesRows()
         {
-            string shop = Db.Unique();
+            string shop = Houses("da-sqlcommon", 0);
             Db.Request();
             var sc = new SQLCommon();
             foreach (string t in new[] { "a", "b", "c" })
                 sc.InsertData(new ArrayList { new ListItem("V_shopid", shop), new ListItem("title", t) }, "tb_houseinfo");
 
             var vo = new SQLVO { TableName = "tb_houseinfo", ROWID = "rowid", OrderColname = "", OrderBy = 1, PageSize = 2, PageIndex = 1,
-                SQLWhere = $" and V_shopid='{shop}'", Colname = new ArrayList { "rowid", "title" } };
+                SQLWhere = " and V_shopid='da-sqlcommon'", Colname = new ArrayList { "rowid", "title" } };
             var repeater = new Repeater();
             Assert.Equal(new ArrayList { 3L, 2L }, sc.QueryData(repeater, vo));
             Assert.Equal(new ArrayList { 3L, 2L }, sc.QueryDataAjax(repeater, vo));
@@ -131,51 +134,54 @@ namespace Tests.Lantero
             using (SqlDataReader r = sc.GetData(vo))
                 Assert.True(r.Read() && r.GetString(1) == "c");
 
-            string id = Db.Scalar($"select rowid from tb_houseinfo where V_shopid='{shop}' and title='a'").ToString();
+            string id = Db.Scalar("select rowid from tb_houseinfo where V_shopid=@p0 and title='a'", shop).ToString();
             sc.UpData(new SQLVO { TableName = "tb_houseinfo", ROWID = "rowid", ROWIDValue = id, SQLWhere = "", Colname = new ArrayList { new ListItem("title", "z") } });
-            Assert.Equal("z", Db.Scalar($"select title from tb_houseinfo where rowid={id}"));
+            Assert.Equal("z", Db.Scalar("select title from tb_houseinfo where rowid=@p0", id));
 
-            sc.DelDate(new SQLVO { TableName = "tb_houseinfo", SQLWhere = $"V_shopid='{shop}'" });
-            Assert.Equal(0, Db.Scalar($"select count(*) from tb_houseinfo where V_shopid='{shop}'"));
+            sc.DelDate(new SQLVO { TableName = "tb_houseinfo", SQLWhere = "V_shopid='da-sqlcommon'" });
+            Assert.Equal(0, Db.Scalar("select count(*) from tb_houseinfo where V_shopid=@p0", shop));
 
             sc.UpDataProc(new SQLVO { TableName = "ReordViewer", Colname = new ArrayList { new ListItem("ip", shop), new ListItem("url", "u"), new ListItem("referUrl", ""), new ListItem("flag", "0") } });
-            Assert.Equal(1, Db.Scalar($"select count(*) from sysviewer where ip='{shop}'"));
+            Assert.Equal(1, Db.Scalar("select count(*) from sysviewer where ip=@p0", shop));
         }
 
         [Fact]
         public void CommonDAO_ImagesUsersAndLookups()
         {
-            string link = Db.Unique();
+            string link = Houses("da-dao", 0);
+            Db.Scalar("delete from img where linkid=@p0", link);
+            Db.Scalar("delete from User_Info where uid=@p0", link);
             commonDAO.updateImgPath(new ArrayList { "s.jpg", "b.jpg", link, "title", "jpg" });
             commonDAO.updateImgPath(new ArrayList { "s2.jpg", "b2.jpg", link, "t2", "png" });
-            Assert.Equal("jpg", Db.Scalar($"select imgtype from img where linkid='{link}' and imgname='s.jpg'"));
+            Assert.Equal("jpg", Db.Scalar("select imgtype from img where linkid=@p0 and imgname='s.jpg'", link));
             Assert.Equal("s.jpg", commonDAO.getFirstimg(link));
             var list = new DataList();
             commonDAO.getimg(link, list);
             Assert.Equal(2, list.Items.Count);
 
-            Db.Scalar($"insert into User_Info(uid,uname) values('{link}','LiML小于LeiML大于')");
+            Db.Scalar("insert into User_Info(uid,uname) values(@p0,'LiML小于LeiML大于')", link);
             Assert.Equal("Li<Lei>", new commonDAO().GetUserName(link));
             Assert.Equal("nobody", new commonDAO().GetUserName("nobody"));
 
-            Db.Scalar($"insert into tb_houseinfo(V_shopid,title) values('{link}','x')");
-            string rowid = Db.Scalar($"select rowid from tb_houseinfo where V_shopid='{link}'").ToString();
+            Db.Scalar("insert into tb_houseinfo(V_shopid,title) values(@p0,'x')", link);
+            string rowid = Db.Scalar("select rowid from tb_houseinfo where V_shopid=@p0", link).ToString();
             Assert.True(new commonDAO().CheckInfoIsExist(link + rowid, ""));
             Assert.False(new commonDAO().CheckInfoIsExist(link, ""));
 
             var ddl = new DropDownList();
-            new commonDAO().BindDDL(new ArrayList { ddl, $" and linkid='{link}'", "img", new ArrayList { "imgtitle", "imgname" } });
+            new commonDAO().BindDDL(new ArrayList { ddl, " and linkid='da-dao'", "img", new ArrayList { "imgtitle", "imgname" } });
             Assert.Equal(new[] { "title", "t2" }, ddl.Items.Cast<ListItem>().Select(i => i.Text));
         }
 
         [Fact]
         public void TreeMenu_ListsTopItemsAndMarksThoseWithChildren()
         {
-            string t = Db.Unique();
-            Db.Scalar($"insert into sysmenu(preid,menulevel,title) values(0,0,'{t}a')");
-            int a = (int)Db.Scalar($"select rowid from sysmenu where title='{t}a'");
-            Db.Scalar($"insert into sysmenu(preid,menulevel,title) values(0,0,'{t}b'),({a},1,'{t}c')");
-            var tree = new TreeMenu { TreeSQL = $"select * from sysmenu where preid=0 and title like '{t}%' order by rowid", TreeTableName = "sysmenu",
+            const string t = "treetest";
+            Db.Scalar("delete from sysmenu where title like @p0", t + "%");
+            Db.Scalar("insert into sysmenu(preid,menulevel,title) values(0,0,@p0)", t + "a");
+            int a = (int)Db.Scalar("select rowid from sysmenu where title=@p0", t + "a");
+            Db.Scalar("insert into sysmenu(preid,menulevel,title) values(0,0,@p0),(@p1,1,@p2)", t + "b", a, t + "c");
+            var tree = new TreeMenu { TreeSQL = "select * from sysmenu where preid=0 and title like 'treetest%' order by rowid", TreeTableName = "sysmenu",
                 TreePreID = "rowid", TreePreIDValue = "preid", TreeTitle = "title", TreeLevel = "menulevel", margin_left = "10" };
             string html = tree.CreateTree();
             Assert.Contains($"plus.gif' style='border:none'/><img src='/images/folder.gif' style='border:none'/> {t}a</a>({a})", html);
@@ -189,13 +195,13 @@ namespace Tests.Lantero
         {
             string mac = Db.Unique();
             Assert.False(global::NorneLio.NorneLio.MACIsPass(mac, "Li", false));
-            string id = Db.Scalar($"select rowid from sysmacpass where MAC='{mac}'").ToString();
+            string id = Db.Scalar("select rowid from sysmacpass where MAC=@p0", mac).ToString();
             new global::NorneLio.NorneLio().Pass(id, "1");
             Assert.True(global::NorneLio.NorneLio.MACIsPass(mac, "Li", false));
 
             Db.Request("view.aspx", "id=" + mac);
             global::NorneLio.NorneLio.RecordViewer(); // exec ReordViewer …
-            Assert.Equal("127.0.0.1", Db.Scalar($"select ip from sysviewer where url like '%view.aspx?id={mac}'"));
+            Assert.Equal("127.0.0.1", Db.Scalar("select ip from sysviewer where url like @p0", "%view.aspx?id=" + mac));
 
         }
     }

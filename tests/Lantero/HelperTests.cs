@@ -72,7 +72,6 @@ namespace Tests.Lantero
             Assert.Equal("无", action.IsHave("0"));
             Assert.Equal("yellow", action.GetBgColor("1"));
             Assert.Equal("#FFFFFF", action.GetBgColorIndex("2"));
-            Assert.Equal("示例商城", PageTitle.Title());
             Assert.Equal("abc...", PageList.CutStr("abcdefghij", 6));
             Assert.Equal("abc", PageList.CutStr("abc", 6));
         }

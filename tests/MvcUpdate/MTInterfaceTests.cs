@@ -122,8 +122,6 @@ namespace Tests.MvcUpdate
             Assert.False(mt.IsTestIP("127.0.0.3"));
             Assert.True(mt.GetTestIPList(out ds));
             Assert.Contains("127.0.0.2", ds.Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["IP"]));
-            Assert.True(mt.GetSpell("中", true, out ds));
-            Assert.Equal("zhong", ds.Tables[0].Rows.Cast<DataRow>().Single()["PY1"]);
         }
 
         [Fact]

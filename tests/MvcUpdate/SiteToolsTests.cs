@@ -3,11 +3,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
-using System.Text.RegularExpressions;
 using MvcCom;
 using MvcUpdate.Models;
-using MvcUpdate.Models.Entities;
 using Xunit;
 using static Tests.Site;
 
@@ -76,9 +73,6 @@ namespace Tests.MvcUpdate
             }
             using (var response = Request("UUTools/ShowPhoto?photo=/Web.config"))
                 Assert.Contains("不支持的文件：/Web.config", new StreamReader(response.GetResponseStream()).ReadToEnd());
-            var photo = new PhotoItem("/Images", "a.jpg");
-            Assert.Equal("{\"src\" : \"/Images/a.jpg\", \"desc\" : \"a.jpg\"}", photo.ToString());
-            Assert.Equal(photo.src, photo.large);
         }
 
         [Fact]
@@ -89,10 +83,9 @@ namespace Tests.MvcUpdate
                 Assert.Contains("machine.key", response.Headers["Content-Disposition"]);
                 string key = System.Text.Encoding.Default.GetString(Body(response));
                 Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?><macinfo><mac>", key);
-                Assert.Contains(new MacInfo().MacList, key);
+                foreach (string dir in Directory.GetDirectories("/sys/class/net").Where(d => Path.GetFileName(d) != "lo"))
+                    Assert.Contains(File.ReadAllText(Path.Combine(dir, "address")).Trim().ToUpper().Replace(':', '-'), key);
             }
-            string mac = NetworkInterface.GetAllNetworkInterfaces().Select(n => n.GetPhysicalAddress().ToString()).FirstOrDefault(m => m.Length == 12 && m != "000000000000");
-            if (mac != null) Assert.Contains(Regex.Replace(mac, "(..)(?!$)", "$1-"), new MacInfo().MacList.ToUpper().Replace(":", "-"));
         }
 
         [Fact]

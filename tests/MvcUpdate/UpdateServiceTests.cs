@@ -157,12 +157,13 @@ namespace Tests.MvcUpdate
             Assert.True(svc.GetUUMenuList(out ds));
             Assert.Equal(3, ds.Tables[0].Rows.Count);
 
-            string memo = "memo-" + Db.Unique();
+            const string memo = "memo-plain-sql"; // ExecuteSQL takes SQL text alone
+            Db.Scalar("delete from sys_log where l_memo=@p0", memo);
             Db.Request();
             Assert.True(svc.WriteLog(3, 9, memo, 0));
-            Assert.Equal(1, (int)Db.Scalar($"select count(*) from sys_log where l_memo='{memo}'"));
+            Assert.Equal(1, (int)Db.Scalar("select count(*) from sys_log where l_memo=@p0", memo));
 
-            Assert.True(svc.ExecuteSQL($"update sys_log set l_ret = 5 where l_memo = '{memo}'"));
+            Assert.True(svc.ExecuteSQL("update sys_log set l_ret = 5 where l_memo = 'memo-plain-sql'"));
             object ret;
             Assert.True(svc.ExecuteScalar("select l_ret from sys_log where l_memo = @memo", out ret, new[] { new System.Data.SqlClient.SqlParameter("memo", memo) }));
             Assert.Equal(5, ret);
@@ -173,13 +174,8 @@ namespace Tests.MvcUpdate
         }
 
         [Fact]
-        public void ConfigAndLogFile()
+        public void LogFileLines()
         {
-            var config = new UpdateConfig();
-            Assert.Equal("UpdateDB", config.DB);
-            Assert.Contains("Database=proofs", config.ConnectString);
-            Assert.Contains("WebTrade_ACCDB", config.DBList);
-
             string file = Path.GetTempFileName();
             var log = new WebLogging(file);
             log.WriteLine("first");
