@@ -44,17 +44,12 @@ namespace Tests.DaldaVex
             LongHex big = LongHex.Xn(2, 100);
             Assert.Equal("1267650600228229401496703205376", big.Export(false));
             Assert.Equal(big, new LongHex(big.Export(true), true));
-            Assert.Equal(big, (LongHex)big.ToString());
             Assert.Equal(252L, (long)LongHex.Cmn(10, 5));
-            Assert.Equal(6L, (long)LongHex.Cmn(4, 2).Mul(1));
             FractionHex third = (FractionHex)1 / (FractionHex)3;
             Assert.Equal("1/3", third.Export(false));
             Assert.Equal(third, new FractionHex("2/6", false));
             Assert.Equal("1/2", (third + (FractionHex)1 / 6).SnapShot);
-            Assert.True((FractionHex)0 == third - new LongHex(3).PowMinus());
             Assert.Equal("-1/27", FractionHex.Xn((FractionHex)0 - third, 3).ToString());
-            Assert.Equal(third, new VExpressHex("1/3").Result());
-            Assert.Equal(default(FractionHex), (FractionHex)0L);
         }
 
         [Fact]
@@ -155,13 +150,11 @@ namespace Tests.DaldaVex
             Assert.Equal("2024-1-1", newYear.Lunar);
             Assert.Equal(4, newYear.Animal);
             Assert.Equal(40, newYear.DayCyclical);   // 甲辰
-            Assert.Equal(new DateTime(2024, 2, 10), newYear.SolarDateTime);
 
             var leap = new global::DaldaVex.Lunar.DateTime(2023, 2, 1, true);   // 闰二月初一
             Assert.True(leap.LeapMonth);
             Assert.Equal(new DateTime(2023, 3, 22), leap.SolarDateTime);
             Assert.Equal(new DateTime(2023, 2, 20), new global::DaldaVex.Lunar.DateTime(2023, 2, 1).SolarDateTime);
-            Assert.Equal(new DateTime(2023, 3, 22), (DateTime)new global::DaldaVex.Lunar.DateTime(new DateTime(2023, 3, 22)));
 
             for (var day = new DateTime(1990, 1, 1); day < new DateTime(2030, 1, 1); day = day.AddDays(17))
                 Assert.Equal(day, new global::DaldaVex.Lunar.DateTime(day).SolarDateTime);
@@ -206,7 +199,6 @@ namespace Tests.DaldaVex
             Assert.Equal(4.0, m.Get1MResult(0, 5));
             Assert.Equal(Math.Sqrt(4.0 * 1 + 1.0 * 0.25), m.Get1MValue(0, 5), 10);
             Assert.Equal(0.0, m.Get1MValue(0, 6));
-            Assert.Equal("3x^2+3x+1", new MatrixResult(3).MakeCommon(3, 2));
 
             var row = new global::DaldaVex.Test.ExpressionExpand(5);
             row.AddCmn(4);

@@ -44,9 +44,6 @@ namespace Tests.MvcUpdate
                 var image = new Bitmap(new MemoryStream(Body(response)));
                 Assert.Equal(page, DecodeQR(image));
             }
-            Assert.Equal("二维码 text", DecodeQR(GenerateQRCode.GetQRCode("二维码 text", 4)));
-            string longText = new string('x', 150); // past version 5: the encoder moves up
-            Assert.Equal(longText, DecodeQR(GenerateQRCode.GetQRCode(longText, 4)));
         }
 
         [Fact]

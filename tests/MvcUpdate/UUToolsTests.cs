@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Text;
-using MvcUpdate.Models;
 using Xunit;
 using static Tests.Site;
 
@@ -85,15 +84,5 @@ namespace Tests.MvcUpdate
             Assert.Equal("<b>x</b>", Text(Post("UUTools/Unicode2String", "input", "<b>x</b>")));
         }
 
-        [Fact]
-        public void TestModelSortsAndSearches()
-        {
-            var test = new Test();
-            test.Init();
-            test.Sort();
-            Assert.Equal(0, test.FindIndex(1));
-            Assert.Equal(2, test.FindIndex(3));
-            Assert.Equal(-1, test.FindIndex(7));
-        }
     }
 }

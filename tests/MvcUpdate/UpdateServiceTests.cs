@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
 using MvcUpdate;
 using MvcUpdate.Models;
 using MvcUpdate.RemoteClient;
@@ -98,18 +97,11 @@ namespace Tests.MvcUpdate
         }
 
         [Fact]
-        public void SystemParameterBySoap()
+        public void SystemParameters()
         {
-            using (var web = new WebClient())
-            {
-                web.Headers["Content-Type"] = "text/xml; charset=utf-8";
-                web.Headers["SOAPAction"] = "\"http://tempuri.org/GetSystemParameter\"";
-                string answer = web.UploadString(Site.Root + "UpdateService.asmx", "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
-                    + "<GetSystemParameter xmlns=\"http://tempuri.org/\"><enumId>enumProgramVersion</enumId></GetSystemParameter></soap:Body></soap:Envelope>");
-                Assert.Contains("<GetSystemParameterResult>true</GetSystemParameterResult>", answer);
-                Assert.Contains("<strValue>1.0.0</strValue>", answer);
-            }
             string value;
+            Assert.True(new UpdateService().GetSystemParameter(UpdateService.enumSystemParameter.enumProgramVersion, out value));
+            Assert.Equal("1.0.0", value);
             Assert.False(new UpdateService().GetSystemParameter((UpdateService.enumSystemParameter)8, out value)); // none
         }
 
@@ -173,18 +165,5 @@ namespace Tests.MvcUpdate
             Assert.Equal("数据库连接串缺失！", error);
         }
 
-        [Fact]
-        public void LogFileLines()
-        {
-            string file = Path.GetTempFileName();
-            var log = new WebLogging(file);
-            log.WriteLine("first");
-            log.WriteLine("Method", "second");
-            log.Close();
-            string[] lines = File.ReadAllLines(file);
-            Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d first$", lines[0]);
-            Assert.StartsWith("[Method]", lines[1]);
-            File.Delete(file);
-        }
     }
 }

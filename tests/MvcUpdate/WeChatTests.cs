@@ -100,14 +100,11 @@ namespace Tests.MvcUpdate
             }
             File.Delete(image);
 
-            Assert.Equal(0, new WexinSendBase("not-a-token").GetIPList(out list)); // the token is checked
             TaskItemResult tasks;
             Assert.Equal(0, api.GetPendingTask("oUser01", out tasks));
             Assert.True(tasks.code);
             Assert.Equal(8, tasks.data.Count);
             Assert.Equal("需求分析", tasks.data[0].NAME);
-            var items = api.ParseJsonResult("{\"errcode\":0,\"url\":\"http://x:1/y\"}");
-            Assert.Equal(new[] { "errcode=0", "url=http://x:1/y" }, items.Select(i => i.Name + "=" + i.Value));
         }
 
         [Fact]

@@ -41,12 +41,6 @@ namespace DaldaVex.Maths
 		/// <summary>十进制位数</summary>
 		public int Length { get { return BigInteger.Abs(value).ToString(CultureInfo.InvariantCulture).Length; } }
 
-		/// <summary>乘以一个无符号整数</summary>
-		public LongHex Mul(uint nValue) { return new LongHex(value * nValue); }
-
-		/// <summary>倒数 1/x</summary>
-		public FractionHex PowMinus() { return new FractionHex(BigInteger.One, value); }
-
 		/// <summary>x 的 n 次方</summary>
 		public static LongHex Xn(LongHex x, uint n) { return new LongHex(BigInteger.Pow(x.value, (int)n)); }
 
@@ -59,9 +53,6 @@ namespace DaldaVex.Maths
 				c = c * (n - m + i) / i;
 			return new LongHex(c);
 		}
-
-		/// <summary>整除 x / y</summary>
-		public static LongHex XnDivY(LongHex x, LongHex y) { return new LongHex(BigInteger.Divide(x.value, y.value)); }
 
 		public static implicit operator LongHex(int nValue) { return new LongHex(nValue); }
 		public static implicit operator LongHex(uint nValue) { return new LongHex(nValue); }
