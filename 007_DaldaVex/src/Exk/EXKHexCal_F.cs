@@ -30,6 +30,7 @@ namespace DaldaVex.Exk
 		private bool bLoadData ;
 		private bool bNeedSaveXML ;
 		private bool bNeedReportResult;
+		private bool bAdvance ;	// 第 kValue+1 阶已提前算好
 
 		uint nStepCount = 1 ;
 		string strXMLFile = "Default.XML";
@@ -111,6 +112,7 @@ namespace DaldaVex.Exk
 			{
 				bool initialized = true ;
 				kValue = 0 ;
+				bAdvance = false ;
 				try
 				{
 					doc.XmlResolver = null ;

@@ -42,6 +42,26 @@ namespace DaldaVex.Exk
 		}
 
 		/// <summary>
+		/// 算出第 n 阶 (自 n(n-1)/2 起的 n 项), 与 FractionCollection.Cal 同一递推:
+		/// 第 pp 项 = ( C(n,pp) - Σ 前 pp 阶斜向各项 * C(n+1,m-1) ) / (n+1)
+		/// </summary>
+		private void CalRow( uint n )
+		{
+			uint sptr = n * ( n - 1 ) / 2 ;
+			for(  uint pp = 0 ; pp < n ; pp ++ )
+			{
+				FractionHex FData = (FractionHex)LongHex.Cmn( n , pp ) ;
+				uint wi = sptr + pp ;
+				for( uint m = n ; m > n - pp ; m -- )
+				{
+					wi -= m ;
+					FData -= fOriginalParam[wi] * (FractionHex)LongHex.Cmn( n + 1 , m - 1 ) ;
+				}
+				fOriginalParam[sptr + pp] = FData / (FractionHex)( n + 1 ) ;
+			}
+		}
+
+		/// <summary>
 		///	一次子计算需要整理的长计算参数 which was invoked from steping thread 
 		/// </summary>
 		/// <param name="bSaveXML"></param>
@@ -60,21 +80,12 @@ namespace DaldaVex.Exk
 			if( callbackStep != null )
 				callbackStep(EnumStep.enumPredigest,0 ) ;
 
-			uint sptr ;
-			sptr = kValue * (kValue+1)/2;
-			//现在到了阶=n+1了，以下新开始n+1阶的计算, 与 FractionCollection.Cal 同一递推: 
-			// 第 pp 项 = ( C(n+1,pp) - Σ 前 pp 阶斜向各项 * C(n+2,m-1) ) / (n+2)
-			for(  uint pp = 0 ; pp < kNow ; pp ++ )
-			{
-				FractionHex FData = (FractionHex)LongHex.Cmn( kNow , pp ) ;
-				uint wi = sptr + pp ;
-				for( uint m = kNow ; m > kNow - pp ; m -- )
-				{
-					wi -= m ;
-					FData -= fOriginalParam[wi] * (FractionHex)LongHex.Cmn( kNow + 1 , m - 1 ) ;
-				}
-				fOriginalParam[sptr + pp] = FData / (FractionHex)( kNow + 1 ) ;
-			}
+			if( !bAdvance )	// 空表或装入的表: 本阶还没提前算好
+				CalRow( kNow ) ;
+			// 提前一个预计算值: 下一阶
+			if( kNow < COUNT )
+				CalRow( kNow + 1 ) ;
+			bAdvance = true ;
 
 			if( callbackStep != null )
 				callbackStep(EnumStep.enumReport,(int) kNow ) ;
