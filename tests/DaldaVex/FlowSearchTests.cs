@@ -46,7 +46,7 @@ namespace Tests.DaldaVex
         {
             Assert.True(new FlowData().SaveData(flowId, Drawn, conn));
             int begin = FlowData.GetTopNodeId(flowId, conn), middle = FlowData.GetNextNodeId(begin, conn), end = FlowData.GetNextNodeId(middle, conn);
-            int doc = Exec("insert into tab_advice(title, context, FlowId, AddFile) values('报告', '<p>正文</p>', @p0, 'a.doc')", flowId);
+            int doc = Exec("insert into tab_advice(title, context, FlowId, AddFile) values(@p0, @p1, @p2, @p3)", "报告", "<p>正文</p>", flowId, "a.doc");
 
             string file;
             Assert.Equal(flowId, FlowData.GetFlowInfo(doc, out file, conn));
@@ -88,17 +88,17 @@ namespace Tests.DaldaVex
         [Fact]
         public void SearchTableTakesDocumentsAndBooks()
         {
-            int doc = Exec("insert into tab_advice(title, context) values('通知', '<b>明天</b>开会')");
-            Exec("insert into tab_advice(guid, title, context) values(@p0, '附件', '议程')", doc);
+            int doc = Exec("insert into tab_advice(title, context) values(@p0, @p1)", "通知", "<b>明天</b>开会");
+            Exec("insert into tab_advice(guid, title, context) values(@p0, @p1, @p2)", doc, "附件", "议程");
             Assert.True(SearchData.SaveDocumentSearch(doc, conn));
             Assert.Equal("明天开会\r\n附件\r\n议程", (string)Db.Scalar("select context from wh_context where type=2 and recid=@p0", doc));
             Assert.False(SearchData.SaveDocumentSearch(-1, conn));
 
-            int book = Exec("insert into tab_book(title, foreword) values('文集', '序言')");
+            int book = Exec("insert into tab_book(title, foreword) values(@p0, @p1)", "文集", "序言");
             Exec("insert into tab_bookidx(bookid, advid, sortid) values(@p0, @p1, 1)", book, doc);
             Assert.True(SearchData.SaveBookSearch(book, conn, false));
             Assert.Equal("文集", (string)Db.Scalar("select title from wh_context where type=3 and recid=@p0", book));
-            Exec("update tab_book set title='新文集' where id=@p0", book);
+            Exec("update tab_book set title=@p0 where id=@p1", "新文集", book);
             Assert.True(SearchData.SaveBookSearch(book, conn, true));
             Assert.Equal(1, (int)Db.Scalar("select count(*) from wh_context where type=3 and recid=@p0", book));
             Assert.Equal("新文集", (string)Db.Scalar("select title from wh_context where type=3 and recid=@p0", book));

@@ -134,7 +134,7 @@ namespace Tests.Lantero
             using (SqlDataReader r = sc.GetData(vo))
                 Assert.True(r.Read() && r.GetString(1) == "c");
 
-            string id = Db.Scalar("select rowid from tb_houseinfo where V_shopid=@p0 and title='a'", shop).ToString();
+            string id = Db.Scalar("select rowid from tb_houseinfo where V_shopid=@p0 and title=@p1", shop, "a").ToString();
             sc.UpData(new SQLVO { TableName = "tb_houseinfo", ROWID = "rowid", ROWIDValue = id, SQLWhere = "", Colname = new ArrayList { new ListItem("title", "z") } });
             Assert.Equal("z", Db.Scalar("select title from tb_houseinfo where rowid=@p0", id));
 
@@ -153,17 +153,17 @@ namespace Tests.Lantero
             Db.Scalar("delete from User_Info where uid=@p0", link);
             commonDAO.updateImgPath(new ArrayList { "s.jpg", "b.jpg", link, "title", "jpg" });
             commonDAO.updateImgPath(new ArrayList { "s2.jpg", "b2.jpg", link, "t2", "png" });
-            Assert.Equal("jpg", Db.Scalar("select imgtype from img where linkid=@p0 and imgname='s.jpg'", link));
+            Assert.Equal("jpg", Db.Scalar("select imgtype from img where linkid=@p0 and imgname=@p1", link, "s.jpg"));
             Assert.Equal("s.jpg", commonDAO.getFirstimg(link));
             var list = new DataList();
             commonDAO.getimg(link, list);
             Assert.Equal(2, list.Items.Count);
 
-            Db.Scalar("insert into User_Info(uid,uname) values(@p0,'LiML小于LeiML大于')", link);
+            Db.Scalar("insert into User_Info(uid,uname) values(@p0,@p1)", link, "LiML小于LeiML大于");
             Assert.Equal("Li<Lei>", new commonDAO().GetUserName(link));
             Assert.Equal("nobody", new commonDAO().GetUserName("nobody"));
 
-            Db.Scalar("insert into tb_houseinfo(V_shopid,title) values(@p0,'x')", link);
+            Db.Scalar("insert into tb_houseinfo(V_shopid,title) values(@p0,@p1)", link, "x");
             string rowid = Db.Scalar("select rowid from tb_houseinfo where V_shopid=@p0", link).ToString();
             Assert.True(new commonDAO().CheckInfoIsExist(link + rowid, ""));
             Assert.False(new commonDAO().CheckInfoIsExist(link, ""));

@@ -101,9 +101,8 @@ namespace Tests.Lantero
         [Fact]
         public void PagingBarOverRowsReadThroughDBAction()
         {
-            Db.Scalar("delete from tb_houseinfo where V_shopid = 'example'");
-            for (int i = 1; i <= 20; i++) Db.Scalar("insert into tb_houseinfo(V_shopid, title) values('example', @p0)", "house " + i);
-            Db.Scalar("delete from tb_houseinfo where V_shopid <> 'example'");
+            Db.Scalar("delete from tb_houseinfo");
+            for (int i = 1; i <= 20; i++) Db.Scalar("insert into tb_houseinfo(V_shopid, title) values(@p0, @p1)", "example", "house " + i);
             string page2 = Get("List.aspx?syspage=2");
             Assert.Contains("<div class='row'>house 4</div>\n<div class='row'>house 5</div>\n<div class='row'>house 6</div>\n<div class='pages'>", page2);
             Assert.Contains("<b><font color='#CC0033'>2</font></b>", page2);
