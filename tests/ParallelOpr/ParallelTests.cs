@@ -54,6 +54,26 @@ namespace Tests.ParallelOpr
             server.Close();
         }
 
+        /// <summary>What the server's double-click on the first data row shows (Mono's message box, closed by a timer).</summary>
+        private string ShownOnDoubleClick()
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            string shown = null;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                {
+                    shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    f.Close();
+                }
+            };
+            timer.Start();
+            Data.Items[0].Selected = true;
+            server.GetType().GetMethod("lvData_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new object[] { null, EventArgs.Empty });
+            timer.Stop();
+            return shown;
+        }
+
         private ListView Stations => Field<ListView>(server, "lvStation");
         private ListView Data => Field<ListView>(server, "lvData");
 
@@ -69,36 +89,23 @@ namespace Tests.ParallelOpr
             Assert.Equal(1, Stations.Items[0].ImageIndex); // ask client
             Assert.Equal(0, Stations.Items[1].ImageIndex); // calculation client
 
-            Assert.Equal(Return.enumOK, asker.Ask("00010001", "1/3+1/6"));
+            Assert.Equal(Return.enumOK, asker.Ask("00010001", "1/3-1/2"));
             Assert.Equal(Return.enumCancel, asker.Ask("0001", "")); // too short
 
-            var timer = new System.Windows.Forms.Timer { Interval = 200 };
-            string shown = null;
-            timer.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
-                {
-                    shown = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f); // Mono's message box
-                    f.Close();
-                }
-            };
-            timer.Start();
-            Data.Items[0].Selected = true;
-            server.GetType().GetMethod("lvData_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(server, new object[] { null, EventArgs.Empty });
-            timer.Stop();
-            Assert.Equal("1/2", shown); // the value of a row not computed yet
+            Assert.Equal("-1/6", ShownOnDoubleClick()); // the value of a row not computed yet
             string nodeId, work;
             Assert.Equal(Return.enumOK, worker.Apply(out nodeId, out work));
-            Assert.Equal(("00010001", "1/3+1/6"), (nodeId, work));
+            Assert.Equal(("00010001", "1/3-1/2"), (nodeId, work));
             Assert.Equal("0002", Data.Items[0].SubItems[3].Text);
             Assert.Equal(Return.enumOK, worker.Commit(nodeId, new VExpressHex(work).SnapShot));
             string result;
             Assert.Equal(Return.enumOK, asker.QueryResult(nodeId, out result));
-            Assert.Equal("1/2", result);
+            Assert.Equal("-1/6", result);
+            Assert.Equal("-1/6", ShownOnDoubleClick()); // and of a result
             Assert.Equal(Return.enumCancel, worker.Commit(nodeId, "again")); // already a result
 
             Assert.Equal(Return.enumOK, worker.SynchronVariable(0, out result));
-            Assert.Equal("00031/2", result); // ValueCollection.Pack from the first entry
+            Assert.Equal("0004-1/6", result); // ValueCollection.Pack from the first entry
             for (int i = 2; i <= 55; i++) asker.PrivateAsk(i, "1");
             int k;
             Assert.Equal(Return.enumOK, worker.GetMaxKValue(out k));

@@ -18,6 +18,8 @@ namespace DaldaVex.Maths
 		/// </summary>
 		public VExpressHex(string strExpress)
 		{
+			if (strExpress.StartsWith("-")) // 负数 (如已算出的 "-1/2"): 0 减去其后部分
+				strExpress = "0" + strExpress;
 			PolandData poland = new PolandData(strExpress);
 			Stack<FractionHex> stack = new Stack<FractionHex>();
 			for (int i = 0; i < poland.Count; i++)
