@@ -15,7 +15,7 @@ namespace Tests.DaldaVex
         public void WordsTagsAndCharacterTypes()
         {
             Assert.Equal("中x中", TextBase.DelHtmlTag("<b>中</b>x\\u4e2d"));
-            Assert.Equal("A &lt; B, 50% off", TextBase.DelHtmlTag("<b>A</b> &lt; B, 50% off")); // no escape it knows: kept
+            Assert.Equal("A &lt; B, 50% off", TextBase.DelHtmlTag("<b>A</b> &lt; B, 50% off"));
             Assert.Equal("中国人民 hello", TextBase.GetAbbrContext("<p>中国 人民 hello</p>"));
             Assert.Equal(TextBase.enumCharType.enumChinese, TextBase.GetCharType('中'));
             Assert.Equal(TextBase.enumCharType.enumNumeric, TextBase.GetCharType('1'));

@@ -54,7 +54,7 @@ namespace Tests.ParallelOpr
             server.Close();
         }
 
-        /// <summary>What the server's double-click on the first data row shows (Mono's message box, closed by a timer).</summary>
+        // what the server's double-click on the first data row shows in Mono's message box
         private string ShownOnDoubleClick()
         {
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
@@ -143,7 +143,7 @@ namespace Tests.ParallelOpr
                     var reply = new byte[64];
                     Assert.Equal("020000", Encoding.ASCII.GetString(reply, 0, tcp.GetStream().Read(reply, 0, reply.Length)));
                 }
-            Assert.Empty(Stations.Items); // an unknown id's query is refused: Answers
+            Assert.Empty(Stations.Items);
         }
 
         [Fact]
