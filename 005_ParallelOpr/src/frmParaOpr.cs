@@ -270,7 +270,6 @@ namespace ParallelOpr {
         }
         // 停止处理线程
         private void Stop() {
-			string		    response=null;
             if(threadCalDeal!=null && threadCalDeal.IsAlive==true) {
                 TcpClient           client=new TcpClient("127.0.0.1", int.Parse(textPort.Text));
                 NetworkStream       stream=client.GetStream();
@@ -278,6 +277,11 @@ namespace ParallelOpr {
                 stream.Close();
                 client.Close();
             }
+            StopLocation();
+        }
+        // 停止 UDP 应答线程
+        private void StopLocation() {
+			string		    response=null;
             if(threadLocation!=null && threadLocation.IsAlive==true) {
 				CalClient.XUdpData("quit",out response);
             }
@@ -332,10 +336,7 @@ namespace ParallelOpr {
                     ParallelData.Send(stream, ParallelData.enumReturn.enumOK, ParallelData.Long2Hex4(infoData.KCount));
                     break;
                 case ParallelData.enumCommand.enumExitApp:    // 客户端退出服务: 与 Stop 一样也结束 UDP 应答
-                    string response;
-                    if(threadLocation!=null && threadLocation.IsAlive==true) {
-                        CalClient.XUdpData("quit",out response);
-                    }
+                    StopLocation();
                     goto case ParallelData.enumCommand.enumQuit;
                 case ParallelData.enumCommand.enumQuit:
                     textPort.Enabled=true;
