@@ -307,6 +307,10 @@ namespace ParallelOpr {
         }
         // 处理计算服务请求
         public void CalDeal(NetworkStream stream, ParallelData.enumCommand cmd, string strData) {
+            if(InvokeRequired) {    // 监听线程来的请求交给窗体线程处理
+                Invoke(new CalSrv.CalDealCallBack(CalDeal), stream, cmd, strData);
+                return;
+            }
             switch(cmd) {
                 case ParallelData.enumCommand.enumLogin:
                     ExecLogin(stream, strData);

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DaldaVex.Maths;
 using DaldaVex.Parallel;
@@ -29,8 +30,16 @@ namespace Tests.ParallelOpr
 
         private static bool Until(Func<bool> done)
         {
-            for (int i = 0; i < 100 && !done(); i++) { Application.DoEvents(); Thread.Sleep(50); }
+            for (int i = 0; i < 500 && !done(); i++) { Application.DoEvents(); Thread.Sleep(10); }
             return done();
+        }
+
+        // a client's calls run off the form's thread, as from another program, while the form answers them
+        private static T Off<T>(Func<T> calls)
+        {
+            Task<T> task = Task.Run(calls);
+            Assert.True(Until(() => task.IsCompleted));
+            return task.Result;
         }
 
         public ParallelTests()
@@ -44,7 +53,7 @@ namespace Tests.ParallelOpr
         private bool Answers()
         {
             string data;
-            return new CalClient("127.0.0.1", port).QueryResult("nosuchid", out data) == Return.enumCancel;
+            return Off(() => new CalClient("127.0.0.1", port).QueryResult("nosuchid", out data)) == Return.enumCancel;
         }
 
         public void Dispose()
@@ -81,39 +90,39 @@ namespace Tests.ParallelOpr
         public void ServerKeepsStationsAndWorkForItsClients()
         {
             var asker = new CalClient("127.0.0.1", port);
-            Assert.Equal(Return.enumOK, asker.Login(CalClient.enumStationType.enumAskClient));
+            Assert.Equal(Return.enumOK, Off(() => asker.Login(CalClient.enumStationType.enumAskClient)));
             Assert.Equal("0001", asker.Station);
             var worker = new CalClient("127.0.0.1", port);
-            Assert.Equal(Return.enumOK, worker.Login(CalClient.enumStationType.enumCalClient));
+            Assert.Equal(Return.enumOK, Off(() => worker.Login(CalClient.enumStationType.enumCalClient)));
             Assert.Equal(new[] { "0001", "0002" }, Stations.Items.Cast<ListViewItem>().Select(i => i.Text));
             Assert.Equal(1, Stations.Items[0].ImageIndex); // ask client
             Assert.Equal(0, Stations.Items[1].ImageIndex); // calculation client
 
-            Assert.Equal(Return.enumOK, asker.Ask("00010001", "1/3-1/2"));
-            Assert.Equal(Return.enumCancel, asker.Ask("0001", "")); // too short
+            Assert.Equal(Return.enumOK, Off(() => asker.Ask("00010001", "1/3-1/2")));
+            Assert.Equal(Return.enumCancel, Off(() => asker.Ask("0001", ""))); // too short
 
             Assert.Equal("-1/6", ShownOnDoubleClick()); // the value of a row not computed yet
-            string nodeId, work;
-            Assert.Equal(Return.enumOK, worker.Apply(out nodeId, out work));
+            string nodeId = null, work = null;
+            Assert.Equal(Return.enumOK, Off(() => worker.Apply(out nodeId, out work)));
             Assert.Equal(("00010001", "1/3-1/2"), (nodeId, work));
             Assert.Equal("0002", Data.Items[0].SubItems[3].Text);
-            Assert.Equal(Return.enumOK, worker.Commit(nodeId, new VExpressHex(work).SnapShot));
-            string result;
-            Assert.Equal(Return.enumOK, asker.QueryResult(nodeId, out result));
+            Assert.Equal(Return.enumOK, Off(() => worker.Commit(nodeId, new VExpressHex(work).SnapShot)));
+            string result = null;
+            Assert.Equal(Return.enumOK, Off(() => asker.QueryResult(nodeId, out result)));
             Assert.Equal("-1/6", result);
             Assert.Equal("-1/6", ShownOnDoubleClick()); // and of a result
-            Assert.Equal(Return.enumCancel, worker.Commit(nodeId, "again")); // already a result
+            Assert.Equal(Return.enumCancel, Off(() => worker.Commit(nodeId, "again"))); // already a result
 
-            Assert.Equal(Return.enumOK, worker.SynchronVariable(0, out result));
+            Assert.Equal(Return.enumOK, Off(() => worker.SynchronVariable(0, out result)));
             Assert.Equal("0004-1/6", result); // ValueCollection.Pack from the first entry
-            for (int i = 2; i <= 55; i++) asker.PrivateAsk(i, "1");
-            int k;
-            Assert.Equal(Return.enumOK, worker.GetMaxKValue(out k));
+            Off(() => Enumerable.Range(2, 54).Select(i => asker.PrivateAsk(i, "1")).ToList());
+            int k = 0;
+            Assert.Equal(Return.enumOK, Off(() => worker.GetMaxKValue(out k)));
             Assert.Equal(10, k); // 55 values: k (k + 1) / 2
 
-            Assert.Equal(Return.enumOK, asker.DeleteObject(nodeId));
+            Assert.Equal(Return.enumOK, Off(() => asker.DeleteObject(nodeId)));
             Assert.DoesNotContain(Data.Items.Cast<ListViewItem>(), i => i.Text == nodeId);
-            Assert.Equal(Return.enumOK, worker.Logout()); // returns without the server's answer
+            Assert.Equal(Return.enumOK, Off(() => worker.Logout())); // returns without the server's answer
             Assert.True(Until(() => Stations.Items.Count == 1));
             Assert.Equal("0001", Stations.Items[0].Text);
         }
@@ -121,7 +130,7 @@ namespace Tests.ParallelOpr
         [Fact]
         public void StopOrAClientsExitAppEndsTheServerAndItsStatusResponder()
         {
-            Assert.Equal(Return.enumOK, new CalClient("127.0.0.1", port).Shutdown()); // ExitApp
+            Assert.Equal(Return.enumOK, Off(() => new CalClient("127.0.0.1", port).Shutdown())); // ExitApp
             Assert.True(Until(() => !Field<Thread>(server, "threadCalDeal").IsAlive && !Field<Thread>(server, "threadLocation").IsAlive));
             Assert.Equal("Run", Field<Button>(server, "btnRun").Text);
             Click(server, "btnRun_Click"); // runs again
@@ -141,7 +150,7 @@ namespace Tests.ParallelOpr
                     byte[] bytes = Encoding.ASCII.GetBytes(frame);
                     tcp.GetStream().Write(bytes, 0, bytes.Length);
                     var reply = new byte[64];
-                    Assert.Equal("020000", Encoding.ASCII.GetString(reply, 0, tcp.GetStream().Read(reply, 0, reply.Length)));
+                    Assert.Equal("020000", Encoding.ASCII.GetString(reply, 0, Off(() => tcp.GetStream().Read(reply, 0, reply.Length))));
                 }
             Assert.Empty(Stations.Items);
         }
@@ -153,11 +162,8 @@ namespace Tests.ParallelOpr
             Assert.Equal(Return.enumOK, CalClient.XUdpData("find", out found));
             Assert.EndsWith(":" + port, found);
             var asker = new CalClient("127.0.0.1", port);
-            asker.Login(CalClient.enumStationType.enumAskClient);
-            asker.PrivateAsk(1, "(1+2)^2/4");
-            asker.Ask("00010002", "1-1/2");
-            asker.Ask("00010003", "1/0");
-            asker.Ask("00010004", "2^(1/2)");
+            Off(() => new[] { asker.Login(CalClient.enumStationType.enumAskClient), asker.PrivateAsk(1, "(1+2)^2/4"),
+                asker.Ask("00010002", "1-1/2"), asker.Ask("00010003", "1/0"), asker.Ask("00010004", "2^(1/2)") });
 
             var client = new frmOprClient();
             client.Show();
@@ -168,8 +174,8 @@ namespace Tests.ParallelOpr
             Assert.True(Until(() => log.Items.Cast<string>().Count(l => l.StartsWith("0001000")) == 4));
             Assert.Equal(new[] { 3, 3, 2, 2 }, Data.Items.Cast<ListViewItem>().Select(i => i.ImageIndex)); // the failed two stay expressions
             Assert.Contains(log.Items.Cast<string>(), l => l.StartsWith("00010003: 1/0: "));
-            string result;
-            asker.QueryResult("00010002", out result);
+            string result = null;
+            Off(() => asker.QueryResult("00010002", out result));
             Assert.Equal("1/2", result);
             Click(client, "btnRun_Click");
             Assert.True(Until(() => Stations.Items.Count == 1)); // logged out
@@ -180,16 +186,19 @@ namespace Tests.ParallelOpr
         [Fact]
         public void TesterSendsTheTypedFrameAndShowsTheReply()
         {
-            var tester = new frmTest();
-            tester.Show();
-            Field<TextBox>(tester, "textServer").Text = "127.0.0.1";
-            Field<TextBox>(tester, "textPort").Text = port.ToString();
-            Field<ComboBox>(tester, "cmbCommand").SelectedIndex = 0; // "00-注册", login
-            Field<TextBox>(tester, "textHead").Text = "0003";
-            Field<TextBox>(tester, "textExpress").Text = "1pc";
-            Click(tester, "btnExec_Click");
-            Assert.Equal("0000040001", Field<TextBox>(tester, "textResult").Text);
-            tester.Close();
+            Assert.Equal("0000040001", Off(() => // the tester is its own program, on its own thread here
+            {
+                using (var tester = new frmTest())
+                {
+                    Field<TextBox>(tester, "textServer").Text = "127.0.0.1";
+                    Field<TextBox>(tester, "textPort").Text = port.ToString();
+                    Field<ComboBox>(tester, "cmbCommand").SelectedIndex = 0; // "00-注册", login
+                    Field<TextBox>(tester, "textHead").Text = "0003";
+                    Field<TextBox>(tester, "textExpress").Text = "1pc";
+                    Click(tester, "btnExec_Click");
+                    return Field<TextBox>(tester, "textResult").Text;
+                }
+            }));
         }
     }
 }
