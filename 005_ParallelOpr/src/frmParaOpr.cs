@@ -293,6 +293,10 @@ namespace ParallelOpr {
         }
         // 得到操作时的事件
         public void CodePos(int nPos) {
+            if(InvokeRequired) {    // 监听线程来的事件交给窗体线程处理
+                Invoke(new CalSrv.CodePosCallBack(CodePos), nPos);
+                return;
+            }
 			lTrackNumber=lTrackNumber*10+nPos;
 			lTrackNumber%=10000000000000000;
 			if(chkCodePos.Checked==true) {
