@@ -5,6 +5,7 @@ namespace ParallelOpr {
 	using System.Windows.Forms;
     using System.Net.Sockets;
     using System.Text;
+    using DaldaVex.Parallel;
 
     public class frmTest : System.Windows.Forms.Form {
         private TcpClient           client;
@@ -270,7 +271,14 @@ namespace ParallelOpr {
                 client.Close();
             }
         }
+        // 找服务器: 服务器以 "地址:端口" 应答
         private void btnGetIP_Click(object sender, System.EventArgs e) {
+            string strServers;
+            if(CalClient.XUdpData("find", out strServers)==ParallelData.enumReturn.enumOK) {
+                string[] strAddr=strServers.Split(';')[0].Split(':');
+                textServer.Text=strAddr[0];
+                textPort.Text=strAddr[1];
+            }
         }
     }
 }
