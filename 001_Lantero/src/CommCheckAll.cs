@@ -55,7 +55,7 @@ public class CommCheckAll:Page
             if( ((objItem.chkItem+",").IndexOf(",email,")>=0)
                 && !string.IsNullOrEmpty(objItem.chkValue) )
             {
-                objRegex = new Regex(@"^[_A-Za-z0-9]+@([_A-Za-z0-9]+\.)+[A-Za-z0-9]{2,3}$" );
+                objRegex = new Regex(@"^[_A-Za-z0-9.\-]+@([_A-Za-z0-9\-]+\.)+[A-Za-z0-9]{2,}$" );
                 if( !(objRegex.IsMatch( objItem.chkValue )) )
                 {
                     setErrJsMsg(objItem.chkObjName + "格式错误。",objFristName + objItem.name) ;

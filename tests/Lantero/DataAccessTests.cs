@@ -49,6 +49,11 @@ namespace Tests.Lantero
             var prams = new[] { new SqlParameter("tblName", "tb_houseinfo"), new SqlParameter("fldName", "rowid"), new SqlParameter("PageSize", 2),
                 new SqlParameter("PageIndex", 2), new SqlParameter("OrderType", 1), new SqlParameter("strWhere", "V_shopid='da-database'"), new SqlParameter("rowName", "title") };
             Assert.Equal("h2", db.RunProc("GetRecordFromPage", prams));
+            SqlDataReader reader = null;
+            db.RunProc("GetRecordFromPage", prams.Select(p => new SqlParameter(p.ParameterName, p.Value)).ToArray(), ref reader);
+            using (reader)
+                Assert.True(reader.Read() && reader.GetString(0) == "h2");
+            Assert.IsType<SqlException>(Assert.Throws<System.Exception>(() => db.RunProc("delete from no_such_table")).InnerException);
         }
 
         [Fact]
@@ -105,9 +110,11 @@ namespace Tests.Lantero
         {
             NorneLio.ToolsPropertyVO.ErrorInfo = "";
             Db.Request();
-            var bad = new SQLProfile { TABLE_NAME = "no_such_table", COLUMNS_AND_VALUE = new Dictionary<string, string> { { "a", "1" } } };
-            new DBAction().InsertData(ref bad);
+            var bad = new SQLProfile { TABLE_NAME = "no_such_table", SQL_WHERE_FILTER = "a=1", COLUMNS_AND_VALUE = new Dictionary<string, string> { { "a", "1" } } };
+            Assert.Throws<SqlException>(() => new DBAction().InsertData(ref bad)); // the caller is told
             Assert.Contains("no_such_table", NorneLio.ToolsPropertyVO.ErrorInfo);
+            Assert.Throws<SqlException>(() => new DBAction().UpData(ref bad));
+            Assert.Throws<SqlException>(() => new DBAction().DelData(ref bad));
 
             NorneLio.ToolsPropertyVO.ErrorInfo = "";
             var get = new DataActionProfile { TABLE_NAME = "no_such_table", LIST_COLUMNS = { "a" } };
@@ -130,6 +137,8 @@ namespace Tests.Lantero
             Assert.Equal(new ArrayList { 3L, 2L }, sc.QueryData(repeater, vo));
             Assert.Equal(new ArrayList { 3L, 2L }, sc.QueryDataAjax(repeater, vo));
 
+            using (SqlDataReader r = sc.GetData(vo)) // no order column: by ROWID, as the paging
+                Assert.True(r.Read() && r.GetString(1) == "c");
             vo.OrderColname = "title";
             using (SqlDataReader r = sc.GetData(vo))
                 Assert.True(r.Read() && r.GetString(1) == "c");
@@ -140,6 +149,11 @@ namespace Tests.Lantero
 
             sc.DelDate(new SQLVO { TableName = "tb_houseinfo", SQLWhere = "V_shopid='da-sqlcommon'" });
             Assert.Equal(0, Db.Scalar("select count(*) from tb_houseinfo where V_shopid=@p0", shop));
+            System.IO.StringWriter output = Db.Request();
+            Assert.Throws<SqlException>(() => sc.InsertData(new ArrayList { new ListItem("no_column", shop) }, "tb_houseinfo"));
+            System.Web.HttpContext.Current.Response.Flush();
+            Assert.StartsWith("<center>", output.ToString());
+            Assert.DoesNotContain("no_column", output.ToString()); // the error's details stay off the page
 
             sc.UpDataProc(new SQLVO { TableName = "ReordViewer", Colname = new ArrayList { new ListItem("ip", shop), new ListItem("url", "u"), new ListItem("referUrl", ""), new ListItem("flag", "0") } });
             Assert.Equal(1, Db.Scalar("select count(*) from sysviewer where ip=@p0", shop));
@@ -180,14 +194,17 @@ namespace Tests.Lantero
             Db.Scalar("delete from sysmenu where title like @p0", t + "%");
             Db.Scalar("insert into sysmenu(preid,menulevel,title) values(0,0,@p0)", t + "a");
             int a = (int)Db.Scalar("select rowid from sysmenu where title=@p0", t + "a");
-            Db.Scalar("insert into sysmenu(preid,menulevel,title) values(0,0,@p0),(@p1,1,@p2)", t + "b", a, t + "c");
+            Db.Scalar("insert into sysmenu(preid,menulevel,title) values(0,0,@p0),(@p1,1,@p2),(0,0,@p3)", t + "b", a, t + "c", t + "<i>'d'");
             var tree = new TreeMenu { TreeSQL = "select * from sysmenu where preid=0 and title like 'treetest%' order by rowid", TreeTableName = "sysmenu",
                 TreePreID = "rowid", TreePreIDValue = "preid", TreeTitle = "title", TreeLevel = "menulevel", margin_left = "10" };
             string html = tree.CreateTree();
             Assert.Contains($"plus.gif' style='border:none'/><img src='/images/folder.gif' style='border:none'/> {t}a</a>({a})", html);
             Assert.Contains("point.jpg' style='width:10px", html);
             Assert.DoesNotContain(t + "c", html);
-            Assert.Contains($"SelectedMenu('{a}','{t}a')", tree.CreateTreeNoManage());
+            Assert.Contains($" {t}&lt;i&gt;&#39;d&#39;</a>", html);
+            string noManage = tree.CreateTreeNoManage();
+            Assert.Contains($"SelectedMenu('{a}','{t}a')", noManage);
+            Assert.Contains($"','{t}\\u003ci\\u003e\\u0027d\\u0027')\" title='点击标题确认选中'>{t}&lt;i&gt;&#39;d&#39;</a>", noManage);
         }
 
         [Fact]

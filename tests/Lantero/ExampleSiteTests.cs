@@ -26,6 +26,7 @@ namespace Tests.Lantero
             string good = Check("Li", "20", "010-1234567", "li@mail.cn");
             Assert.Contains("window.location.href=\"List.aspx\";", good);
             Assert.DoesNotContain("alert(", good);
+            Assert.DoesNotContain("alert(", Check("Li", "20", "", "li.lei@my-mail.info"));
             Assert.Contains("['age','年龄',',null,num','']", good); // createClientCheckObjectArray
 
             string empty = Check("", "20");
@@ -57,13 +58,13 @@ namespace Tests.Lantero
                 Assert.Matches("^[0-9A-Z]{5}$", new StreamReader(response.GetResponseStream()).ReadToEnd().Trim());
         }
 
-        private static string Upload(string page, string field, string contentType)
+        private static string Upload(string page, string field, string contentType, string fileName = "photo.jpg")
         {
             string boundary = "----" + Guid.NewGuid().ToString("N");
             var body = new MemoryStream();
             void Text(string s) { byte[] b = Encoding.UTF8.GetBytes(s); body.Write(b, 0, b.Length); }
             Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"__EVENTTARGET\"\r\n\r\n\r\n"); // a postback
-            Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"{field}\"; filename=\"photo.jpg\"\r\nContent-Type: {contentType}\r\n\r\n");
+            Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"{field}\"; filename=\"{fileName}\"\r\nContent-Type: {contentType}\r\n\r\n");
             using (var image = new Bitmap(80, 60))
             {
                 using (var g = Graphics.FromImage(image)) g.Clear(Color.Orange);
@@ -78,24 +79,25 @@ namespace Tests.Lantero
         }
 
         [Theory]
-        [InlineData("Upload.aspx", "fu", "house")]          // UpImg with a FileUpload control
-        [InlineData("Upload.aspx?crop=1", "file", "News")] // UpImgPostFiles with a posted file
-        public void UploadStoresAWatermarkedPictureAndAThumbnail(string page, string field, string folder)
+        [InlineData("Upload.aspx", "fu", "house", "image/pjpeg", ".jpg")]   // UpImg with a FileUpload control
+        [InlineData("Upload.aspx?crop=1", "file", "News", "image/jpeg", ".jpeg")] // UpImgPostFiles with a posted file
+        public void UploadStoresAWatermarkedPictureAndAThumbnail(string page, string field, string folder, string contentType, string extension)
         {
-            string[] names = Upload(page, field, "image/pjpeg").Split(',');
+            string[] names = Upload(page, field, contentType, "photo" + extension).Split(',');
             Assert.Equal(2, names.Length);
             try
             {
                 using (var picture = new Bitmap(Path.Combine(ImageDir, folder, names[0])))
                     Assert.Equal(80, picture.Width);
-                Assert.EndsWith("_sml.jpg", names[1]);
+                Assert.Equal(0xFF, File.ReadAllBytes(Path.Combine(ImageDir, folder, names[0]))[0]); // JPEG, not GIF
+                Assert.EndsWith("_sml" + extension, names[1]);
                 Assert.True(File.Exists(Path.Combine(ImageDir, folder, names[1])));
             }
             finally
             {
                 foreach (string name in names) File.Delete(Path.Combine(ImageDir, folder, name));
             }
-            Assert.Equal("", Upload(page, field, "image/jpeg")); // a refused type
+            Assert.Equal("", Upload(page, field, "image")); // a refused type
         }
 
         [Fact]

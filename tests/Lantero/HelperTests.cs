@@ -43,6 +43,8 @@ namespace Tests.Lantero
             Assert.Equal("d", CommonTool.IsNull(null, "d"));
             Assert.Equal("x", CommonTool.IsNull("x", "d"));
             Assert.Equal(3, CommonTool.IsNull(null, 3));
+            Assert.Equal(7, CommonTool.IsNull("7", 3)); // not only a boxed int
+            Assert.Equal("0.00", new FormatMoney().Format(null));
             string secret = CommonTool.Cryptor("k1234567", "v1234567", "秘密");
             Assert.NotEqual("秘密", secret);
             Assert.Equal("秘密", CommonTool.Dcryptor("k1234567", "v1234567", secret));

@@ -388,10 +388,11 @@ namespace NorneLio
 
                 //读取原始图片格式
                 FileInfo fi = new FileInfo(ModifyImagePath);
-                // Defaults to GIF, so ".jpeg" is also saved as GIF.
+                // Defaults to GIF for an extension not listed.
                 System.Drawing.Imaging.ImageFormat imgfmt = ImageFormat.Gif;
                 switch (fi.Extension.ToLower())
                 {
+                    case ".jpeg":
                     case ".jpg":
                         imgfmt = ImageFormat.Jpeg;
                         break;
@@ -478,6 +479,7 @@ namespace NorneLio
         protected void GetPostFilesSmallImg(HttpPostedFile hfp, int newimgW, int newimgH)
         {
             //使用原始bmp对象全图缩放输出到格式为img的thumbnailImg对象
+            hfp.InputStream.Position = 0;
             using (System.Drawing.Image bmpx = System.Drawing.Image.FromStream(hfp.InputStream))
             {
                 //取得原始bmpx图片的宽高
@@ -526,6 +528,7 @@ namespace NorneLio
         /// </summary>
         protected void GetSmallImg()
         {
+            fileupload.PostedFile.InputStream.Position = 0;
             using (System.Drawing.Image bmpx = System.Drawing.Image.FromStream(fileupload.PostedFile.InputStream))
             {
                 //取得原始bmpx图片的宽高
@@ -576,9 +579,7 @@ namespace NorneLio
             if (fup.HasFile)
             {
                 string ssctype = fup.PostedFile.ContentType;
-                // This substring test also accepts an empty content type or any fragment of the
-                // list, e.g. "image". Standard "image/jpeg" and "image/png" are not in the list.
-                if ("image/pjpeg@image/gif@image/bmp@image/x-png".IndexOf(ssctype) == -1) return itemvalue;
+                if ("@image/pjpeg@image/jpeg@image/gif@image/bmp@image/x-png@image/png@".IndexOf("@" + ssctype + "@") == -1) return itemvalue;
                 if (fup.PostedFile.ContentLength == 0) return itemvalue;
 
                 //获取图片流  
@@ -643,7 +644,7 @@ namespace NorneLio
             string ssctype = fup.ContentType;
             // Same content type test as UpImg. Here a missing file is caught only by the length
             // check.
-            if ("image/pjpeg@image/gif@image/bmp@image/x-png".IndexOf(ssctype) == -1) return itemvalue;
+            if ("@image/pjpeg@image/jpeg@image/gif@image/bmp@image/x-png@image/png@".IndexOf("@" + ssctype + "@") == -1) return itemvalue;
             if (fup.ContentLength == 0) return itemvalue;
 
             //获取图片流  

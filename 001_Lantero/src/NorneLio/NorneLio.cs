@@ -441,9 +441,8 @@ namespace NorneLio
             string surl = "";
             string sreferurl = "";
 
-            // When a proxy header is present, the forwarded-for value is used as the address. If
-            // HTTP_VIA is set without HTTP_X_FORWARDED_FOR, this throws a NullReferenceException.
-            if (HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null)
+            // When a proxy header with a forwarded-for value is present, that value is used as the address.
+            if (HttpContext.Current.Request.ServerVariables["HTTP_VIA"] != null && HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null)
             {
                 sip = HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"].ToString();
             }

@@ -35,7 +35,7 @@ namespace Lantero.Common.FilterString
             {
                 return val;
             }
-            return (int)obj;
+            return Convert.ToInt32(obj);
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace Lantero.Common.FilterString
 
         public string Format(string GetMoney)
         {
+            GetMoney = GetMoney ?? "";
             int Index = GetMoney.IndexOf(".");
 
             if (Index < 0)

@@ -246,6 +246,7 @@ namespace Lantero.DBAccess.SQLServerDAL
                 ToolsPropertyVO.ErrorInfo = e.ToString();
                 LogWirter.WebErrEvent();
                 objDb.Dispose(conn);
+                throw;
             }
         }
 
@@ -271,6 +272,7 @@ namespace Lantero.DBAccess.SQLServerDAL
                 ToolsPropertyVO.ErrorInfo = e.ToString();
                 LogWirter.WebErrEvent();
                 objDb.Dispose(conn);
+                throw;
             }
         }
 
@@ -311,6 +313,7 @@ namespace Lantero.DBAccess.SQLServerDAL
                 ToolsPropertyVO.ErrorInfo = e.ToString();
                 LogWirter.WebErrEvent();
                 objDb.Dispose(conn);
+                throw;
             }
         }
 

@@ -135,13 +135,13 @@ namespace Lantero.Common.DBAccess.Common
 
                 if(svo.OrderColname!=null)
                 {
-                    command.CommandText=command.CommandText+ " order by " + svo.OrderColname;
+                    command.CommandText=command.CommandText+ " order by " + (svo.OrderColname=="" ? svo.ROWID : svo.OrderColname);
                 }
                 if(svo.OrderBy==1)
                 {
                     command.CommandText=command.CommandText+" Desc";
                 }
-                _sdr=command.ExecuteReader();
+                _sdr=command.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
             }
             catch(Exception)
             {
@@ -232,7 +232,7 @@ namespace Lantero.Common.DBAccess.Common
             }
             catch(SqlException err)
             {
-                HttpContext.Current.Response.Write(err.ToString());
+                HttpContext.Current.Response.Write("<center>数据查询失败!</center>");
                 throw;
             }
             return al;
@@ -273,7 +273,7 @@ namespace Lantero.Common.DBAccess.Common
             }
             catch(Exception e)
             {
-                HttpContext.Current.Response.Write(e.ToString());
+                HttpContext.Current.Response.Write("<center>数据添加失败!</center>");
                 throw;
             }
 
@@ -297,7 +297,7 @@ namespace Lantero.Common.DBAccess.Common
             }
             catch(Exception e)
             {
-                HttpContext.Current.Response.Write(e.ToString());
+                HttpContext.Current.Response.Write("<center>数据删除失败!</center>");
                 throw;
             }
         }
@@ -334,7 +334,7 @@ namespace Lantero.Common.DBAccess.Common
             }
             catch(Exception e)
             {
-                HttpContext.Current.Response.Write(e.ToString());
+                HttpContext.Current.Response.Write("<center>数据更新失败!</center>");
                 throw;
             }
             return "<center>数据更新成功!</center>";
@@ -367,7 +367,7 @@ namespace Lantero.Common.DBAccess.Common
             }
             catch(Exception e)
             {
-                HttpContext.Current.Response.Write(e.ToString());
+                HttpContext.Current.Response.Write("<center>数据更新失败!</center>");
                 throw;
             }
              return "<center>数据更新成功!</center>";

@@ -72,9 +72,10 @@ namespace Lantero.Common.DBAccess.DB
             {
                 Cmd.ExecuteNonQuery();
             }
-            catch
+            catch (Exception e)
             {
-                throw new Exception(SQL);
+                Dispose(Conn);
+                throw new Exception(SQL, e);
             }
             Dispose(Conn);
         }
@@ -89,9 +90,10 @@ namespace Lantero.Common.DBAccess.DB
             {
                 return Cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
-            catch
+            catch (Exception e)
             {
-                throw new Exception(SQL);
+                Dispose(Conn);
+                throw new Exception(SQL, e);
             }
         }
 
@@ -146,7 +148,7 @@ namespace Lantero.Common.DBAccess.DB
         {
             SqlConnection Conn = new SqlConnection(ConnStr);
             Conn.Open();
-            SqlDataAdapter da = CreateDa(SQL);
+            SqlDataAdapter da = new SqlDataAdapter(SQL, Conn);
             try
             {
                 da.Fill(Ds, tablename);
@@ -165,7 +167,7 @@ namespace Lantero.Common.DBAccess.DB
         {
             SqlConnection Conn = new SqlConnection(ConnStr);
             Conn.Open();
-            SqlDataAdapter da = CreateDa(SQL);
+            SqlDataAdapter da = new SqlDataAdapter(SQL, Conn);
             try
             {
                 da.Fill(Ds, StartIndex, PageSize, tablename);
@@ -221,9 +223,10 @@ namespace Lantero.Common.DBAccess.DB
                     Dr.Close();
                 }
             }
-            catch
+            catch (Exception e)
             {
-                throw new Exception(SQL);
+                Dispose(Conn);
+                throw new Exception(SQL, e);
             }
             Dispose(Conn);
             return result;
@@ -247,9 +250,10 @@ namespace Lantero.Common.DBAccess.DB
             {
                 Dr = Cmd.ExecuteReader();
             }
-            catch
+            catch (Exception e)
             {
-                throw new Exception(SQL);
+                Dispose(Conn);
+                throw new Exception(SQL, e);
             }
             if (Dr.Read())
             {
@@ -320,7 +324,7 @@ namespace Lantero.Common.DBAccess.DB
         /// </summary>
         /// <param name="procName">存储过程名称</param>
         /// <param name="prams">这个存储过程的参数</param>
-        public void RunProc(string procName, SqlParameter[] prams, SqlDataReader Dr)
+        public void RunProc(string procName, SqlParameter[] prams, ref SqlDataReader Dr)
         {
             SqlCommand Cmd = CreateCmd(procName, prams, Dr);
             Dr = Cmd.ExecuteReader(CommandBehavior.CloseConnection);
@@ -339,10 +343,13 @@ namespace Lantero.Common.DBAccess.DB
             Dr = Cmd.ExecuteReader(CommandBehavior.CloseConnection);
             if (Dr.Read())
             {
-                return Dr.GetValue(0).ToString();
+                string result = Dr.GetValue(0).ToString();
+                Dr.Close();
+                return result;
             }
             else
             {
+                Dr.Close();
                 return "";
             }
         }
@@ -367,6 +374,7 @@ namespace Lantero.Common.DBAccess.DB
             {
                 throw e;
             }
+            Dispose(Cmd.Connection);
             return Ds;
         }
 
