@@ -104,6 +104,7 @@ namespace MvcUpdate
                     }
                     else
                     {
+                        fi.Refresh();
                         if (fi.Exists)
                         {
                             fi.Delete();
@@ -455,6 +456,7 @@ namespace MvcUpdate
                 }
                 catch (Exception exp)
                 {
+                    conn.Close();
                     strValue = exp.Message;
                     return false;
                 }
@@ -554,10 +556,12 @@ namespace MvcUpdate
                 string strConn = GetConnectionString();
                 if (strConn.Length > 0)
                 {
-                    SqlConnection conn = new SqlConnection(strConn);
-                    conn.Open();
-                    strError = string.Empty;
-                    return conn.State == ConnectionState.Open;
+                    using (SqlConnection conn = new SqlConnection(strConn))
+                    {
+                        conn.Open();
+                        strError = string.Empty;
+                        return conn.State == ConnectionState.Open;
+                    }
                 }
                 else
                 {
@@ -590,10 +594,12 @@ namespace MvcUpdate
                 string strConn = GetConnectionString(strDB);
                 if (strConn.Length > 0)
                 {
-                    SqlConnection conn = new SqlConnection(strConn);
-                    conn.Open();
-                    strError = string.Empty;
-                    return conn.State == ConnectionState.Open;
+                    using (SqlConnection conn = new SqlConnection(strConn))
+                    {
+                        conn.Open();
+                        strError = string.Empty;
+                        return conn.State == ConnectionState.Open;
+                    }
                 }
                 else
                 {

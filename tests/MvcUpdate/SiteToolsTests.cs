@@ -44,6 +44,8 @@ namespace Tests.MvcUpdate
                 var image = new Bitmap(new MemoryStream(Body(response)));
                 Assert.Equal(page, DecodeQR(image));
             }
+            using (var response = Request("UUTools/QRCode"))
+                Assert.Empty(Body(response)); // no referring page
         }
 
         [Fact]
@@ -52,7 +54,7 @@ namespace Tests.MvcUpdate
             using (var response = Request("UUTools/CheckCode"))
             {
                 Assert.Equal("image/Gif", response.ContentType);
-                Assert.Matches("^[0-9A-Z]{5}$", response.Cookies["CheckCode"].Value);
+                Assert.Null(response.Cookies["CheckCode"]); // the answer stays in the session
                 Assert.Equal(63, new Bitmap(new MemoryStream(Body(response))).Width); // 5 characters * 12.5
             }
         }
@@ -68,6 +70,8 @@ namespace Tests.MvcUpdate
                 Assert.Equal("image/jpg", response.ContentType);
                 Assert.Equal(60, new Bitmap(new MemoryStream(Body(response))).Width);
             }
+            using (var response = Request("UUTools/ShowPhoto2?photo=/Web.config"))
+                Assert.Empty(Body(response));
             using (var response = Request("UUTools/ShowPhoto?photo=/Web.config"))
                 Assert.Contains("不支持的文件：/Web.config", new StreamReader(response.GetResponseStream()).ReadToEnd());
         }

@@ -69,6 +69,7 @@ namespace Tests.MvcUpdate
         {
             Assert.Equal("1+2.5+3=6.50", Text(Post("UUTools/NumAdd", "input", Typed("a1 b2.5 <c>3</c>"))));
             Assert.Equal("文本中没找到数字！", Text(Post("UUTools/NumAdd", "input", Typed(""))));
+            Assert.Equal("1.2+3=4.20", Text(Post("UUTools/NumAdd", "input", Typed("v1.2.3 end."))));
             string dots = Text(Post("UUTools/Dot24", "input", Typed("1\r\n2\r\n3\r\n4\r\n5")));
             Assert.Contains("4*3*2*1\t=24", dots);
             Assert.EndsWith("5\r\n", dots);

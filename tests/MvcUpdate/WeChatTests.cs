@@ -57,7 +57,7 @@ namespace Tests.MvcUpdate
             XmlDocument tasks = Click("TASK0105");
             Assert.Equal("6", tasks.SelectSingleNode("/xml/ArticleCount").InnerText);
             Assert.Equal(new[] { "任务执行概况", "需求分析(进行中)", "设计(待办)", "编码(待办)", "测试(待办)", "部署(待办)" }, Titles(tasks));
-            Assert.Equal(new[] { "任务执行概况", "验收(待办)", "维护(待办)" }, Titles(Click("TASK0610")));
+            Assert.Equal(new[] { "任务执行概况", "培训(待办)", "验收(待办)", "维护(待办)" }, Titles(Click("TASK0610"))); // from the sixth
             Assert.Equal(new[] { "任务执行概况" }, Titles(Click("TASK1115")));
             Assert.Equal(new[] { "任务执行概况" }, Titles(Click("TASK0105", "oUser02"))); // no pending tasks
             Assert.Equal(new[] { "项目管理平台", "用户绑定" }, Titles(Click("SYSBIND")));
@@ -81,9 +81,10 @@ namespace Tests.MvcUpdate
             Assert.Equal(1, api.GetIDList(next, out list, out next));
             Assert.Equal(new[] { "oUser03" }, list);
 
-            string text = "hello " + Db.Unique();
+            string text = "hello \"q\" \\\r\n" + Db.Unique();
             Assert.Equal(0, api.SendText(text, "oUser01,oUser03"));
             Assert.Equal(40003, api.SendText(text, "stranger"));
+            Assert.Equal(40001, new WexinSendBase("no-such-token").SendText(text, "oUser01")); // "errmsg" with a comma
             string image = Path.GetTempFileName();
             File.WriteAllBytes(image, new byte[] { 1, 2, 3, 250 });
             string mediaId;
@@ -95,7 +96,7 @@ namespace Tests.MvcUpdate
             {
                 Assert.Equal(new byte[] { 1, 2, 3, 250 }, web.DownloadData(url)); // kept as sent
                 string sent = Encoding.UTF8.GetString(web.DownloadData("http://127.0.0.1:8092/standin/sent"));
-                Assert.Contains(text, sent);
+                Assert.Contains(new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(text), sent);
                 Assert.Contains(mediaId, sent);
             }
             File.Delete(image);

@@ -227,7 +227,7 @@ namespace MvcUpdate.Controllers
         {
             string strInput = HttpUtility.UrlDecode(GetStringParam("input"));
 
-            string regular = @"[\d.]+";
+            string regular = @"\d+(\.\d+)?";
             Regex reg = new Regex(regular);
 
             MatchCollection matches = reg.Matches(strInput);
@@ -455,6 +455,8 @@ namespace MvcUpdate.Controllers
         [HttpGet]
         public ActionResult QRCode()
         {
+            if (Request.UrlReferrer == null)
+                return null;
             string strPath = Request.UrlReferrer.ToString();
             CreateQRCodeImage(strPath, "/Images/galnevik_log.jpg");
             return null;
@@ -473,7 +475,7 @@ namespace MvcUpdate.Controllers
         {
             string strPath = Server.MapPath(GetStringParam("photo"));
             FileInfo f = new FileInfo(strPath);
-            if (f.Exists)
+            if (f.Exists && Array.IndexOf(new[] { ".gif", ".jpg", ".png", ".bmp", ".ico" }, f.Extension.ToLower()) >= 0)
             {
                 FileStream fs = new FileStream(f.FullName, FileMode.Open);
                 byte[] bytes = new byte[fs.Length];
@@ -624,7 +626,7 @@ namespace MvcUpdate.Controllers
                     code = (char)('A' + (char)(number % 26));
                 checkCode += code.ToString();
             }
-            Response.Cookies.Add(new HttpCookie("CheckCode", checkCode));
+            Session["CheckCode"] = checkCode;
             return checkCode;
         }
         
@@ -891,7 +893,10 @@ namespace MvcUpdate.Controllers
                 }
             }
             else
+            {
+                nLength = 1;
                 return string.Empty;
+            }
 
             if (nLength > 0)
                 return out_str;

@@ -110,13 +110,19 @@ namespace MvcUpdate.Models
 
             // The logo is resized only when it is not already exactly nLogoSize square.
             if (img.Height != nLogoSize || img.Width != nLogoSize)
-                img = KiResizeImage(img, nLogoSize, nLogoSize, 0);
+            {
+                System.Drawing.Image imgLogo = img;
+                img = KiResizeImage(imgLogo, nLogoSize, nLogoSize, 0);
+                imgLogo.Dispose();
+            }
 
             Graphics g = System.Drawing.Graphics.FromImage(imgBack);
             g.DrawImage(imgBack, 0, 0, imgBack.Width, imgBack.Height);
 
             // Both offsets use Width, so the logo is centred only when the background is square.
             g.DrawImage(img, imgBack.Width / 2 - img.Width / 2, imgBack.Width / 2 - img.Width / 2, img.Width, img.Height);
+            g.Dispose();
+            img.Dispose();
 
             System.GC.Collect();
             return imgBack;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Web;
 using System.Configuration;
+using System.Web.Configuration;
 
 namespace MvcUpdate.Models
 {
@@ -15,10 +16,12 @@ namespace MvcUpdate.Models
             set
             {
                 strServer = value;
-                if(ConfigurationManager.AppSettings["Server"] != null) 
-                    ConfigurationManager.AppSettings["Server"] = value; 
+                Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
+                if(config.AppSettings.Settings["Server"] != null) 
+                    config.AppSettings.Settings["Server"].Value = value; 
                 else
-                    ConfigurationManager.AppSettings.Add("Server", value);
+                    config.AppSettings.Settings.Add("Server", value);
+                config.Save();
             }
         }
         public string DB
@@ -30,10 +33,13 @@ namespace MvcUpdate.Models
             set
             {
                 strDB = value;
-                if (ConfigurationManager.AppSettings["DB"] != null) 
-                    ConfigurationManager.AppSettings["DB"] = value;
+                strConnecionString = ConfigurationManager.ConnectionStrings[strDB] != null ? ConfigurationManager.ConnectionStrings[strDB].ConnectionString : string.Empty;
+                Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
+                if (config.AppSettings.Settings["DB"] != null) 
+                    config.AppSettings.Settings["DB"].Value = value;
                 else
-                    ConfigurationManager.AppSettings.Add("DB", value);
+                    config.AppSettings.Settings.Add("DB", value);
+                config.Save();
             }
         }
         

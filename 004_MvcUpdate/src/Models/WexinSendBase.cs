@@ -173,9 +173,9 @@ namespace MvcUpdate.Models
             bool isSplitOpenId = strOpenId.IndexOf(',') > 0;
             string strPostField=string.Empty;
             if(isSplitOpenId)
-                strPostField = strPost.Replace("\"{0}\"",string.Format("[\"{0}\"]",strOpenId.Replace(",","\",\""))).Replace("{1}",strContent);
+                strPostField = strPost.Replace("\"{0}\"",string.Format("[\"{0}\"]",strOpenId.Replace(",","\",\""))).Replace("{1}",HttpUtility.JavaScriptStringEncode(strContent));
             else
-                strPostField = strPost.Replace("{0}", strOpenId).Replace("{1}", strContent);
+                strPostField = strPost.Replace("{0}", strOpenId).Replace("{1}", HttpUtility.JavaScriptStringEncode(strContent));
             byte[] btFPost = System.Text.Encoding.UTF8.GetBytes(strPostField);
             req.ContentLength = btFPost.Length;
             Stream newStream = req.GetRequestStream();
@@ -382,6 +382,8 @@ namespace MvcUpdate.Models
             StreamReader sr = new StreamReader(instream, System.Text.Encoding.UTF8);
             //返回结果网页（html）代码 
             string content = sr.ReadToEnd();
+            sr.Close();
+            response.Close();
             return content;
         }
         
@@ -452,10 +454,10 @@ namespace MvcUpdate.Models
                 {
                     list.Add(new ParameterItem(arrItem[0], arrItem[1]));
                 }
-                else
+                else if (arrItem.Length > 2)
                 {
-                    // A fragment with no ':' gives fewer than two items, and then arrItem[1]
-                    // throws; callers get an exception rather than an empty list for such input.
+                    // A fragment with no ':', such as the part of a value after its comma, gives
+                    // fewer than two items and is left out.
                     string strValue = arrItem[1];
                     for (int i = 2; i < arrItem.Length;i++ )
                     {

@@ -162,10 +162,10 @@ namespace MvcUpdate.Models
                             int iIndex = 0;
                             foreach (TaskItem item in result.data)
                             {
-                                // Items at index 0 through 5 are skipped, so the first task listed
-                                // is the seventh. With 9 pending tasks, items 6, 7 and 8 are shown
-                                // and the count is 4.
-                                if (iIndex > 5)                                
+                                // Items at index 0 through 4 are the first menu's, so the first task
+                                // listed is the sixth. With 8 pending tasks, items 5, 6 and 7 are
+                                // shown and the count is 4.
+                                if (iIndex > 4)                                
                                 {
                                     taskData.AppendFormat(ReplyType.Message_News_Item,
                                     string.Format("{0}({1})", item.NAME, item.STATUSNAME),
