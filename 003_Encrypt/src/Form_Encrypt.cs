@@ -390,9 +390,9 @@ namespace Encrypt
             }
             catch (Exception e2)
             {
-                // Any failure, including a bad path or an out-of-range progress value, is only
-                // written to console output. In a Windows Forms run the user gets no message.
-                Console.WriteLine(e2.Message);
+                // Any failure, including a bad path or an out-of-range progress value, is shown to
+                // the user.
+                MessageBox.Show(e2.Message);
             }
         }
         /// <summary>
@@ -419,7 +419,7 @@ namespace Encrypt
             keyChild = Registry.ClassesRoot.OpenSubKey(strType);
             string strChild = strType;
             strChild += "\\shell";
-            keyChild = Registry.ClassesRoot.OpenSubKey(strChild ,true);
+            keyChild = Registry.ClassesRoot.OpenSubKey(strChild);
             // The default value of "shell" names the default verb. When it is absent or empty, the
             // "open" verb is used. A default of "edit" gives "<ProgID>\shell\edit\command".
             if (keyChild == null || keyChild.GetValue("", "").ToString().Length == 0)
@@ -432,7 +432,7 @@ namespace Encrypt
                 strChild += keyChild.GetValue("").ToString();
                 strChild += "\\command";
             }
-            keyChild = Registry.ClassesRoot.OpenSubKey(strChild,true);
+            keyChild = Registry.ClassesRoot.OpenSubKey(strChild);
             // A command key without a default value gives "", so the caller only reports success.
             if (keyChild == null || keyChild.GetValue("", "").ToString().Length == 0)
             {
