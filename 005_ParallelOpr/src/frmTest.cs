@@ -253,6 +253,8 @@ namespace ParallelOpr {
         }
         // 执行交互行为
         private void btnExec_Click(object sender, System.EventArgs e) {
+            if(cmbCommand.Text.Length < 2) // no command picked yet
+                return;
             if(InitializeNetwork(textServer.Text, int.Parse(textPort.Text))) {
                 byte[] writeBuffer;
                 string strSend=string.Format("{0}{1}{2}",cmbCommand.Text.Substring(0,2), textHead.Text, textExpress.Text);

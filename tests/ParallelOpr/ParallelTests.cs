@@ -192,6 +192,7 @@ namespace Tests.ParallelOpr
                 {
                     Field<TextBox>(tester, "textServer").Text = "127.0.0.1";
                     Field<TextBox>(tester, "textPort").Text = port.ToString();
+                    Click(tester, "btnExec_Click"); // no command picked yet: nothing is sent
                     Field<ComboBox>(tester, "cmbCommand").SelectedIndex = 0; // "00-注册", login
                     Field<TextBox>(tester, "textHead").Text = "0003";
                     Field<TextBox>(tester, "textExpress").Text = "1pc";
