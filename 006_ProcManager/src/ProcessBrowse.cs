@@ -266,11 +266,14 @@ namespace ProcManager {
                 break;
             case Keys.Delete:   // Kill selected processes
                 // This loop walks backwards because Remove shrinks SelectedItems. Going forwards
-                // would skip every other item. Kill throws for processes that cannot be ended, and
-                // the exception leaves the loop, so the remaining selections stay.
+                // would skip every other item. A process that cannot be ended (a system process,
+                // access denied, already exited) stays in the list, and the loop goes on.
                 for (int a = lvProcList.SelectedItems.Count - 1; a >= 0; a--) {
-                    proc[int.Parse(lvProcList.SelectedItems[a].SubItems[0].Text)].Kill();
-                    lvProcList.SelectedItems[a].Remove();
+                    try {
+                        proc[int.Parse(lvProcList.SelectedItems[a].SubItems[0].Text)].Kill();
+                        lvProcList.SelectedItems[a].Remove();
+                    } catch (Exception) {
+                    }
                 }
                 break;
             }

@@ -125,11 +125,16 @@ namespace Tests.ProcManager
         [Fact]
         public void DeleteKillsTheSelectedProcess()
         {
+            var gone = Process.Start("sleep", "120");
             Key(Keys.F5);
             Row(sleeper.Id).Selected = true;
-            Key(Keys.Delete);
+            Row(gone.Id).Selected = true;
+            gone.Kill();
+            gone.WaitForExit();
+            Key(Keys.Delete); // one that can't be ended stays, and the others still end
             Assert.True(sleeper.WaitForExit(5000));
             Assert.Null(Row(sleeper.Id));
+            Assert.NotNull(Row(gone.Id));
         }
     }
 }
