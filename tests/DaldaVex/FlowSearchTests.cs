@@ -32,6 +32,7 @@ namespace Tests.DaldaVex
             int node2 = flow.GetAbsNodeId(flowId, 2, conn);
             Assert.Equal(2, (int)Db.Scalar("select count(*) from wf_itemright where itemId=@p0", node2));
 
+            Assert.Throws<FormatException>(() => flow.SaveData(flowId, "Member=1|P|10|10|1,2|R|x|20|3", conn)); // rolled back
             Assert.True(flow.SaveData(flowId, "Member=1|P|10|10|1,2|R|60|20|3|2;Map=1|2|True|go", conn, "second"));
             made = flow.MakeData(flowId, conn);
             Assert.Contains("Member=1|P|10|10|1|0,2|R|60|20|3|2;", made);

@@ -101,6 +101,12 @@ namespace Tests.DaldaVex
             Assert.Equal(Table(4)[9].Data, received[9].Data);
             Assert.Equal(4, received.KCount);
             Assert.Equal(Table(5).Cal(10), received.Cal(10));
+
+            var withEmpty = new ValueCollection();
+            foreach (string data in new[] { "1", "", "3" }) withEmpty.Add(withEmpty.Count.ToString(), data);
+            withEmpty.WriteXML(file);
+            values.LoadFromExkFile(file);
+            Assert.Equal(new[] { "1", "", "3" }, new[] { values[0].Data, values[1].Data, values[2].Data }); // an empty entry reads back
             File.Delete(file);
         }
 
@@ -136,6 +142,7 @@ namespace Tests.DaldaVex
             Assert.Equal(27L, p.value);
             Assert.Equal("3*(2+1)^2", p.express); // the ^ operand keeps its brackets
             Assert.Equal(2.5, new PolandData("((5))/(1+1)").valueD);
+            Assert.Throws<SystemException>(() => new PolandData("(1+2)(3+4)").valueD); // not 0
             Assert.Equal("5/(1+1)", new PolandData("((5))/(1+1)").express);
 
             MultiFork tree = "(2*3)^2+1";
@@ -156,6 +163,8 @@ namespace Tests.DaldaVex
             Assert.Equal(new DateTime(2023, 3, 22), leap.SolarDateTime);
             Assert.Equal(new DateTime(2023, 2, 20), new global::DaldaVex.Lunar.DateTime(2023, 2, 1).SolarDateTime);
 
+            newYear.SolarDateTime = new DateTime(2024, 3, 3);
+            Assert.Equal(DayOfWeek.Sunday, newYear.DayOfWeek);
             for (var day = new DateTime(1990, 1, 1); day < new DateTime(2030, 1, 1); day = day.AddDays(17))
                 Assert.Equal(day, new global::DaldaVex.Lunar.DateTime(day).SolarDateTime);
         }
@@ -181,6 +190,23 @@ namespace Tests.DaldaVex
             var zero = new LongVarMulGroup();
             zero.Add(T("a", "b"));
             Assert.Equal("(a*b)", zero.ToString());
+            var negative = -zero;
+            Assert.False(new LongVarMulGroup(negative).Positive); // a copy keeps the sign
+            Assert.True((negative * new LongVarMulGroup()).Zero);
+            var minusAX = -new LongVarExpCollection(T("a", "x"));
+            Assert.True((zero * minusAX).Positive == false && minusAX.ToString() == "-a*x"); // the operand is left as it was
+            var one = new LongVarExpCollection(new LongVarExp("a"));
+            one.RemoveAt(0);
+            one.Mul(new LongVarExp("b"));
+            Assert.Equal("b", one.ToString()); // 1*b
+
+            var sum3 = new LongVarExpCollection(T("a", "x"));
+            sum3.Add(T("a", "y"), false);
+            sum3.Add(T("b", "x"), false);
+            var divisor = new LongVarExpCollection(new LongVarExp("x"));
+            divisor.Add(new LongVarExp("y"), false);
+            LongVarExpCollection quotient;
+            Assert.False(sum3.RemoveSameVar(divisor, out quotient)); // a*x+a*y+b*x is not a multiple of x+y
 
             var half = new FractionVarExpEx("a") / new FractionVarExpEx("b");
             Assert.Equal("(a)/(b)", half.ToString());

@@ -17,6 +17,7 @@ namespace Tests.DaldaVex
             Assert.Equal("中x中", TextBase.DelHtmlTag("<b>中</b>x\\u4e2d"));
             Assert.Equal("A &lt; B, 50% off", TextBase.DelHtmlTag("<b>A</b> &lt; B, 50% off"));
             Assert.Equal("中国人民 hello", TextBase.GetAbbrContext("<p>中国 人民 hello</p>"));
+            Assert.Equal("ab cd", TextBase.GetAbbrContext("ab, cd.")); // no trailing punctuation as a word
             Assert.Equal(TextBase.enumCharType.enumChinese, TextBase.GetCharType('中'));
             Assert.Equal(TextBase.enumCharType.enumNumeric, TextBase.GetCharType('1'));
             string text = "中国 hello,world", words = "";
@@ -81,6 +82,13 @@ namespace Tests.DaldaVex
             Assert.Contains("<UL><LI><a name='QQA='></a>A</LI></UL>text a", wiki.HtmlDataforHep);
             Assert.Contains("href=WikiEdit.aspx?Location=%3a&PointId=0&Section=2>B</a>", wiki.HtmlDataWithEdit);
             Assert.Equal("intro\r\n==A2==\r\nnew a\r\n===B===\r\ntext b\r\n==C==\r\ntext c\r\n", wiki.ReplaceSegText(1, "==A2==\r\nnew a"));
+
+            Assert.Contains("<LI><a name='QQA='></a>A</LI>", new WikiData("==A==").HtmlDataforHep); // a heading at the very end
+            string page = new WikiData("==<b>T</b>==\r\n<i>x</i> [javascript:go()!click] [http://a.example/?q=1!ok] [[Image:a.png!t onerror=y]]").HtmlDataforHep;
+            Assert.Contains("&lt;b&gt;T&lt;/b&gt;</LI></UL>&lt;i&gt;x&lt;/i&gt; ", page); // the author's markup shows as text
+            Assert.DoesNotContain("href=\"javascript:", page);
+            Assert.Contains("<a href=\"http://a.example/?q=1\" target=_black>ok</a>", page);
+            Assert.Contains("<image title=\"t onerror=y\" src=\"../File/a.png\">", page);
         }
 
         [Fact]
@@ -93,6 +101,7 @@ namespace Tests.DaldaVex
             Assert.True(CommonFunction.SplitFileName("c:\\x\\y.doc", out path, out name, out ext));
             Assert.Equal(new[] { "c:\\x", "y", "doc" }, new[] { path, name, ext });
             Assert.Equal("1,2,3,4", global::DaldaVex.Common.StringBuilder.CombineCollection("1,2,3", "3,4"));
+            Assert.Equal("a,b;b;c", global::DaldaVex.Common.StringBuilder.CombineCollection("a,b;b", "b;c", ';'));
             Assert.Equal("2,3", global::DaldaVex.Common.StringBuilder.GetInterCollection("1,2,3", "3,2,5"));
             using (var conn = new SqlConnection(Db.ConnectionString))
             {

@@ -25,6 +25,7 @@ namespace Tests.MvcUpdate
             Assert.Equal("MsgBox \"Hello\"", Text(Post("UUTools/Unicode2String", "input", Typed("#@~^DgAAAA==\\ko$K6,JC\x7fV^GJqAQAAA==^#~@"))));
             Assert.Equal("中文", Text(Post("UUTools/Unicode2String", "input", Typed("%D6%D0%CE%C4")))); // String2Unicode type 3's form
             Assert.Equal("", Text(Post("UUTools/Unicode2String", "input", Typed(""))));
+            Assert.Equal("\u012c&#x4;", Text(Post("UUTools/Unicode2String", "input", Typed("&#300;&#x4;")))); // no number for two hex digits
         }
 
         [Fact]
@@ -32,6 +33,8 @@ namespace Tests.MvcUpdate
         {
             Assert.Equal("\\u4e2d\\u56fd", Text(Post("UUTools/String2Unicode", "input", Typed("中国"), "type", "1")));
             Assert.Equal("%e4%b8%ad%e5%9b%bd", Text(Post("UUTools/String2Unicode", "input", Typed("中国"), "type", "2")));
+            Assert.Equal("\\ud83d\\ude00", Text(Post("UUTools/String2Unicode", "input", Typed("\U0001F600"), "type", "1"))); // outside the basic plane
+            Assert.Equal("%f0%9f%98%80", Text(Post("UUTools/String2Unicode", "input", Typed("\U0001F600"), "type", "2")));
             Assert.Equal("%d6%d0%b9%fa", Text(Post("UUTools/String2Unicode", "input", Typed("中国"), "type", "3")));
             string encoded = Text(Post("UUTools/String2Unicode", "input", Typed("Response.Write(\"Hello, world\")"), "type", "4"));
             Assert.StartsWith("#@~^", encoded);

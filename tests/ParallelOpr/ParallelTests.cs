@@ -144,7 +144,7 @@ namespace Tests.ParallelOpr
         [Fact]
         public void UnknownCommandsAndBadFramesAreRefused()
         {
-            foreach (string frame in new[] { "000005ab", "060000" }) // a wrong length; ValidQuery, which nothing answers
+            foreach (string frame in new[] { "000001ab", "060000" }) // a wrong length; ValidQuery, which nothing answers
                 using (var tcp = new TcpClient("127.0.0.1", port))
                 {
                     byte[] bytes = Encoding.ASCII.GetBytes(frame);
@@ -153,6 +153,17 @@ namespace Tests.ParallelOpr
                     Assert.Equal("020000", Encoding.ASCII.GetString(reply, 0, Off(() => tcp.GetStream().Read(reply, 0, reply.Length))));
                 }
             Assert.Empty(Stations.Items);
+            using (var tcp = new TcpClient("127.0.0.1", port)) // a login frame that comes in two parts
+            {
+                var reply = new byte[64];
+                Assert.StartsWith("000004", Encoding.ASCII.GetString(reply, 0, Off(() =>
+                {
+                    tcp.GetStream().Write(Encoding.ASCII.GetBytes("000003"), 0, 6);
+                    Thread.Sleep(200);
+                    tcp.GetStream().Write(Encoding.ASCII.GetBytes("1pc"), 0, 3);
+                    return tcp.GetStream().Read(reply, 0, reply.Length);
+                })));
+            }
         }
 
         [Fact]

@@ -380,10 +380,13 @@ namespace DaldaVex.Common
 				{
 					byte[] varCharBytes;
 					string strCrt;
+					// A character outside the basic plane is a surrogate pair: \u escapes take
+					// each half, UTF-8 takes the pair as one character.
+					int nLen = 1;
 					switch(enumf)
 					{
 						case enumFormat.enumUnicode:
-							varCharBytes = System.Text.Encoding.Unicode.GetBytes(varStr.Substring(i, 1));
+							varCharBytes = BitConverter.GetBytes(varStr[i]);
 							strCrt = "\\u";
 							for(int j = 1; j >= 0; j--)
 							{
@@ -421,7 +424,8 @@ namespace DaldaVex.Common
 							}
 							break;
 						case enumFormat.enumUTF8:
-							varCharBytes = System.Text.Encoding.UTF8.GetBytes(varStr.Substring(i, 1));
+							nLen = char.IsSurrogatePair(varStr, i) ? 2 : 1;
+							varCharBytes = System.Text.Encoding.UTF8.GetBytes(varStr.Substring(i, nLen));
 							strCrt = "";
 							for(int j = 0; j < varCharBytes.Length; j++)
 							{
@@ -443,7 +447,7 @@ namespace DaldaVex.Common
 
 					// Replace converts every occurrence of this character at once. The inserted
 					// escape is ASCII, so later indexes pass over it unchanged.
-					varStr = varStr.Replace(varStr.Substring(i, 1), strCrt);
+					varStr = varStr.Replace(varStr.Substring(i, nLen), strCrt);
 				}
 			}
 			return varStr;
@@ -525,14 +529,16 @@ namespace DaldaVex.Common
 				nPos = strUnicode.IndexOf("&#", nPos);
 				if(nPos >= 0)
 				{
-					int endsole;
+					int endsole, nDec;
 					endsole = strUnicode.IndexOf(";", nPos);
-					if((endsole > nPos) && (endsole - nPos <= 5))
+					// Only a decimal number below 256 fits the two hex digits; other forms, such
+					// as "&#300;", "&#x4;" or "&#;", are left to the '#' pass.
+					if((endsole > nPos) && (endsole - nPos <= 5) &&
+						int.TryParse(strUnicode.Substring(nPos + 2, endsole - nPos - 2), System.Globalization.NumberStyles.None, null, out nDec) && (nDec < 256))
 					{
 						string strCrt = strUnicode.Substring(nPos, endsole - nPos + 1);
 						// Dec2HexString yields exactly two hex digits, for example "&#65;" gives
-						// 65/16=4 and 65%16=1, so "%41". The length limit of 5 keeps the number to
-						// at most three digits.
+						// 65/16=4 and 65%16=1, so "%41".
 						strUnicode = strUnicode.Replace(strCrt, "%" + Dec2HexString(strCrt.Substring(2, strCrt.Length - 3)));
 						nPos += 3;
 					}

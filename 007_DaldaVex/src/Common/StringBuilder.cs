@@ -16,14 +16,14 @@ namespace DaldaVex.Common
             string strRet = strCol1 + charSplit + strCol2,
                 strCol = strRet;
             string[] strArr = strCol.Split(charSplit);
-            // The result starts and ends with a comma so each item can be matched whole: ",a,b,"
-            // holds "a" but not "ab". For "a,b" and "b,c" the result is ",a,b,c,", which trims to
-            // "a,b,c".
-            strRet = ",";
+            // The result starts and ends with the separator so each item can be matched whole:
+            // ",a,b," holds "a" but not "ab". For "a,b" and "b,c" the result is ",a,b,c,", which
+            // trims to "a,b,c".
+            strRet = charSplit.ToString();
             for (int i = 0; i < strArr.Length; i++)
-                if (strArr[i].Length > 0 && strRet.IndexOf("," + strArr[i] + ",") < 0)
-                    strRet += strArr[i] + ",";
-            // If every item was empty the result is only ",", which gives an empty string.
+                if (strArr[i].Length > 0 && strRet.IndexOf(charSplit + strArr[i] + charSplit) < 0)
+                    strRet += strArr[i] + charSplit;
+            // If every item was empty the result is only the separator, which gives an empty string.
             if (strRet.Length > 1)
                 return strRet.Substring(1, strRet.Length - 2);
             return "";

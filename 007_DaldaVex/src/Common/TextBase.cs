@@ -231,7 +231,7 @@ namespace DaldaVex.Common
             }
             // End of text: the returned length is 0 when only symbols or tags remained, and the
             // method then returns false.
-            nCount = nPos - nBegPos;
+            nCount = type == TextBase.enumCharType.enumNull ? 0 : nPos - nBegPos;
             enumType = type;
             return (nCount > 0);
         }

@@ -411,9 +411,12 @@ namespace DaldaVex.Express
 				else
 					throw new SystemException("Express is not valid,(5-1/5)*5 is valid.");
 			}
-			// An empty stack, as from the parameterless constructor, gives 0.
+			// An empty stack, as from the parameterless constructor, gives 0; operands left over, as
+			// from two groups side by side, make the expression invalid.
 			if(alStack.Count == 1)
 				return (double)alStack[0];
+			if(alStack.Count > 1)
+				throw new SystemException("Express is not valid,(5-1/5)*5 is valid.");
 			return 0;
 		}
 		/// <summary>

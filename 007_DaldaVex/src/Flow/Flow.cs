@@ -546,31 +546,40 @@ namespace DaldaVex.Flow
             // Every command issued inside this method must carry this transaction, since a
             // SqlCommand on a connection with a pending local transaction fails without it.
             SqlTransaction trans = conn.BeginTransaction(IsolationLevel.ReadCommitted, strTransName);
-            for (int i = 0; i < strTemp.Length; i++)
+            // A section that fails to parse throws: the transaction is rolled back first.
+            try
             {
-                strTemp[i] = strTemp[i].Trim();
-                int nIndex = strTemp[i].IndexOf('=');
-                // nIndex > 0 skips empty sections and ones with no key, e.g. the trailing piece
-                // after a final ';'.
-                if (nIndex > 0)
+                for (int i = 0; i < strTemp.Length; i++)
                 {
-                    string strType = strTemp[i].Substring(0, nIndex);
-                    if (strType.ToUpper().Equals("MEMBER"))
+                    strTemp[i] = strTemp[i].Trim();
+                    int nIndex = strTemp[i].IndexOf('=');
+                    // nIndex > 0 skips empty sections and ones with no key, e.g. the trailing piece
+                    // after a final ';'.
+                    if (nIndex > 0)
                     {
-                        // Each MEMBER section replaces strNodeIds, so with two MEMBER sections
-                        // only the ids from the last one survive the prune below.
-                        bValue = SaveNodeData(nFlowId, strTemp[i].Substring(nIndex + 1), out strNodeIds, conn, trans);
-                    }
-                    else if (strType.ToUpper().Equals("MAP"))
-                    {
-                        bValue = SaveMapData(nFlowId, strTemp[i].Substring(nIndex + 1), conn, trans);
-                    }
+                        string strType = strTemp[i].Substring(0, nIndex);
+                        if (strType.ToUpper().Equals("MEMBER"))
+                        {
+                            // Each MEMBER section replaces strNodeIds, so with two MEMBER sections
+                            // only the ids from the last one survive the prune below.
+                            bValue = SaveNodeData(nFlowId, strTemp[i].Substring(nIndex + 1), out strNodeIds, conn, trans);
+                        }
+                        else if (strType.ToUpper().Equals("MAP"))
+                        {
+                            bValue = SaveMapData(nFlowId, strTemp[i].Substring(nIndex + 1), conn, trans);
+                        }
 
-                    if (!bValue)
-                    {
-                        break;
+                        if (!bValue)
+                        {
+                            break;
+                        }
                     }
                 }
+            }
+            catch
+            {
+                trans.Rollback();
+                throw;
             }
             if (bValue)
             {

@@ -176,7 +176,7 @@ namespace DaldaVex.Lunar
 		public System.DateTime SolarDateTime
 		{
 			get{return GetSolarDateTime(bLeapMonth);}
-			set{MakeLunarDate(value, out nLunarYear, out nLunarMonth, out nLunarDay, out bLeapMonth);}
+			set{dtDate = value; MakeLunarDate(value, out nLunarYear, out nLunarMonth, out nLunarDay, out bLeapMonth);}
 		}
 
 		public string Lunar

@@ -205,6 +205,12 @@ namespace DaldaVex.Maths
                 list.Clear();
                 return;
             }
+            // An empty non-zero collection is the value 1: the product is the term itself.
+            if (list.Count == 0)
+            {
+                list.Add(new LongVarExp(exp));
+                return;
+            }
             foreach (LongVarExp item in this)
             {
                 item.Mul(exp);
@@ -355,10 +361,14 @@ namespace DaldaVex.Maths
             if (exp.Count > 0)
             {
                 LongVarExpCollection cur = new LongVarExpCollection(this);
+                LongVarExpCollection next = new LongVarExpCollection(cur);
                 LongVarExp expOne;
-                while (PopOneExp(cur, exp, out expOne))
+                // Each pass works on a copy, so a pass that fails part way removes nothing.
+                while (PopOneExp(next, exp, out expOne))
                 {
                     expOut.Add(expOne, false);
+                    cur = next;
+                    next = new LongVarExpCollection(cur);
                 }
                 expOut.Combine();
                 return cur.Count == 0;

@@ -30,7 +30,8 @@ namespace DaldaVex.Maths
 		}
 
 		/// <summary>
-		/// A zero source yields a zero copy. Factors are copied one by one through Mul.
+		/// A zero source yields a zero copy. Factors are copied one by one through Mul, and the
+		/// sign with them.
 		/// </summary>
 		public LongVarMulGroup(LongVarMulGroup group)
 		{
@@ -39,6 +40,7 @@ namespace DaldaVex.Maths
 				bZero = false;
 				foreach(LongVarExpCollection exp in group)
 					Mul(exp);
+				bPositive = group.Positive;
 			}
 		}
 
@@ -112,6 +114,8 @@ namespace DaldaVex.Maths
 				list.Clear();
 				return;
 			}
+			// A copy, so the caller's operand keeps its sign and its terms.
+			exp = new LongVarExpCollection(exp);
 			LongVarExp allVar;
 			// A variable common to every term of a sum is pulled out as its own factor before the
 			// remainder is inserted.
@@ -122,6 +126,12 @@ namespace DaldaVex.Maths
 
 		public void Mul(LongVarMulGroup group)
 		{
+			if (group.Zero)
+			{
+				bZero = true;
+				list.Clear();
+				return;
+			}
 			foreach(LongVarExpCollection exp in group)
 				Mul(exp);
 			if (group.Positive == false)

@@ -96,7 +96,9 @@ namespace DaldaVex.Parallel
 				Console.WriteLine( message );
 				
 				// query address
-				IPAddress[] ip = Dns.GetHostAddresses( Dns.GetHostName() );
+				// IPv4 only, an address other machines reach first
+				IPAddress[] ip = Array.FindAll( Dns.GetHostAddresses( Dns.GetHostName() ) , a => a.AddressFamily == AddressFamily.InterNetwork );
+				Array.Sort( ip , (a , b) => IPAddress.IsLoopback(a).CompareTo( IPAddress.IsLoopback(b) ) );
 				if( ip.Length > 0 )
 				{
 					strad = String.Format("{0}:{1}" , ip[0] , nPort);

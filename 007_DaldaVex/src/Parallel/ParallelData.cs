@@ -213,9 +213,8 @@ namespace DaldaVex.Parallel
 			try
 			{
 				int nReadNumber;
-				// A single Read of at most 32768 bytes is taken as the whole message, so a frame
-				// split over several reads fails the safe length check. In safe mode the data fits
-				// at most 32762 characters (32768 minus the 6-character header).
+				// Reads of at most 32768 bytes; in safe mode a frame split over several reads is read
+				// on until its header and the data its length field gives have arrived.
 				byte[] readValue = new byte[32768];
 
 				// 接收请求命令
@@ -223,6 +222,11 @@ namespace DaldaVex.Parallel
 				// ASCII gives one character per byte, so the lengths below count bytes. A read of
 				// 0 bytes leaves an empty message and ends at enumNull.
 				string strMessage=Encoding.ASCII.GetString(readValue,0,nReadNumber);
+				while( bSafe && (nReadNumber>0) && ((strMessage.Length<6) || (ParallelData.Hex2Long(strMessage.Substring(2,4))>(strMessage.Length-6))) )
+				{
+					nReadNumber=stream.Read(readValue,0,32768);
+					strMessage+=Encoding.ASCII.GetString(readValue,0,nReadNumber);
+				}
 				// In safe mode a message of 2 to 5 characters still passes here through the second
 				// test; Substring(2,4) then throws and the catch returns enumNull.
 				if( ((bSafe) && (strMessage.Length>=6)) || (strMessage.Length>=2) )

@@ -78,7 +78,7 @@ namespace DaldaVex.Parallel
 						int num2 = 0;
 						foreach (System.Xml.XmlNode current in item.ChildNodes)
 						{
-							base.Add(num2.ToString() , current.FirstChild.Value);
+							base.Add(num2.ToString() , current.InnerText);
 							num2++;
 							if (this.callbackProgress != null)
 							{

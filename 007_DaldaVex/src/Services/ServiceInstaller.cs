@@ -169,11 +169,18 @@ namespace DaldaVex.Services
 
 				SERVICE_STATUS lpStatus;
 				GetServiceStatus(svs, out lpStatus);
-				// Sends the stop control (1) and re-queries until the state reads SERVICE_STOPPED,
-				// with no delay or retry limit. The return codes of both calls are ignored.
+				// Sends the stop control (1), unless a stop is already pending, and re-queries every
+				// 100 ms until the state reads SERVICE_STOPPED. A refused control returns false.
 				while(lpStatus.dwCurrentState != ServiceState.SERVICE_STOPPED)
 				{
-					ControlService(svs, 0x00000001, out lpStatus);
+					if (lpStatus.dwCurrentState != ServiceState.SERVICE_STOP_PENDING && ControlService(svs, 0x00000001, out lpStatus) == 0)
+					{
+						CloseServiceHandle(scm);
+						CloseServiceHandle(svs);
+						return false;
+					}
+					if (lpStatus.dwCurrentState != ServiceState.SERVICE_STOPPED)
+						System.Threading.Thread.Sleep(100);
 					GetServiceStatus(svs, out lpStatus);
 				}
 

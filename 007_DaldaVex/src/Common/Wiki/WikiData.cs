@@ -221,11 +221,11 @@ namespace DaldaVex.Common.Wiki
 						if(nCurrentLevel==2)
 						{
 							nInt++;
-							strResult+=string.Format("<li><a href=#{2}>{1}.{0}</a></li>",xxxx.strTitle,nInt,CommonFunction.String2Base64(xxxx.strTitle));
+							strResult+=string.Format("<li><a href=#{2}>{1}.{0}</a></li>",HttpUtility.HtmlEncode(xxxx.strTitle),nInt,CommonFunction.String2Base64(xxxx.strTitle));
 						}
 						else
 						{
-							strResult+=string.Format("<li><a href=#{1}>{0}</a></li>",xxxx.strTitle,CommonFunction.String2Base64(xxxx.strTitle));
+							strResult+=string.Format("<li><a href=#{1}>{0}</a></li>",HttpUtility.HtmlEncode(xxxx.strTitle),CommonFunction.String2Base64(xxxx.strTitle));
 						}
 					}
 				}
@@ -261,14 +261,14 @@ namespace DaldaVex.Common.Wiki
 						if(bEdit)
 						{
 							strResult+=string.Format("<LI><a name='{1}' href=WikiEdit.aspx?Location={2}&PointId={3}&Section={4}>{0}</a></LI>",
-								xxxx.strTitle,
+								HttpUtility.HtmlEncode(xxxx.strTitle),
 								CommonFunction.String2Base64(xxxx.strTitle),
 								new Convert().String2UTF8(this.Location),
 								nPointId,i);
 						}
 						else
 						{
-							strResult+=string.Format("<LI><a name='{1}'></a>{0}</LI>",xxxx.strTitle,CommonFunction.String2Base64(xxxx.strTitle));
+							strResult+=string.Format("<LI><a name='{1}'></a>{0}</LI>",HttpUtility.HtmlEncode(xxxx.strTitle),CommonFunction.String2Base64(xxxx.strTitle));
 						}
 						for(int j=1;j<nCurrentLevel;j++)
 						{
@@ -372,6 +372,9 @@ namespace DaldaVex.Common.Wiki
 
 		private string Section2Html(string strText,bool bEdit)
 		{
+			// The author's text is shown as text: markup characters are escaped before the wiki
+			// forms below add their own tags ('' and the other wiki marks are left as they are).
+			strText=strText.Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;").Replace("\"","&quot;");
 			int nIndex=0;
 			int nPos1,nPos2;
 			int nCount;
@@ -535,7 +538,7 @@ namespace DaldaVex.Common.Wiki
 						else
 						{
 							if(s.Equals("IMAGE"))
-								return string.Format("<image title={1} src=../File/{0}>",ss[0],ss[1]);
+								return string.Format("<image title=\"{1}\" src=\"../File/{0}\">",ss[0],ss[1]);
 							else
 								return string.Format("<EMBED src=\"../File/{0}\" hidden=\"true\" LOOP=\"TRUE\" AUTOSTART=\"TRUE\">",ss[0]);
 						}
@@ -555,7 +558,9 @@ namespace DaldaVex.Common.Wiki
 					}
 				}
 			}
-			else
+			// An outside link is made only for a web or mail address, or a relative one; any other
+			// scheme, such as javascript:, is shown as text below.
+			else if(System.Text.RegularExpressions.Regex.IsMatch(strText,@"^((https?|ftp|mailto):|[^:/?#!]*([/?#!]|$))",System.Text.RegularExpressions.RegexOptions.IgnoreCase))
 			{
 				int nIndex=strText.IndexOf("!");
 				if(nIndex>0)
@@ -598,7 +603,8 @@ namespace DaldaVex.Common.Wiki
 				list.Add(wikiItem);
 				nResult++;
 				nPosStart=nPos2+nCount;
-				while(nPosStart<strData.Length)
+				// <= so that a heading at the very end of the text is still added.
+				while(nPosStart<=strData.Length)
 				{
 					int nPos1_New,nPos2_New;
 					int nCount_New;
