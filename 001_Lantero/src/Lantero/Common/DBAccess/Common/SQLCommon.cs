@@ -230,7 +230,7 @@ namespace Lantero.Common.DBAccess.Common
                 _sdr.Close();
                 obj.Dispose(objConn);
             }
-            catch(SqlException err)
+            catch(SqlException)
             {
                 HttpContext.Current.Response.Write("<center>数据查询失败!</center>");
                 throw;
@@ -271,7 +271,7 @@ namespace Lantero.Common.DBAccess.Common
                 obj.Dispose(objConn);
                 HttpContext.Current.Response.Write("<center>数据添加成功!</center>");
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 HttpContext.Current.Response.Write("<center>数据添加失败!</center>");
                 throw;
@@ -295,7 +295,7 @@ namespace Lantero.Common.DBAccess.Common
                 command.ExecuteNonQuery();
                 obj.Dispose(objConn);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 HttpContext.Current.Response.Write("<center>数据删除失败!</center>");
                 throw;
@@ -332,7 +332,7 @@ namespace Lantero.Common.DBAccess.Common
                 command.ExecuteNonQuery();
                 obj.Dispose(objConn);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 HttpContext.Current.Response.Write("<center>数据更新失败!</center>");
                 throw;
@@ -365,7 +365,7 @@ namespace Lantero.Common.DBAccess.Common
                 command.ExecuteNonQuery();
                 obj.Dispose(objConn);
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 HttpContext.Current.Response.Write("<center>数据更新失败!</center>");
                 throw;
