@@ -360,7 +360,7 @@ namespace DaldaVex.Maths
             expOut = new LongVarExpCollection();
             if (exp.Count > 0)
             {
-                LongVarExpCollection cur = new LongVarExpCollection(this);
+                LongVarExpCollection cur = this;
                 LongVarExpCollection next = new LongVarExpCollection(cur);
                 LongVarExp expOne;
                 // Each pass works on a copy, so a pass that fails part way removes nothing.

@@ -68,14 +68,15 @@ namespace Lantero.Common.FilterString
             {
                 string treelevel = sdr[this.TreeLevel].ToString();
                 string preid = sdr[this.TreePreID].ToString();
+                string title = SafeReader.ConverString(sdr[this.TreeTitle].ToString());
                 sb.Append(string.Format("<div id='{4}' style='margin-left:15px'><a href='javascript:;' onclick=\"SubMenu('{1}','{2}','{4}','{5}','{6}')\"><img id='img{4}' src='/webctrl_client/1_0/treeimages/{0}' style='border:none'/><img src='/images/folder.gif' style='border:none'/> {3}</a>({2})&nbsp;<a href='javascript:;' title='增加下级栏目' onclick=\"AddSub('{2}','{1}','{4}')\"><b>+</b></a>&nbsp;&nbsp;<a href='javascript:;' title='删除此栏目' onclick=\"DelSub('{2}','{1}','{4}')\"><b>-</b></a><div id='{4}sub' style=\"display='none'\"></div></div>",
                                             (this.HasSub(ref preid, ref treelevel, ref db)) ? "plus.gif" : "point.jpg' style='width:" + this.margin_left + "px",
                                             treelevel,
                                             preid,
-                                            HttpUtility.HtmlEncode(SafeReader.ConverString(sdr[this.TreeTitle].ToString())),
+                                            HttpUtility.HtmlEncode(title),
                                             Guid.NewGuid().ToString(),
                                             sdr[this.TreePreIDValue].ToString(),
-                                            HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(SafeReader.ConverString(sdr[this.TreeTitle].ToString())))
+                                            HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(title))
                                             ));
             }
             sdr.Close();
@@ -108,14 +109,15 @@ namespace Lantero.Common.FilterString
             {
                 string treelevel = sdr[this.TreeLevel].ToString();
                 string preid = sdr[this.TreePreID].ToString();
+                string title = sdr[this.TreeTitle].ToString();
                 sb.Append(string.Format("<div id='{4}' style='margin-left:15px'><a href='javascript:;' onclick=\"SubMenuNoManager('{1}','{2}','{4}','{5}','{6}')\"><img id='img{4}' src='/webctrl_client/1_0/treeimages/{0}' style='border:none'/><img src='/images/folder.gif' style='border:none'/></a>&nbsp;<a href='javascript:;' onclick=\"SelectedMenu('{2}','{6}')\" title='点击标题确认选中'>{3}</a><div id='{4}sub' style=\"display='none'\"></div></div>",
                                                 (HasSub(ref preid, ref treelevel, ref db)) ? "plus.gif" : "point.jpg' style='width:" + this.margin_left + "px",
                                                 treelevel,
                                                 preid,
-                                                HttpUtility.HtmlEncode(sdr[this.TreeTitle].ToString()),
+                                                HttpUtility.HtmlEncode(title),
                                                 Guid.NewGuid().ToString(),
                                                 sdr[this.TreePreIDValue].ToString(),
-                                                HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(sdr[this.TreeTitle].ToString()))
+                                                HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(title))
                                                 ));
             }
             sdr.Close();
