@@ -57,8 +57,8 @@ namespace Tests.MvcUpdate
             XmlDocument tasks = Click("TASK0105");
             Assert.Equal("6", tasks.SelectSingleNode("/xml/ArticleCount").InnerText);
             Assert.Equal(new[] { "任务执行概况", "需求分析(进行中)", "设计(待办)", "编码(待办)", "测试(待办)", "部署(待办)" }, Titles(tasks));
-            Assert.Equal(new[] { "任务执行概况", "培训(待办)", "验收(待办)", "维护(待办)" }, Titles(Click("TASK0610"))); // from the sixth
-            Assert.Equal(new[] { "任务执行概况" }, Titles(Click("TASK1115")));
+            Assert.Equal(new[] { "任务执行概况", "培训(待办)", "验收(待办)", "维护(待办)", "需求分析B(待办)", "设计B(待办)" }, Titles(Click("TASK0610"))); // from the sixth
+            Assert.Equal(new[] { "任务执行概况", "编码B(待办)", "测试B(待办)", "部署B(待办)", "培训B(待办)", "验收B(待办)" }, Titles(Click("TASK1115"))); // from the eleventh
             Assert.Equal(new[] { "任务执行概况" }, Titles(Click("TASK0105", "oUser02"))); // no pending tasks
             Assert.Equal(new[] { "项目管理平台", "用户绑定" }, Titles(Click("SYSBIND")));
             Assert.Contains("WeiXinBind?openid=oUser01", Click("SYSBIND").SelectSingleNode("/xml/Articles/item/Url").InnerText);
@@ -104,7 +104,7 @@ namespace Tests.MvcUpdate
             TaskItemResult tasks;
             Assert.Equal(0, api.GetPendingTask("oUser01", out tasks));
             Assert.True(tasks.code);
-            Assert.Equal(8, tasks.data.Count);
+            Assert.Equal(16, tasks.data.Count);
             Assert.Equal("需求分析", tasks.data[0].NAME);
         }
 

@@ -200,9 +200,10 @@ namespace MvcUpdate.Models
                             int iIndex = 0;
                             foreach (TaskItem item in result.data)
                             {
-                                // With 20 pending tasks, indexes 11 to 15 are listed, the cap of
-                                // five stops the loop, and the count is 6.
-                                if (iIndex > 10)
+                                // Items at index 0 through 9 are the first two menus', so the first
+                                // task listed is the eleventh. With 20 pending tasks, indexes 10 to
+                                // 14 are listed, the cap of five stops the loop, and the count is 6.
+                                if (iIndex > 9)
                                 {
                                     taskData.AppendFormat(ReplyType.Message_News_Item,
                                     string.Format("{0}({1})", item.NAME, item.STATUSNAME),
