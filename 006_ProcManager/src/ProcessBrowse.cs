@@ -83,8 +83,8 @@ namespace ProcManager {
         }
 
         private void ProcessBrowse_Load(object sender, System.EventArgs e) {
-            InitialListView(lvProcList);
-            InitialListView2(lvModuleList);
+            InitialProcessListView(lvProcList);
+            InitialModuleListView(lvModuleList);
 
             LoadData();
         }
@@ -112,13 +112,13 @@ namespace ProcManager {
             }
         }
 
-        private void InitialListView(ListView view) {
+        private void InitialProcessListView(ListView view) {
             view.Columns.Add("Order", 50, HorizontalAlignment.Left);
             view.Columns.Add("Process", 100, HorizontalAlignment.Left);
             view.Columns.Add("FileName", 500, HorizontalAlignment.Left);
         }
 
-        private void InitialListView2(ListView view) {
+        private void InitialModuleListView(ListView view) {
             view.Columns.Add("Order", 50, HorizontalAlignment.Left);
             view.Columns.Add("Module", 100, HorizontalAlignment.Left);
             view.Columns.Add("FileName", 500, HorizontalAlignment.Left);
