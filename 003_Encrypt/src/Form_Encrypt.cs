@@ -16,18 +16,18 @@ namespace Encrypt
         private System.Windows.Forms.Button Execute;
         private System.Windows.Forms.TextBox file_source;
         private System.Windows.Forms.TextBox file_dest;
-        private System.Windows.Forms.Button browse_1;
-        private System.Windows.Forms.Button browse_2;
+        private System.Windows.Forms.Button browse_source;
+        private System.Windows.Forms.Button browse_dest;
         private System.Windows.Forms.CheckBox CheckEncrypt;
         private System.Windows.Forms.TextBox Password;
         private System.Windows.Forms.ProgressBar progressBar;
         private string     strSource = "";
         private System.Windows.Forms.Label label_beg;
         private System.Windows.Forms.Label label_end;
-        private System.Windows.Forms.Label label;
+        private System.Windows.Forms.Label label_to;
         private DaldaVex.Common.SinDecodeFile decode;
         private System.Windows.Forms.Button CloseMe;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label label_from;
         private System.Windows.Forms.CheckBox CheckOpen;
 
         public Form_Encrypt(string[] strArgv)
@@ -67,15 +67,15 @@ namespace Encrypt
             this.Execute = new System.Windows.Forms.Button();
             this.file_source = new System.Windows.Forms.TextBox();
             this.file_dest = new System.Windows.Forms.TextBox();
-            this.browse_1 = new System.Windows.Forms.Button();
-            this.browse_2 = new System.Windows.Forms.Button();
+            this.browse_source = new System.Windows.Forms.Button();
+            this.browse_dest = new System.Windows.Forms.Button();
             this.CheckEncrypt = new System.Windows.Forms.CheckBox();
             this.Password = new System.Windows.Forms.TextBox();
             this.label_beg = new System.Windows.Forms.Label();
             this.label_end = new System.Windows.Forms.Label();
-            this.label = new System.Windows.Forms.Label();
+            this.label_to = new System.Windows.Forms.Label();
             this.CloseMe = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
+            this.label_from = new System.Windows.Forms.Label();
             this.CheckOpen = new System.Windows.Forms.CheckBox();
             this.SuspendLayout();
             // 
@@ -113,24 +113,24 @@ namespace Encrypt
             this.file_dest.TabIndex = 3;
             this.file_dest.Text = "";
             // 
-            // browse_1
+            // browse_source
             // 
-            this.browse_1.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.browse_1.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.browse_1.Location = new System.Drawing.Point(288, 32);
-            this.browse_1.Name = "browse_1";
-            this.browse_1.TabIndex = 2;
-            this.browse_1.Text = "浏览...";
-            this.browse_1.Click += new System.EventHandler(this.browse_1_Click);
+            this.browse_source.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.browse_source.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.browse_source.Location = new System.Drawing.Point(288, 32);
+            this.browse_source.Name = "browse_source";
+            this.browse_source.TabIndex = 2;
+            this.browse_source.Text = "浏览...";
+            this.browse_source.Click += new System.EventHandler(this.browse_source_Click);
             // 
-            // browse_2
+            // browse_dest
             // 
-            this.browse_2.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.browse_2.Location = new System.Drawing.Point(288, 64);
-            this.browse_2.Name = "browse_2";
-            this.browse_2.TabIndex = 4;
-            this.browse_2.Text = "浏览...";
-            this.browse_2.Click += new System.EventHandler(this.browse_2_Click);
+            this.browse_dest.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.browse_dest.Location = new System.Drawing.Point(288, 64);
+            this.browse_dest.Name = "browse_dest";
+            this.browse_dest.TabIndex = 4;
+            this.browse_dest.Text = "浏览...";
+            this.browse_dest.Click += new System.EventHandler(this.browse_dest_Click);
             // 
             // CheckEncrypt
             // 
@@ -166,15 +166,15 @@ namespace Encrypt
             this.label_end.TabIndex = 0;
             this.label_end.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
-            // label
+            // label_to
             // 
-            this.label.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
-            this.label.Location = new System.Drawing.Point(144, 160);
-            this.label.Name = "label";
-            this.label.Size = new System.Drawing.Size(24, 23);
-            this.label.TabIndex = 0;
-            this.label.Text = "到";
-            this.label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.label_to.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
+            this.label_to.Location = new System.Drawing.Point(144, 160);
+            this.label_to.Name = "label_to";
+            this.label_to.Size = new System.Drawing.Size(24, 23);
+            this.label_to.TabIndex = 0;
+            this.label_to.Text = "到";
+            this.label_to.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // CloseMe
             // 
@@ -186,15 +186,15 @@ namespace Encrypt
             this.CloseMe.Text = "退出";
             this.CloseMe.Click += new System.EventHandler(this.CloseMe_Click);
             // 
-            // label1
+            // label_from
             // 
-            this.label1.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
-            this.label1.Location = new System.Drawing.Point(16, 160);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(24, 23);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "从";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.label_from.Anchor = (System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
+            this.label_from.Location = new System.Drawing.Point(16, 160);
+            this.label_from.Name = "label_from";
+            this.label_from.Size = new System.Drawing.Size(24, 23);
+            this.label_from.TabIndex = 0;
+            this.label_from.Text = "从";
+            this.label_from.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
             // CheckOpen
             // 
@@ -213,15 +213,15 @@ namespace Encrypt
             this.CancelButton = this.CloseMe;
             this.ClientSize = new System.Drawing.Size(384, 215);
             this.Controls.Add(this.CheckOpen);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.label_from);
             this.Controls.Add(this.CloseMe);
-            this.Controls.Add(this.label);
+            this.Controls.Add(this.label_to);
             this.Controls.Add(this.label_end);
             this.Controls.Add(this.label_beg);
             this.Controls.Add(this.Password);
             this.Controls.Add(this.CheckEncrypt);
-            this.Controls.Add(this.browse_2);
-            this.Controls.Add(this.browse_1);
+            this.Controls.Add(this.browse_dest);
+            this.Controls.Add(this.browse_source);
             this.Controls.Add(this.file_dest);
             this.Controls.Add(this.file_source);
             this.Controls.Add(this.Execute);
@@ -416,7 +416,6 @@ namespace Encrypt
             {
                 return "";
             }
-            keyChild = Registry.ClassesRoot.OpenSubKey(strType);
             string strChild = strType;
             strChild += "\\shell";
             keyChild = Registry.ClassesRoot.OpenSubKey(strChild);
@@ -443,7 +442,7 @@ namespace Encrypt
             return strType;
         }
 
-        private void browse_1_Click(object sender, System.EventArgs e)
+        private void browse_source_Click(object sender, System.EventArgs e)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = "All Files(*.*)|*.*||";
@@ -476,7 +475,7 @@ namespace Encrypt
 
         }
 
-        private void browse_2_Click(object sender, System.EventArgs e)
+        private void browse_dest_Click(object sender, System.EventArgs e)
         {
             SaveFileDialog saveFileDialog  = new SaveFileDialog();
             saveFileDialog.Filter = "All Files(*.*)|*.*||";
