@@ -10,7 +10,7 @@ namespace BelneRex
     internal class ConnectSetting
     {
         private enumDBType enumType = enumDBType.enumSQLServer;
-        private string strDNS = string.Empty;
+        private string strDSN = string.Empty;
         private string strPassword = string.Empty;
         private string strServer = string.Empty;
         private string strUserName = string.Empty;
@@ -49,15 +49,15 @@ namespace BelneRex
             }
         }
 
-        public string DNS
+        public string DSN
         {
             get
             {
-                return this.strDNS;
+                return this.strDSN;
             }
             set
             {
-                this.strDNS = value;
+                this.strDSN = value;
             }
         }
 
@@ -87,25 +87,25 @@ namespace BelneRex
 
         public override string ToString()
         {
-            // A DNS shorter than 10 characters is treated as a name rather than a full connection
+            // A DSN shorter than 10 characters is treated as a name rather than a full connection
             // string, so one is built from the separate fields.
-            if (this.strDNS.Length < 10)
+            if (this.strDSN.Length < 10)
             {
                 if (this.enumType == enumDBType.enumSQLServer)
                 {
-                    // The placeholders are out of order on purpose: {1} is DNS, used here as the
+                    // The placeholders are out of order on purpose: {1} is DSN, used here as the
                     // database name.
-                    return string.Format("server={0};User ID={2};Password={3};database={1};", new object[] { this.strServer, this.strDNS, this.strUserName, this.strPassword });
+                    return string.Format("server={0};User ID={2};Password={3};database={1};", this.strServer, this.strDSN, this.strUserName, this.strPassword);
                 }
-                return string.Format("Data Source={0};User={1};Password={2}", this.strDNS, this.strUserName, this.strPassword);
+                return string.Format("Data Source={0};User={1};Password={2}", this.strDSN, this.strUserName, this.strPassword);
             }
             // Requires both keywords past the first character; a string starting with "User" still
             // goes through the filter.
-            if ((this.strDNS.IndexOf("User", StringComparison.CurrentCultureIgnoreCase) > 0) && (this.strDNS.IndexOf("Password", StringComparison.CurrentCultureIgnoreCase) > 0))
+            if ((this.strDSN.IndexOf("User", StringComparison.CurrentCultureIgnoreCase) > 0) && (this.strDSN.IndexOf("Password", StringComparison.CurrentCultureIgnoreCase) > 0))
             {
-                return this.strDNS;
+                return this.strDSN;
             }
-            return new SetStr().GetEndStr(this.strDNS);
+            return new SetStr().GetEndStr(this.strDSN);
         }
 
         public string UserName

@@ -81,15 +81,15 @@ namespace Tests.Lantero
         [Fact]
         public void BelneRexConnectionSettings()
         {
-            var setting = new ConnectSetting { Server = "127.0.0.1", DNS = "proofs", UserName = "u", Password = "p" };
+            var setting = new ConnectSetting { Server = "127.0.0.1", DSN = "proofs", UserName = "u", Password = "p" };
             Assert.Equal("server=127.0.0.1;User ID=u;Password=p;database=proofs;", setting.ToString());
             setting.ParseDBType("oracle");
             Assert.Equal("Data Source=proofs;User=u;Password=p", setting.ToString());
             setting.ParseDBType("odbc");
             Assert.Equal(ConnectSetting.enumDBType.enumODBC, setting.DBType);
-            setting.DNS = "Server=db;User ID=u;Password=p";
-            Assert.Equal(setting.DNS, setting.ToString()); // a full one passes through
-            setting.DNS = new SetStr().EndSetStr("Server=db;Database=d12");
+            setting.DSN = "Server=db;User ID=u;Password=p";
+            Assert.Equal(setting.DSN, setting.ToString()); // a full one passes through
+            setting.DSN = new SetStr().EndSetStr("Server=db;Database=d12");
             Assert.Equal("Server=db;Database=d12", setting.ToString()); // an encoded one is decoded
         }
     }
