@@ -1,5 +1,7 @@
 namespace DaldaVex.Parallel
 {
+	using System.Xml;
+
 	/// <summary>
 	/// Holds a triangular table: a table with K rows stores K*(K+1)/2 entries, keyed by their
 	/// position as a decimal string.
@@ -21,17 +23,17 @@ namespace DaldaVex.Parallel
 		}
 		private const string strNull = "0000";
 		public delegate void ProgressCallBack(int nPos);
-		public delegate void StepCallBack(ValueCollection.EnumStep nStep , int nPosCount);
-		private ValueCollection.ProgressCallBack callbackProgress = null;
-		private ValueCollection.StepCallBack callbackStep = null;
-		public ValueCollection.ProgressCallBack Progress
+		public delegate void StepCallBack(EnumStep nStep , int nPosCount);
+		private ProgressCallBack callbackProgress = null;
+		private StepCallBack callbackStep = null;
+		public ProgressCallBack Progress
 		{
 			set
 			{
 				this.callbackProgress = value;
 			}
 		}
-		public ValueCollection.StepCallBack Step
+		public StepCallBack Step
 		{
 			set
 			{
@@ -44,7 +46,7 @@ namespace DaldaVex.Parallel
 			{
 				// Derives K from the stored count, e.g. 10 entries give K = 4, and 12 entries also
 				// give 4 because the result is floored.
-				return this.GetKValuefromCount((long)base.Count);
+				return this.GetKValuefromCount(base.Count);
 			}
 		}
 		/// <summary>
@@ -58,40 +60,40 @@ namespace DaldaVex.Parallel
 			{
 				try
 				{
-					System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
+					XmlDocument xmlDocument = new XmlDocument();
 					xmlDocument.Load(strXMLFile);
-					System.Xml.XmlNode documentElement = xmlDocument.DocumentElement;
+					XmlNode documentElement = xmlDocument.DocumentElement;
 					if (documentElement.ChildNodes.Count >= 2)
 					{
 						// Clears only after the shape check passes, so a file that fails the check
 						// keeps the old contents.
 						base.RemoveAll();
 						DaldaVex.Maths.LongHex longHex = (DaldaVex.Maths.LongHex)documentElement.ChildNodes[0].FirstChild.Value;
-						uint num = (uint)(long)longHex;
+						uint nKValue = (uint)(long)longHex;
 						if (this.callbackStep != null)
 						{
 							// Reports the expected total, e.g. K = 4 gives 10, before any entry is
 							// read; progress then counts from 1.
-							this.callbackStep(ValueCollection.EnumStep.enumLoadBegin , (int)(num * (num + 1u) / 2u));
+							this.callbackStep(EnumStep.enumLoadBegin , (int)(nKValue * (nKValue + 1u) / 2u));
 						}
-						System.Xml.XmlNode item = documentElement.ChildNodes[1];
-						int num2 = 0;
-						foreach (System.Xml.XmlNode current in item.ChildNodes)
+						XmlNode item = documentElement.ChildNodes[1];
+						int nIndex = 0;
+						foreach (XmlNode current in item.ChildNodes)
 						{
-							base.Add(num2.ToString() , current.InnerText);
-							num2++;
+							base.Add(nIndex.ToString() , current.InnerText);
+							nIndex++;
 							if (this.callbackProgress != null)
 							{
-								this.callbackProgress(num2);
+								this.callbackProgress(nIndex);
 							}
 						}
 						if (this.callbackStep != null)
 						{
-							this.callbackStep(ValueCollection.EnumStep.enumLoadEnd , 0);
+							this.callbackStep(EnumStep.enumLoadEnd , 0);
 						}
 					}
 				}
-				catch (System.Xml.XmlException)
+				catch (XmlException)
 				{
 				}
 			}
@@ -108,50 +110,50 @@ namespace DaldaVex.Parallel
 		{
 			try
 			{
-				System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-				System.Xml.XmlElement xmlElement = xmlDocument.CreateElement("DaldaVex");
-				xmlDocument.AppendChild(xmlElement);
-				System.Xml.XmlElement xmlElement2 = xmlDocument.CreateElement("Count");
+				XmlDocument xmlDocument = new XmlDocument();
+				XmlElement xmlRoot = xmlDocument.CreateElement("DaldaVex");
+				xmlDocument.AppendChild(xmlRoot);
+				XmlElement xmlCount = xmlDocument.CreateElement("Count");
 				// The placeholder keeps Count as the first child until the real value replaces it
 				// after the loop.
-				xmlElement2.InnerText = "0";
-				xmlDocument.ChildNodes[0].AppendChild(xmlElement2);
-				System.Xml.XmlElement xmlElement3 = xmlDocument.CreateElement("VParam");
-				xmlElement.AppendChild(xmlElement3);
-				int num = this.KCount;
-				int num2 = 0;
+				xmlCount.InnerText = "0";
+				xmlDocument.ChildNodes[0].AppendChild(xmlCount);
+				XmlElement xmlVParam = xmlDocument.CreateElement("VParam");
+				xmlRoot.AppendChild(xmlVParam);
+				int nKCount = this.KCount;
+				int nBegin = 0;
 				if (bSaveLast)
 				{
-					num2 = (num - 1) * num / 2;
+					nBegin = (nKCount - 1) * nKCount / 2;
 				}
-				int num3 = num * (num + 1) / 2;
+				int nEnd = nKCount * (nKCount + 1) / 2;
 				if (this.callbackStep != null)
 				{
-					this.callbackStep(ValueCollection.EnumStep.enumLoadBegin , num3 - num2);
+					this.callbackStep(EnumStep.enumLoadBegin , nEnd - nBegin);
 				}
-				System.Xml.XmlNode documentElement = xmlDocument.DocumentElement;
-				System.Xml.XmlNode item = documentElement.ChildNodes[1];
-				for (int i = num2; i < num3; i++)
+				XmlNode documentElement = xmlDocument.DocumentElement;
+				XmlNode item = documentElement.ChildNodes[1];
+				for (int i = nBegin; i < nEnd; i++)
 				{
 					string name = "Param" + i.ToString();
-					System.Xml.XmlElement xmlElement4 = xmlDocument.CreateElement(name);
-					xmlElement4.InnerText = this[i].Data;
-					item.AppendChild(xmlElement4);
+					XmlElement xmlParam = xmlDocument.CreateElement(name);
+					xmlParam.InnerText = this[i].Data;
+					item.AppendChild(xmlParam);
 					if (this.callbackProgress != null)
 					{
-						this.callbackProgress(i + 1 - num2);
+						this.callbackProgress(i + 1 - nBegin);
 					}
 				}
-				System.Xml.XmlElement xmlElement5 = xmlDocument.CreateElement("Count");
-				xmlElement5.InnerText = num.ToString();
-				documentElement.ReplaceChild(xmlElement5 , documentElement.FirstChild);
+				XmlElement xmlNewCount = xmlDocument.CreateElement("Count");
+				xmlNewCount.InnerText = nKCount.ToString();
+				documentElement.ReplaceChild(xmlNewCount , documentElement.FirstChild);
 				if (this.callbackStep != null)
 				{
-					this.callbackStep(ValueCollection.EnumStep.enumLoadEnd , num);
+					this.callbackStep(EnumStep.enumLoadEnd , nKCount);
 				}
 				xmlDocument.Save(strXMLFile);
 			}
-			catch (System.Xml.XmlException)
+			catch (XmlException)
 			{
 			}
 		}
@@ -162,51 +164,51 @@ namespace DaldaVex.Parallel
 		/// </summary>
 		public string Pack(int nId)
 		{
-			int num = 0;
-			string text = "";
-			while (nId + num < this.Count && text.Length < 16384)
+			int nOffset = 0;
+			string strPack = "";
+			while (nId + nOffset < this.Count && strPack.Length < 16384)
 			{
-				text += string.Format("{0}{1}" , ParallelData.Long2Hex4(this[nId + num].Data.Length) , this[nId + num].Data);
-				num++;
+				strPack += string.Format("{0}{1}" , ParallelData.Long2Hex4(this[nId + nOffset].Data.Length) , this[nId + nOffset].Data);
+				nOffset++;
 			}
-			return text;
+			return strPack;
 		}
 		/// <summary>
 		/// For the even and odd requests, entries of the other parity are sent as a zero length, so
 		/// the receiver keeps its place in the table.
 		/// </summary>
-		public string Pack(int nId , ValueCollection.enumAskType enumType)
+		public string Pack(int nId , enumAskType enumType)
 		{
-			if (enumType == ValueCollection.enumAskType.enumEvenData || enumType == ValueCollection.enumAskType.enumOddData)
+			if (enumType == enumAskType.enumEvenData || enumType == enumAskType.enumOddData)
 			{
-				int num = this.GetKValuefromCount((long)nId);
-				// Turns nId into its row and its offset within the row; num becomes the row's
+				int nRowLength = this.GetKValuefromCount(nId);
+				// Turns nId into its row and its offset within the row; nRowLength becomes the row's
 				// length, e.g. nId 7 gives row 3, offset 1, length 4.
-				int num2 = nId - num * (num + 1) / 2;
-				int num3 = 0;
-				string text = "";
-				num++;
-				while (nId + num3 < this.Count && text.Length < 16384)
+				int nColumn = nId - nRowLength * (nRowLength + 1) / 2;
+				int nOffset = 0;
+				string strPack = "";
+				nRowLength++;
+				while (nId + nOffset < this.Count && strPack.Length < 16384)
 				{
 					// Parity is measured from the end of the row, not from its start.
-					int num4 = num - num2 - 1;
-					if (enumType == ValueCollection.enumAskType.enumEvenData && num4 % 2 == 0 || enumType == ValueCollection.enumAskType.enumOddData && num4 % 2 == 1)
+					int nFromEnd = nRowLength - nColumn - 1;
+					if (enumType == enumAskType.enumEvenData && nFromEnd % 2 == 0 || enumType == enumAskType.enumOddData && nFromEnd % 2 == 1)
 					{
-						text += string.Format("{0}{1}" , ParallelData.Long2Hex4(this[nId + num3].Data.Length) , this[nId + num3].Data);
+						strPack += string.Format("{0}{1}" , ParallelData.Long2Hex4(this[nId + nOffset].Data.Length) , this[nId + nOffset].Data);
 					}
 					else
 					{
-						text += "0000";
+						strPack += strNull;
 					}
-					num3++;
-					num2++;
-					if (num2 >= num)
+					nOffset++;
+					nColumn++;
+					if (nColumn >= nRowLength)
 					{
-						num++;
-						num2 = 0;
+						nRowLength++;
+						nColumn = 0;
 					}
 				}
-				return text;
+				return strPack;
 			}
 			return this.Pack(nId);
 		}
@@ -219,7 +221,7 @@ namespace DaldaVex.Parallel
 		/// </summary>
 		private int GetKValuefromCount(long lCount)
 		{
-			return (int)((System.Math.Sqrt((double)(lCount * 8L + 1L)) - 1.0) / 2.0);
+			return (int)((System.Math.Sqrt(lCount * 8L + 1L) - 1.0) / 2.0);
 		}
 		public ValueCollection()
 		{

@@ -19,7 +19,7 @@ namespace DaldaVex.Search
 		/// and text of every row whose guid equals the id. Returns false when the id does not
 		/// exist.
 		/// </summary>
-		private static bool GetDocumentContext(int nDataId , System.Data.SqlClient.SqlConnection conn , out string strTitle , out string strContext)
+		private static bool GetDocumentContext(int nDataId , SqlConnection conn , out string strTitle , out string strContext)
 		{
 			strTitle = "";
 			strContext = "";
@@ -27,8 +27,8 @@ namespace DaldaVex.Search
 			try
 			{
 				string cmdText = string.Format("select title,context from tab_advice where id={0}" , nDataId);
-				System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(cmdText , conn);
-				System.Data.SqlClient.SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+				SqlCommand sqlCommand = new SqlCommand(cmdText , conn);
+				SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 				if (!sqlDataReader.HasRows || !sqlDataReader.Read())
 				{
 					sqlDataReader.Close();
@@ -36,7 +36,7 @@ namespace DaldaVex.Search
 					return result;
 				}
 				strTitle = sqlDataReader["title"].ToString();
-				strContext = DaldaVex.Common.TextBase.DelHtmlTag(sqlDataReader["context"].ToString());
+				strContext = TextBase.DelHtmlTag(sqlDataReader["context"].ToString());
 				sqlDataReader.Close();
 				// Child rows are matched by guid against the numeric id, so their text is joined
 				// under the parent.
@@ -47,21 +47,17 @@ namespace DaldaVex.Search
 				{
 					while (sqlDataReader.Read())
 					{
-						string text = strContext;
-						strContext = string.Concat(new string[]
-						{
-							text , "\r\n" , DaldaVex.Common.TextBase.DelHtmlTag(sqlDataReader["title"].ToString()) , "\r\n" , DaldaVex.Common.TextBase.DelHtmlTag(sqlDataReader["context"].ToString())
-						});
+						strContext += "\r\n" + TextBase.DelHtmlTag(sqlDataReader["title"].ToString()) + "\r\n" + TextBase.DelHtmlTag(sqlDataReader["context"].ToString());
 					}
 				}
 				sqlDataReader.Close();
 				result = true;
 			}
-			catch (System.NullReferenceException)
+			catch (NullReferenceException)
 			{
 				result = false;
 			}
-			catch (System.Data.SqlClient.SqlException)
+			catch (SqlException)
 			{
 				result = false;
 			}
@@ -71,44 +67,41 @@ namespace DaldaVex.Search
 		/// Returns the book's document ids in sortid order, or null when the book has none or the
 		/// query fails.
 		/// </summary>
-		private static string[] GetBookIndex(int nBookId , System.Data.SqlClient.SqlConnection conn)
+		private static string[] GetBookIndex(int nBookId , SqlConnection conn)
 		{
 			string[] result;
 			try
 			{
 				string cmdText = string.Format("select advid from tab_bookidx where bookid={0} order by sortid" , nBookId);
-				System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(cmdText , conn);
-				System.Data.SqlClient.SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
-				string text = "";
+				SqlCommand sqlCommand = new SqlCommand(cmdText , conn);
+				SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+				string strIds = "";
 				if (sqlDataReader.HasRows)
 				{
 					while (sqlDataReader.Read())
 					{
-						if (text.Length > 0)
+						if (strIds.Length > 0)
 						{
-							text += ",";
+							strIds += ",";
 						}
-						text += sqlDataReader["advid"].ToString();
+						strIds += sqlDataReader["advid"].ToString();
 					}
 				}
 				sqlDataReader.Close();
-				if (text.Length == 0)
+				if (strIds.Length == 0)
 				{
 					result = null;
 				}
 				else
 				{
-					result = text.Split(new char[]
-					{
-						','
-					});
+					result = strIds.Split(',');
 				}
 			}
-			catch (System.NullReferenceException)
+			catch (NullReferenceException)
 			{
 				result = null;
 			}
-			catch (System.Data.SqlClient.SqlException)
+			catch (SqlException)
 			{
 				result = null;
 			}
@@ -119,38 +112,33 @@ namespace DaldaVex.Search
 		/// that cannot be read are skipped without failing the book. This method has no catch of
 		/// its own, so errors reach the caller's try block.
 		/// </summary>
-		private static bool GetBookContext(int nBookId , System.Data.SqlClient.SqlConnection conn , out string strTitle , out string strContext)
+		private static bool GetBookContext(int nBookId , SqlConnection conn , out string strTitle , out string strContext)
 		{
 			strTitle = "";
 			strContext = "";
 			string cmdText = string.Format("select * from tab_book where id={0}" , nBookId);
-			System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(cmdText , conn);
-			System.Data.SqlClient.SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
+			SqlCommand sqlCommand = new SqlCommand(cmdText , conn);
+			SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 			if (!sqlDataReader.HasRows || !sqlDataReader.Read())
 			{
 				sqlDataReader.Close();
 				return false;
 			}
 			strTitle = sqlDataReader["title"].ToString();
-			strContext = DaldaVex.Common.TextBase.DelHtmlTag(sqlDataReader["foreword"].ToString());
+			strContext = TextBase.DelHtmlTag(sqlDataReader["foreword"].ToString());
 			sqlDataReader.Close();
-			string[] bookIndex = DaldaVex.Search.SearchData.GetBookIndex(nBookId , conn);
+			string[] bookIndex = GetBookIndex(nBookId , conn);
 			if (bookIndex != null)
 			{
-				string[] array = bookIndex;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < bookIndex.Length; i++)
 				{
-					string text;
-					string text2;
+					string strDocTitle;
+					string strDocContext;
 					// Each id must parse as an integer; a value that does not parse throws
 					// FormatException, which none of the callers catch.
-					if (DaldaVex.Search.SearchData.GetDocumentContext(int.Parse(array[i]) , conn , out text , out text2))
+					if (GetDocumentContext(int.Parse(bookIndex[i]) , conn , out strDocTitle , out strDocContext))
 					{
-						string text3 = strContext;
-						strContext = string.Concat(new string[]
-						{
-							text3 , "\r\n" , text , "\r\n" , text2
-						});
+						strContext += "\r\n" + strDocTitle + "\r\n" + strDocContext;
 					}
 				}
 			}
@@ -160,33 +148,33 @@ namespace DaldaVex.Search
 		/// Inserts one search row for a document; false means the document was missing, the SQL
 		/// could not be built, or the database failed.
 		/// </summary>
-		public static bool SaveDocumentSearch(int nDataId , System.Data.SqlClient.SqlConnection conn)
+		public static bool SaveDocumentSearch(int nDataId , SqlConnection conn)
 		{
 			bool result;
 			try
 			{
-				string text;
-				string text2;
-				if (DaldaVex.Search.SearchData.GetDocumentContext(nDataId , conn , out text , out text2))
+				string strTitle;
+				string strContext;
+				if (GetDocumentContext(nDataId , conn , out strTitle , out strContext))
 				{
-					string text3 = DaldaVex.Common.SQLBuilder.MakeInsertSQL_Beg("wh_context");
-					DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "type" , 2);
-					DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "title" , text);
-					DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "URL" , nDataId.ToString());
-					DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "recid" , nDataId);
-					DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "context" , text2);
+					string strSQL = SQLBuilder.MakeInsertSQL_Beg("wh_context");
+					SQLBuilder.AppendInsertSQL(ref strSQL , "type" , 2);
+					SQLBuilder.AppendInsertSQL(ref strSQL , "title" , strTitle);
+					SQLBuilder.AppendInsertSQL(ref strSQL , "URL" , nDataId.ToString());
+					SQLBuilder.AppendInsertSQL(ref strSQL , "recid" , nDataId);
+					SQLBuilder.AppendInsertSQL(ref strSQL , "context" , strContext);
 					// The preview holds the first 100 characters of the cleaned text.
-					if (text2.Length > 100)
+					if (strContext.Length > 100)
 					{
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "preview" , text2.Substring(0 , 100));
+						SQLBuilder.AppendInsertSQL(ref strSQL , "preview" , strContext.Substring(0 , 100));
 					}
 					else
 					{
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "preview" , text2);
+						SQLBuilder.AppendInsertSQL(ref strSQL , "preview" , strContext);
 					}
-					if (DaldaVex.Common.SQLBuilder.MakeInsertSQL_End(ref text3))
+					if (SQLBuilder.MakeInsertSQL_End(ref strSQL))
 					{
-						System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(text3 , conn);
+						SqlCommand sqlCommand = new SqlCommand(strSQL , conn);
 						sqlCommand.ExecuteNonQuery();
 						result = true;
 						return result;
@@ -194,11 +182,11 @@ namespace DaldaVex.Search
 				}
 				result = false;
 			}
-			catch (System.NullReferenceException)
+			catch (NullReferenceException)
 			{
 				result = false;
 			}
-			catch (System.Data.SqlClient.SqlException)
+			catch (SqlException)
 			{
 				result = false;
 			}
@@ -208,34 +196,34 @@ namespace DaldaVex.Search
 		/// When bUpdate is set, the existing row matched by recid and type 3 is rewritten.
 		/// Otherwise a new row is inserted, so calling twice without bUpdate adds a duplicate.
 		/// </summary>
-		public static bool SaveBookSearch(int nBookId , System.Data.SqlClient.SqlConnection conn , bool bUpdate)
+		public static bool SaveBookSearch(int nBookId , SqlConnection conn , bool bUpdate)
 		{
 			bool result;
 			try
 			{
-				string text;
-				string text2;
-				if (DaldaVex.Search.SearchData.GetBookContext(nBookId , conn , out text , out text2))
+				string strTitle;
+				string strContext;
+				if (GetBookContext(nBookId , conn , out strTitle , out strContext))
 				{
-					string text3;
+					string strSQL;
 					if (bUpdate)
 					{
-						text3 = DaldaVex.Common.SQLBuilder.MakeUpdateSQL_Beg("wh_context");
-						DaldaVex.Common.SQLBuilder.AppendUpdateSQL(ref text3 , "title" , text);
-						DaldaVex.Common.SQLBuilder.AppendUpdateSQL(ref text3 , "context" , text2);
-						if (text2.Length > 100)
+						strSQL = SQLBuilder.MakeUpdateSQL_Beg("wh_context");
+						SQLBuilder.AppendUpdateSQL(ref strSQL , "title" , strTitle);
+						SQLBuilder.AppendUpdateSQL(ref strSQL , "context" , strContext);
+						if (strContext.Length > 100)
 						{
-							DaldaVex.Common.SQLBuilder.AppendUpdateSQL(ref text3 , "preview" , text2.Substring(0 , 100));
+							SQLBuilder.AppendUpdateSQL(ref strSQL , "preview" , strContext.Substring(0 , 100));
 						}
 						else
 						{
-							DaldaVex.Common.SQLBuilder.AppendUpdateSQL(ref text3 , "preview" , text2);
+							SQLBuilder.AppendUpdateSQL(ref strSQL , "preview" , strContext);
 						}
 						// The false argument marks recid and type as match conditions rather than
 						// values to set, since they identify the row.
-						DaldaVex.Common.SQLBuilder.AppendUpdateSQL(ref text3 , "recid" , nBookId , false);
-						DaldaVex.Common.SQLBuilder.AppendUpdateSQL(ref text3 , "type" , 3 , false);
-						if (!DaldaVex.Common.SQLBuilder.MakeUpdateSQL_End(ref text3))
+						SQLBuilder.AppendUpdateSQL(ref strSQL , "recid" , nBookId , false);
+						SQLBuilder.AppendUpdateSQL(ref strSQL , "type" , 3 , false);
+						if (!SQLBuilder.MakeUpdateSQL_End(ref strSQL))
 						{
 							result = false;
 							return result;
@@ -243,38 +231,38 @@ namespace DaldaVex.Search
 					}
 					else
 					{
-						text3 = DaldaVex.Common.SQLBuilder.MakeInsertSQL_Beg("wh_context");
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "type" , 3);
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "title" , text);
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "URL" , nBookId.ToString());
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "recid" , nBookId);
-						DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "context" , text2);
-						if (text2.Length > 100)
+						strSQL = SQLBuilder.MakeInsertSQL_Beg("wh_context");
+						SQLBuilder.AppendInsertSQL(ref strSQL , "type" , 3);
+						SQLBuilder.AppendInsertSQL(ref strSQL , "title" , strTitle);
+						SQLBuilder.AppendInsertSQL(ref strSQL , "URL" , nBookId.ToString());
+						SQLBuilder.AppendInsertSQL(ref strSQL , "recid" , nBookId);
+						SQLBuilder.AppendInsertSQL(ref strSQL , "context" , strContext);
+						if (strContext.Length > 100)
 						{
-							DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "preview" , text2.Substring(0 , 100));
+							SQLBuilder.AppendInsertSQL(ref strSQL , "preview" , strContext.Substring(0 , 100));
 						}
 						else
 						{
-							DaldaVex.Common.SQLBuilder.AppendInsertSQL(ref text3 , "preview" , text2);
+							SQLBuilder.AppendInsertSQL(ref strSQL , "preview" , strContext);
 						}
-						if (!DaldaVex.Common.SQLBuilder.MakeInsertSQL_End(ref text3))
+						if (!SQLBuilder.MakeInsertSQL_End(ref strSQL))
 						{
 							result = false;
 							return result;
 						}
 					}
-					System.Data.SqlClient.SqlCommand sqlCommand = new System.Data.SqlClient.SqlCommand(text3 , conn);
+					SqlCommand sqlCommand = new SqlCommand(strSQL , conn);
 					sqlCommand.ExecuteNonQuery();
 					result = true;
 					return result;
 				}
 				result = false;
 			}
-			catch (System.NullReferenceException)
+			catch (NullReferenceException)
 			{
 				result = false;
 			}
-			catch (System.Data.SqlClient.SqlException)
+			catch (SqlException)
 			{
 				result = false;
 			}
