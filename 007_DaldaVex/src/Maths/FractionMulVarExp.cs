@@ -4,11 +4,11 @@ namespace DaldaVex.Maths
 {
     public class FractionMulVarExp
     {
-        private LongVarMulGroup liMolecule = new LongVarMulGroup(false);
-        public LongVarMulGroup Molecule
+        private LongVarMulGroup liNumerator = new LongVarMulGroup(false);
+        public LongVarMulGroup Numerator
         {
-            get { return liMolecule; }
-            set { liMolecule = value; }
+            get { return liNumerator; }
+            set { liNumerator = value; }
         }
         private LongVarMulGroup liDenominator = new LongVarMulGroup(false);
         public LongVarMulGroup Denominator
@@ -19,75 +19,75 @@ namespace DaldaVex.Maths
 
         public FractionMulVarExp()
         {
-            liMolecule = new LongVarMulGroup();
+            liNumerator = new LongVarMulGroup();
             liDenominator = new LongVarMulGroup(false);
         }
         /// <summary>
-        /// Only the Molecule is set here; the Denominator keeps the field initializer's
+        /// Only the Numerator is set here; the Denominator keeps the field initializer's
         /// LongVarMulGroup(false).
         /// </summary>
         public FractionMulVarExp(string strVar)
         {
-            liMolecule = new LongVarMulGroup(new LongVarExpCollection(strVar));
+            liNumerator = new LongVarMulGroup(new LongVarExpCollection(strVar));
         }
         public FractionMulVarExp(LongVarExp exp)
         {
-            liMolecule = new LongVarMulGroup(new LongVarExpCollection(exp));
+            liNumerator = new LongVarMulGroup(new LongVarExpCollection(exp));
         }
         public FractionMulVarExp(LongVarExpCollection exp)
         {
-            liMolecule = new LongVarMulGroup(new LongVarExpCollection(exp));
+            liNumerator = new LongVarMulGroup(new LongVarExpCollection(exp));
         }
 
 
         public FractionMulVarExp(FractionMulVarExp exp)
         {
-            liMolecule = new LongVarMulGroup(exp.Molecule);
+            liNumerator = new LongVarMulGroup(exp.Numerator);
             liDenominator = new LongVarMulGroup(exp.Denominator);
         }
         public FractionMulVarExp Clone()
         {
             FractionMulVarExp exp = new FractionMulVarExp();
-            exp.Molecule = new LongVarMulGroup(this.liMolecule);
+            exp.Numerator = new LongVarMulGroup(this.liNumerator);
             exp.Denominator = new LongVarMulGroup( this.liDenominator );
             return exp;
         }
         public void Sort()
         {
-            liMolecule.Sort();
+            liNumerator.Sort();
             liDenominator.Sort();
         }
         /// <summary>
-        /// The sign is carried by the Molecule alone, because negating both groups would leave the
+        /// The sign is carried by the Numerator alone, because negating both groups would leave the
         /// value unchanged.
         /// </summary>
         public void ReversePositive()
         {
-            liMolecule.ReversePositive();
+            liNumerator.ReversePositive();
         }
 
         public void Add(FractionMulVarExp fve)
         {
             //计算分子
-            LongVarMulGroup mulM1 = new LongVarMulGroup(this.liMolecule);
+            LongVarMulGroup mulM1 = new LongVarMulGroup(this.liNumerator);
             // Computes a/b + c/d as (a*d + b*c)/(b*d). For example, 1/x + 1/y gives (y + x)/(x*y).
             mulM1 *= fve.Denominator;
             // Copied before the Denominator is multiplied by fve.Denominator below, so this cross
             // term uses b, not b*d.
             LongVarMulGroup mulM2 = new LongVarMulGroup(this.liDenominator);
-            mulM2 *= fve.Molecule;
+            mulM2 *= fve.Numerator;
 
             mulM1.Add(mulM2);
             //计算分母
             this.liDenominator *= fve.Denominator;
-            this.liMolecule = new LongVarMulGroup( mulM1);
+            this.liNumerator = new LongVarMulGroup( mulM1);
             //再度化简化简
             Combine();
         }
 
         public void Mul(FractionMulVarExp fve)
         {
-            this.liMolecule *= fve.Molecule;
+            this.liNumerator *= fve.Numerator;
             this.liDenominator *= fve.Denominator;
             //再度化简化简
             Combine();
@@ -96,28 +96,28 @@ namespace DaldaVex.Maths
         public void Div(FractionMulVarExp fve)
         {
             bool bIsSameDen = this.liDenominator.Equal(fve.Denominator, true);
-            bool bIsSameMol = this.liMolecule.Equal(fve.Molecule, true);
+            bool bIsSameMol = this.liNumerator.Equal(fve.Numerator, true);
             //如果两个分子和分母都是一样的
             if ( bIsSameDen && bIsSameMol != false)
             {
-                this.liMolecule.Clear();
+                this.liNumerator.Clear();
                 this.liDenominator.Clear();
             }
             else if ( bIsSameDen )
             {
                 // Computes (a/b)/(c/b) = a/c, so only the Denominator is replaced.
-                this.liDenominator = new LongVarMulGroup(fve.Molecule);
+                this.liDenominator = new LongVarMulGroup(fve.Numerator);
             }
             else if ( bIsSameMol)
             {
-                // Computes (a/b)/(a/d) = d/b, so only the Molecule is replaced.
-                this.liMolecule = new LongVarMulGroup(fve.Denominator);
+                // Computes (a/b)/(a/d) = d/b, so only the Numerator is replaced.
+                this.liNumerator = new LongVarMulGroup(fve.Denominator);
             }
             else
             {
                 // In the general case, a/b divided by c/d gives (a*d)/(b*c).
-                this.liMolecule *= fve.Denominator;
-                this.liDenominator *= fve.Molecule;
+                this.liNumerator *= fve.Denominator;
+                this.liDenominator *= fve.Numerator;
             }
 
             //再度化简化简
@@ -164,17 +164,17 @@ namespace DaldaVex.Maths
         public bool Combine()
         {
             bool bRet = false;
-            // Walks the Molecule from the end so RemoveAt(i) never shifts an item still to be
-            // visited. The break lets each Molecule item cancel at most one Denominator item. For
+            // Walks the Numerator from the end so RemoveAt(i) never shifts an item still to be
+            // visited. The break lets each Numerator item cancel at most one Denominator item. For
             // example, [x,y]/[y,z] becomes [x]/[z] and returns true.
-            for ( int i = liMolecule.Count - 1; i >= 0; i--)
+            for ( int i = liNumerator.Count - 1; i >= 0; i--)
             {
                 for ( int j = 0; j < liDenominator.Count; j++)
                 {
-                    if (liDenominator[j].Equal(liMolecule[i]))
+                    if (liDenominator[j].Equal(liNumerator[i]))
                     {
                         liDenominator.RemoveAt(j);
-                        liMolecule.RemoveAt(i);
+                        liNumerator.RemoveAt(i);
                         bRet = true;
                         break;
                     }
@@ -188,18 +188,18 @@ namespace DaldaVex.Maths
         /// </summary>
         public bool RemoveSameVar(LongVarExpCollection exp)
         {
-            // With &&, if the Molecule reports false, the Denominator is left untouched and false
+            // With &&, if the Numerator reports false, the Denominator is left untouched and false
             // is returned.
-            return (this.liMolecule.RemoveSameVar(exp) 
+            return (this.liNumerator.RemoveSameVar(exp) 
                 && this.liDenominator.RemoveSameVar(exp));
         }
         public override string ToString()
         {
-            return string.Format("[{0}]/[{1}]", liMolecule.ToString(), liDenominator.ToString());
+            return string.Format("[{0}]/[{1}]", liNumerator.ToString(), liDenominator.ToString());
         }
         public string ToCombineString( int nLastValue )
         {
-            return string.Format("[{0}]/[{1}]", liMolecule.ToCombineString(nLastValue + 10000), liDenominator.ToCombineString( nLastValue));
+            return string.Format("[{0}]/[{1}]", liNumerator.ToCombineString(nLastValue + 10000), liDenominator.ToCombineString( nLastValue));
         }
     }   
 }

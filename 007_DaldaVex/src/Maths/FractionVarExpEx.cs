@@ -6,17 +6,17 @@ namespace DaldaVex.Maths
 	/// </summary>
 	public class FractionVarExpEx
 	{
-		private LongVarExpCollection liMolecule = new LongVarExpCollection();
+		private LongVarExpCollection liNumerator = new LongVarExpCollection();
 		private LongVarMulGroup liDenominator = new LongVarMulGroup(false);
-		public LongVarExpCollection Molecule
+		public LongVarExpCollection Numerator
 		{
 			get
 			{
-				return this.liMolecule;
+				return this.liNumerator;
 			}
 			set
 			{
-				this.liMolecule = value;
+				this.liNumerator = value;
 			}
 		}
 		public LongVarMulGroup Denominator
@@ -35,87 +35,87 @@ namespace DaldaVex.Maths
 		}
 		public FractionVarExpEx(string strVar)
 		{
-			this.liMolecule = new LongVarExpCollection(strVar);
+			this.liNumerator = new LongVarExpCollection(strVar);
 		}
-		public FractionVarExpEx(DaldaVex.Maths.LongVarExp exp)
+		public FractionVarExpEx(LongVarExp exp)
 		{
-			this.liMolecule = new LongVarExpCollection(exp);
+			this.liNumerator = new LongVarExpCollection(exp);
 		}
-		public FractionVarExpEx(DaldaVex.Maths.LongVarExpCollection exp)
+		public FractionVarExpEx(LongVarExpCollection exp)
 		{
-			this.liMolecule = new LongVarExpCollection(exp);
+			this.liNumerator = new LongVarExpCollection(exp);
 		}
-		public FractionVarExpEx(DaldaVex.Maths.FractionVarExpEx exp)
+		public FractionVarExpEx(FractionVarExpEx exp)
 		{
-			this.liMolecule = new LongVarExpCollection(exp.Molecule);
+			this.liNumerator = new LongVarExpCollection(exp.Numerator);
 			this.liDenominator = new LongVarMulGroup(exp.Denominator);
 		}
-		public DaldaVex.Maths.FractionVarExpEx Clone()
+		public FractionVarExpEx Clone()
 		{
-			return new DaldaVex.Maths.FractionVarExpEx
+			return new FractionVarExpEx
 			{
-				Molecule = new LongVarExpCollection(this.liMolecule) , 
+				Numerator = new LongVarExpCollection(this.liNumerator) , 
 
 				Denominator = new LongVarMulGroup(this.liDenominator)
 			};
 		}
 		public void Sort()
 		{
-			this.liMolecule.Sort(true);
+			this.liNumerator.Sort(true);
 			this.liDenominator.Sort();
 		}
 		public void ReversePositive()
 		{
-			this.liMolecule.ReversePositive();
+			this.liNumerator.ReversePositive();
 		}
 		/// <summary>
 		/// Cross-multiplies: a/b + c/d = (a*d + b*c)/(b*d), then cancels shared factors.
 		/// </summary>
-		public void Add(DaldaVex.Maths.FractionVarExpEx fve)
+		public void Add(FractionVarExpEx fve)
 		{
 			// Works on copies so that fve's parts are not changed.
-			DaldaVex.Maths.LongVarExpCollection longVarExpCollection = new LongVarExpCollection(this.liMolecule);
+			LongVarExpCollection longVarExpCollection = new LongVarExpCollection(this.liNumerator);
 			longVarExpCollection *= fve.Denominator;
-			DaldaVex.Maths.LongVarMulGroup longVarMulGroup = new LongVarMulGroup(this.liDenominator);
-			longVarMulGroup *= fve.Molecule;
+			LongVarMulGroup longVarMulGroup = new LongVarMulGroup(this.liDenominator);
+			longVarMulGroup *= fve.Numerator;
 			longVarExpCollection.Add(longVarMulGroup);
 			this.liDenominator *= fve.Denominator;
-			this.liMolecule = longVarExpCollection;
+			this.liNumerator = longVarExpCollection;
 			this.Combine();
 		}
-		public void Mul(DaldaVex.Maths.FractionVarExpEx fve)
+		public void Mul(FractionVarExpEx fve)
 		{
-			this.liMolecule *= fve.Molecule;
+			this.liNumerator *= fve.Numerator;
 			this.liDenominator *= fve.Denominator;
 			this.Combine();
 		}
-		public void Div(DaldaVex.Maths.FractionVarExpEx fve)
+		public void Div(FractionVarExpEx fve)
 		{
 			// When the denominators or numerators are equal, that pair cancels instead of being
 			// multiplied; when both are equal, both parts are cleared.
-			bool flag = this.liDenominator.Equal(fve.Denominator , true);
-			bool flag2 = this.liMolecule.Equal(fve.Molecule);
-			if (flag && flag2)
+			bool bSameDenominator = this.liDenominator.Equal(fve.Denominator , true);
+			bool bSameMolecule = this.liNumerator.Equal(fve.Numerator);
+			if (bSameDenominator && bSameMolecule)
 			{
-				this.liMolecule.Clear();
+				this.liNumerator.Clear();
 				this.liDenominator.Clear();
 			}
 			else
 			{
-				if (flag)
+				if (bSameDenominator)
 				{
-					this.liDenominator = new LongVarMulGroup(fve.Molecule);
+					this.liDenominator = new LongVarMulGroup(fve.Numerator);
 				}
 				else
 				{
-					if (flag2)
+					if (bSameMolecule)
 					{
-						this.liMolecule = new LongVarExpCollection(fve.Denominator);
+						this.liNumerator = new LongVarExpCollection(fve.Denominator);
 					}
 					else
 					{
-						this.liMolecule *= fve.Denominator;
-						this.liDenominator *= fve.Molecule;
+						this.liNumerator *= fve.Denominator;
+						this.liDenominator *= fve.Numerator;
 					}
 				}
 			}
@@ -124,33 +124,33 @@ namespace DaldaVex.Maths
 		/// <summary>
 		/// Negates a copy, so the operand is left unchanged.
 		/// </summary>
-		public static DaldaVex.Maths.FractionVarExpEx operator - (DaldaVex.Maths.FractionVarExpEx a)
+		public static FractionVarExpEx operator - (FractionVarExpEx a)
 		{
-			DaldaVex.Maths.FractionVarExpEx fractionVarExpEx = new DaldaVex.Maths.FractionVarExpEx(a);
+			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
 			fractionVarExpEx.ReversePositive();
 			return fractionVarExpEx;
 		}
-		public static DaldaVex.Maths.FractionVarExpEx operator + (DaldaVex.Maths.FractionVarExpEx a , DaldaVex.Maths.FractionVarExpEx b)
+		public static FractionVarExpEx operator + (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			DaldaVex.Maths.FractionVarExpEx fractionVarExpEx = new DaldaVex.Maths.FractionVarExpEx(a);
+			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
 			fractionVarExpEx.Add(b);
 			return fractionVarExpEx;
 		}
-		public static DaldaVex.Maths.FractionVarExpEx operator - (DaldaVex.Maths.FractionVarExpEx a , DaldaVex.Maths.FractionVarExpEx b)
+		public static FractionVarExpEx operator - (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			DaldaVex.Maths.FractionVarExpEx fractionVarExpEx = new DaldaVex.Maths.FractionVarExpEx(a);
+			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
 			fractionVarExpEx.Add(-b);
 			return fractionVarExpEx;
 		}
-		public static DaldaVex.Maths.FractionVarExpEx operator * (DaldaVex.Maths.FractionVarExpEx a , DaldaVex.Maths.FractionVarExpEx b)
+		public static FractionVarExpEx operator * (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			DaldaVex.Maths.FractionVarExpEx fractionVarExpEx = new DaldaVex.Maths.FractionVarExpEx(a);
+			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
 			fractionVarExpEx.Mul(b);
 			return fractionVarExpEx;
 		}
-		public static DaldaVex.Maths.FractionVarExpEx operator / (DaldaVex.Maths.FractionVarExpEx a , DaldaVex.Maths.FractionVarExpEx b)
+		public static FractionVarExpEx operator / (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			DaldaVex.Maths.FractionVarExpEx fractionVarExpEx = new DaldaVex.Maths.FractionVarExpEx(a);
+			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
 			fractionVarExpEx.Div(b);
 			return fractionVarExpEx;
 		}
@@ -166,11 +166,11 @@ namespace DaldaVex.Maths
 			{
 				for (int i = count - 1; i >= 0; i--)
 				{
-					DaldaVex.Maths.LongVarExpCollection molecule;
-					if (this.liMolecule.RemoveSameVar(this.liDenominator[i] , out molecule))
+					LongVarExpCollection numerator;
+					if (this.liNumerator.RemoveSameVar(this.liDenominator[i] , out numerator))
 					{
 						this.liDenominator.RemoveAt(i);
-						this.liMolecule = molecule;
+						this.liNumerator = numerator;
 						result = true;
 					}
 				}
@@ -179,7 +179,7 @@ namespace DaldaVex.Maths
 		}
 		public override string ToString()
 		{
-			return string.Format("({0})/{1}" , this.liMolecule.ToString() , this.liDenominator.ToString());
+			return string.Format("({0})/{1}" , this.liNumerator.ToString() , this.liDenominator.ToString());
 		}
 	}
 }

@@ -127,20 +127,20 @@ namespace DaldaVex.Maths
         /// </summary>
         public int RemoveItem(string strVar, int nTimes)
         {
-            int num = 0;
+            int nRemoved = 0;
             for (int i = this.list.Count - 1; i >= 0; i--)
             {
                 if (this[i].Equals(strVar))
                 {
                     this.list.RemoveAt(i);
-                    num++;
+                    nRemoved++;
                     if (--nTimes < 1)
                     {
-                        return num;
+                        return nRemoved;
                     }
                 }
             }
-            return num;
+            return nRemoved;
         }
 
         public void ReversePositive()
@@ -175,7 +175,7 @@ namespace DaldaVex.Maths
                 this.bPositive = this.bPositive == exp.Positive;
                 foreach (string str in exp)
                 {
-                    bool flag = false;
+                    bool bInserted = false;
                     for (int i = 0; i < this.list.Count; i++)
                     {
                         // Inserting before the first factor not smaller keeps order only if the
@@ -183,11 +183,11 @@ namespace DaldaVex.Maths
                         if (str.CompareTo(this.list[i]) <= 0)
                         {
                             this.list.Insert(i, str);
-                            flag = true;
+                            bInserted = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!bInserted)
                     {
                         this.list.Add(str);
                     }
