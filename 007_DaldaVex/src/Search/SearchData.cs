@@ -32,8 +32,7 @@ namespace DaldaVex.Search
 				if (!sqlDataReader.HasRows || !sqlDataReader.Read())
 				{
 					sqlDataReader.Close();
-					result = false;
-					return result;
+					return false;
 				}
 				strTitle = sqlDataReader["title"].ToString();
 				strContext = TextBase.DelHtmlTag(sqlDataReader["context"].ToString());
@@ -176,8 +175,7 @@ namespace DaldaVex.Search
 					{
 						SqlCommand sqlCommand = new SqlCommand(strSQL , conn);
 						sqlCommand.ExecuteNonQuery();
-						result = true;
-						return result;
+						return true;
 					}
 				}
 				result = false;
@@ -225,8 +223,7 @@ namespace DaldaVex.Search
 						SQLBuilder.AppendUpdateSQL(ref strSQL , "type" , 3 , false);
 						if (!SQLBuilder.MakeUpdateSQL_End(ref strSQL))
 						{
-							result = false;
-							return result;
+							return false;
 						}
 					}
 					else
@@ -247,14 +244,12 @@ namespace DaldaVex.Search
 						}
 						if (!SQLBuilder.MakeInsertSQL_End(ref strSQL))
 						{
-							result = false;
-							return result;
+							return false;
 						}
 					}
 					SqlCommand sqlCommand = new SqlCommand(strSQL , conn);
 					sqlCommand.ExecuteNonQuery();
-					result = true;
-					return result;
+					return true;
 				}
 				result = false;
 			}
