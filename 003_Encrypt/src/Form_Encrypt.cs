@@ -311,7 +311,7 @@ namespace Encrypt
                     // A return of 0 means success, and any other value is treated as failure. The
                     // decrypt branch shows that value to the user.
                     long lRet = decode.Encrypt(file_source.Text, file_dest.Text, Password.Text);
-                    if (lRet == 0)
+                    if (lRet == SinDecodeFile.OK)
                     {
                         MessageBox.Show("Encrypt is OK.");
                         Close(); 
@@ -327,7 +327,7 @@ namespace Encrypt
                     decode.CallBack = new SinDecodeFile.ProgressChanged(ProgressCallBack);
                     decode.Admin = new SinDecodeFile.AdminCallBack(AdminCallBack);
                     long lRet = decode.Decrypt(file_source.Text, file_dest.Text, Password.Text);
-                    if (lRet == 0)
+                    if (lRet == SinDecodeFile.OK)
                     {
                         // The extension is passed with its dot, because keys under
                         // HKEY_CLASSES_ROOT are named like ".doc". When nPos is 0 or -1 there is
