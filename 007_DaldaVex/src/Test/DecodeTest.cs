@@ -26,7 +26,7 @@ namespace DaldaVex.Test
 						{
 							df = new SinDecodeFile();
 							ret = df.Encrypt( strArgs[1] , strArgs[2] , strArgs[3] );
-							if( ret != 0 )
+							if( ret != SinDecodeFile.OK )
 							{
 								Console.WriteLine("Error occurred , ret = {0}." , ret );
 								return ;
@@ -63,7 +63,7 @@ namespace DaldaVex.Test
 								if( df2.IsEncryptFile( strArgs[1]) )
 								{
 									ret = df2.Decrypt( strArgs[1] , strArgs[2] , strArgs[3] ) ;
-									if( ret != 0 )
+									if( ret != SinDecodeFile.OK )
 									{
 										Console.WriteLine("Error occurred , ret = {0}." , ret );
 										return ;
