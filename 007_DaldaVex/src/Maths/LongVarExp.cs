@@ -86,7 +86,7 @@ namespace DaldaVex.Maths
         /// </summary>
         public LongVarExp FindSameVar(LongVarExp exp, out LongVarExp expOwner, out LongVarExp expCompare)
         {
-            LongVarExp exp2 = new LongVarExp(false);
+            LongVarExp expSame = new LongVarExp(false);
             expOwner = new LongVarExp(false);
             expOwner.Positive = this.bPositive;
             expCompare = new LongVarExp(exp);
@@ -95,7 +95,7 @@ namespace DaldaVex.Maths
                 string strVar = this.list[i] as string;
                 if (expCompare.Exist(strVar))
                 {
-                    exp2.Mul(strVar);
+                    expSame.Mul(strVar);
                     expCompare.RemoveItem(strVar);
                 }
                 else
@@ -103,7 +103,7 @@ namespace DaldaVex.Maths
                     expOwner.Mul(strVar);
                 }
             }
-            return exp2;
+            return expSame;
         }
 
         public bool RemoveAt(int nIndex)
@@ -371,17 +371,17 @@ namespace DaldaVex.Maths
             {
                 return "0";
             }
-            string str = this.bPositive ? "" : "-";
+            string strSign = this.bPositive ? "" : "-";
             string strVar = string.Empty;
-            foreach (string str3 in this)
+            foreach (string strFactor in this)
             {
                 if (strVar.Length > 0)
                 {
                     strVar = strVar + "*";
                 }
-                strVar = strVar + str3;
+                strVar = strVar + strFactor;
             }
-            return string.Format("{0}{1}", str, (strVar.Length == 0) ? "1" : strVar);
+            return string.Format("{0}{1}", strSign, (strVar.Length == 0) ? "1" : strVar);
         }
 
         public string ToStringNoSynbol()
@@ -391,13 +391,13 @@ namespace DaldaVex.Maths
                 return "0";
             }
             string strVar = string.Empty;
-            foreach (string str2 in this)
+            foreach (string strFactor in this)
             {
                 if (strVar.Length > 0)
                 {
                     strVar = strVar + "*";
                 }
-                strVar = strVar + str2;
+                strVar = strVar + strFactor;
             }
             if (strVar.Length != 0)
             {
