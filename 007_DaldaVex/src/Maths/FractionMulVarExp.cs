@@ -96,9 +96,9 @@ namespace DaldaVex.Maths
         public void Div(FractionMulVarExp fve)
         {
             bool bIsSameDen = this.liDenominator.Equal(fve.Denominator, true);
-            bool bIsSameMol = this.liNumerator.Equal(fve.Numerator, true);
+            bool bIsSameNum = this.liNumerator.Equal(fve.Numerator, true);
             //如果两个分子和分母都是一样的
-            if ( bIsSameDen && bIsSameMol != false)
+            if ( bIsSameDen && bIsSameNum != false)
             {
                 this.liNumerator.Clear();
                 this.liDenominator.Clear();
@@ -108,7 +108,7 @@ namespace DaldaVex.Maths
                 // Computes (a/b)/(c/b) = a/c, so only the Denominator is replaced.
                 this.liDenominator = new LongVarMulGroup(fve.Numerator);
             }
-            else if ( bIsSameMol)
+            else if ( bIsSameNum)
             {
                 // Computes (a/b)/(a/d) = d/b, so only the Numerator is replaced.
                 this.liNumerator = new LongVarMulGroup(fve.Denominator);

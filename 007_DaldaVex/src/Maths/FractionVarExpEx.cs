@@ -74,13 +74,13 @@ namespace DaldaVex.Maths
 		public void Add(FractionVarExpEx fve)
 		{
 			// Works on copies so that fve's parts are not changed.
-			LongVarExpCollection longVarExpCollection = new LongVarExpCollection(this.liNumerator);
-			longVarExpCollection *= fve.Denominator;
-			LongVarMulGroup longVarMulGroup = new LongVarMulGroup(this.liDenominator);
-			longVarMulGroup *= fve.Numerator;
-			longVarExpCollection.Add(longVarMulGroup);
+			LongVarExpCollection expM1 = new LongVarExpCollection(this.liNumerator);
+			expM1 *= fve.Denominator;
+			LongVarMulGroup mulM2 = new LongVarMulGroup(this.liDenominator);
+			mulM2 *= fve.Numerator;
+			expM1.Add(mulM2);
 			this.liDenominator *= fve.Denominator;
-			this.liNumerator = longVarExpCollection;
+			this.liNumerator = expM1;
 			this.Combine();
 		}
 		public void Mul(FractionVarExpEx fve)
@@ -93,22 +93,22 @@ namespace DaldaVex.Maths
 		{
 			// When the denominators or numerators are equal, that pair cancels instead of being
 			// multiplied; when both are equal, both parts are cleared.
-			bool bSameDenominator = this.liDenominator.Equal(fve.Denominator , true);
-			bool bSameMolecule = this.liNumerator.Equal(fve.Numerator);
-			if (bSameDenominator && bSameMolecule)
+			bool bIsSameDen = this.liDenominator.Equal(fve.Denominator , true);
+			bool bIsSameNum = this.liNumerator.Equal(fve.Numerator);
+			if (bIsSameDen && bIsSameNum)
 			{
 				this.liNumerator.Clear();
 				this.liDenominator.Clear();
 			}
 			else
 			{
-				if (bSameDenominator)
+				if (bIsSameDen)
 				{
 					this.liDenominator = new LongVarMulGroup(fve.Numerator);
 				}
 				else
 				{
-					if (bSameMolecule)
+					if (bIsSameNum)
 					{
 						this.liNumerator = new LongVarExpCollection(fve.Denominator);
 					}
@@ -126,33 +126,33 @@ namespace DaldaVex.Maths
 		/// </summary>
 		public static FractionVarExpEx operator - (FractionVarExpEx a)
 		{
-			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
-			fractionVarExpEx.ReversePositive();
-			return fractionVarExpEx;
+			FractionVarExpEx b = new FractionVarExpEx(a);
+			b.ReversePositive();
+			return b;
 		}
 		public static FractionVarExpEx operator + (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
-			fractionVarExpEx.Add(b);
-			return fractionVarExpEx;
+			FractionVarExpEx c = new FractionVarExpEx(a);
+			c.Add(b);
+			return c;
 		}
 		public static FractionVarExpEx operator - (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
-			fractionVarExpEx.Add(-b);
-			return fractionVarExpEx;
+			FractionVarExpEx c = new FractionVarExpEx(a);
+			c.Add(-b);
+			return c;
 		}
 		public static FractionVarExpEx operator * (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
-			fractionVarExpEx.Mul(b);
-			return fractionVarExpEx;
+			FractionVarExpEx c = new FractionVarExpEx(a);
+			c.Mul(b);
+			return c;
 		}
 		public static FractionVarExpEx operator / (FractionVarExpEx a , FractionVarExpEx b)
 		{
-			FractionVarExpEx fractionVarExpEx = new FractionVarExpEx(a);
-			fractionVarExpEx.Div(b);
-			return fractionVarExpEx;
+			FractionVarExpEx c = new FractionVarExpEx(a);
+			c.Div(b);
+			return c;
 		}
 		/// <summary>
 		/// Walks the denominator backwards, so RemoveAt does not shift factors that are still to be
