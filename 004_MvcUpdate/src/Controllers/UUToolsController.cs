@@ -390,8 +390,7 @@ namespace MvcUpdate.Controllers
                retVal.AppendLine("项目中包含但缺失的文件清单：");
                foreach (string str in fileList)
                {
-                   string temp = str;
-                   retVal.AppendLine(temp);
+                   retVal.AppendLine(str);
                }
                return Content(retVal.ToString().Replace("\r\n", "<br>"));
             }
@@ -408,8 +407,7 @@ namespace MvcUpdate.Controllers
                     retVal.AppendLine("未在项目中包含的文件清单：");
                     foreach (string str in fileList)
                     {
-                        string temp = str;
-                        retVal.AppendLine(temp);
+                        retVal.AppendLine(str);
                     }
                     return Content(retVal.ToString().Replace("\r\n", "<br>"));
                 }
